@@ -1,0 +1,374 @@
+using System;
+using System.ComponentModel;
+
+/// <summary>
+/// Implicit values from 0, so a default GameState is GAME_STATE_NOTSTARTED.
+/// </summary>
+public enum GameState {
+	GAME_STATE_NOTSTARTED,
+	GAME_STATE_WAITING,
+	GAME_STATE_STARTING,
+	GAME_STATE_PROGRESS,
+	GAME_STATE_CLOSING,
+	GAME_STATE_DEALER_GUIDE,
+	GAME_STATE_BEFORE_START
+}
+
+public enum PlayerState{
+	PLAYER_STATE_UNKNOWN,
+	PLAYER_STATE_SEEN,
+	PLAYER_STATE_BLIND,
+	PLAYER_STATE_SPECTATOR,
+	PLAYER_STATE_JOINING,
+	PLAYER_STATE_PACKED,
+	PLAYER_STATE_LEFT
+}
+
+public enum PlayerTempState{
+	PLAYER_TEMPSTATE_0,
+	PLAYER_TEMPSTATE_1
+}
+
+public enum SwitchState{
+	SAME,
+	UP,
+	DOWN,
+	FAIL
+}
+
+public enum ShowCardState{
+	SHOW_CARD_FRONT,
+	SHOW_CARD_BACK,
+	SHOW_CARD_FRONT_TO_BACK,
+	SHOW_CARD_BACK_TO_FRONT
+}
+
+/// <summary>
+/// Named ranks take 0 to 5 in declaration order. RANK_UNKNOWN is fixed at 99, outside that range,
+/// and inserting a rank does not move it.
+/// </summary>
+public enum Rank
+{
+	RANK_TRAIL,
+	RANK_PURE,
+	RANK_SEQUENCE,
+	RANK_COLOR,
+	RANK_PAIR,
+	RANK_HIGH,
+	RANK_UNKNOWN=99
+}
+
+public enum Suit{
+	SUIT_CLUBS,
+	SUIT_SPADES,
+	SUIT_HEARTS,
+	SUIT_DIAMONDS,
+	SUIT_JOKER
+}
+
+public enum InitActionState{INIT,PENDING,FIN};
+	
+/// <summary>
+/// Values are implicit, counted from 0 in declaration order, so adding a code anywhere but the end,
+/// or reordering, shifts the number of every later code.
+/// </summary>
+public enum Message{
+	MESSAGE_SUCCESS,
+	MESSAGE_ERROR,
+	MESSAGE_NO_USER,
+	MESSAGE_USER_FOUND,
+	MESSAGE_USER_CREATED,
+	MESSAGE_JOIN_GAME,
+	MESSAGE_INVALID_PLAYER,
+	MESSAGE_INVALID_GAME,
+	MESSAGE_PLAYER_JOINED,
+	MESSAGE_PLAYER_LEFT,
+	MESSAGE_GAME_STARTING,
+	MESSAGE_GAME_PROGRESS,
+	MESSAGE_GAMEACTION_SHOW,
+	MESSAGE_GAMEACTION_SIDESHOW,
+	MESSAGE_GAMEACTION_PACK,
+	MESSAGE_GAMEACTION_CHAAL,
+	MESSAGE_GAMEACTION_BLIND,
+	MESSAGE_GAMEACTION_SEE,
+	MESSAGE_GAME_CLOSING,
+	MESSAGE_GAME_CHANGETURN,
+	MESSAGE_GAMEACTION_TIPDEALER,
+	MESSAGE_GAMEACTION_ERROR_BLIND,
+	MESSAGE_GAMEACTION_ERROR_TIPDEALER,
+	MESSAGE_GAMEACTION_ERROR_SHOW,
+	MESSAGE_GAMEACTION_ERROR_SIDESHOW,
+	MESSAGE_GAMEACTION_ERROR_PACK,
+	MESSAGE_GAMEACTION_ERROR_CHAAL,
+	MESSAGE_GAMEACTION_ERROR_SEE,
+	MESSAGE_GAME_BROADCAST,
+	MESSAGE_GAME_NOCHIPS,
+	MESSAGE_GAME_NOPLAYERS,
+	MESSAGE_GAME_OVER,
+	MESSAGE_GAMEACTION_CHAT,
+	MESSAGE_GAME_INIT,
+	MESSAGE_GAMEACTION_SELECTSEAT,
+	MESSAGE_GAMEACTION_SELECTSEAT_ERROR,
+	MESSAGE_GAME_WINNER,
+	MESSAGE_GAMEACTION_SIDESHOW_ACCEPTED,
+	MESSAGE_GAMEACTION_SIDESHOW_REJECTED,
+	MESSAGE_GAMEACTION_SIDESHOW_RESULT,
+	MESSAGE_GAME_ALLCARDS,
+	MESSAGE_GAME_WAITING,
+	MESSAGE_INVALID_SESSION,
+	MESSAGE_SUCCESS_ADDCHIPS,
+	MESSAGE_ERROR_ADDCHIPS,
+	MESSAGE_USER_EXISTS,
+	MESSAGE_GAME_POT_LIMIT,
+	MESSAGE_GAME_USERUPDATE,
+	MESSAGE_GAMEACTION_PRE_SEE,
+	MESSAGE_GAMEACTION_SIDESHOW_CANCEL,
+	MESSAGE_LEADERBOARD_UPDATED,
+	MESSAGE_GAME_NOT_FOUND,
+	MESSAGE_CREATE_GAME_ERROR,
+	MESSAGE_INVALID_GAME_ID,
+	MESSAGE_GAME_UPDATE_SETTINGS,
+	MESSAGE_GAME_FULL,
+	MESSAGE_PLAYERS_DATA,
+	MESSAGE_GAMEACTION_GIFT,
+	MESSAGE_GAMEACTION_GIFT_ERROR,
+	MESSAGE_GAMEACTION_CHANGE_CARDS,
+	MESSAGE_GAMEACTION_CHANGE_CARDS_ERROR,
+	MESSAGE_SUCCESS_WITH_WARNING,
+	MESSAGE_NOPENDING_ORDER,
+	MESSAGE_GAME_DEALER_SPEAK,
+	MESSAGE_PLAYER_BACKGROUND,
+	MESSAGE_DEALER_TALK,
+	MESSAGE_SWITCH_TABLE,
+	MESSAGE_GAMEACTION_GIFT_ERROR_NOFREEGIFT,
+	MESSAGE_WS_CREATE,
+	MESSAGE_WS_CREATE_SUCCESS,
+	MESSAGE_WS_CREATE_FAIL,
+	MESSAGE_LEAVE_GAME_CONNECTED,
+	MESSAGE_PLAYER_INSURANCE_UPDATE,
+	MESSAGE_WAIT_FOR_PLAYER,
+	MESSAGE_LOTTERY_INVALID,
+	MESSAGE_SWITCH_STATE,
+	MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE
+};
+
+public enum GameEvent
+{
+	INIT,
+	LEVEL_CHANGED,
+	INSURANCE_EXPIRY,
+	MRT_UPDATE,
+	DISPLAY_INSURANCE,
+	DISPLAY_STARTERPACK,
+	USER_UPDATE,
+	GAME_UPDATE,
+	STARTER_PACK_BLINK
+};
+
+/// <summary>
+/// Numbering starts at 1, so a zero value matches no member.
+/// </summary>
+public enum PushMessage
+{
+	PUSH_DAILY_BONUS=1,
+	PUSH_VARIATION_WEEK=2,
+	PUSH_CUSTOM_MSG=3,
+	PUSH_BUDDY_ONLINE=4,
+	PUSH_BUDDY_JOINED=5,
+	PUSH_JOIN_GAME=6
+};
+
+/// <summary>
+/// Starts at 1 like PushMessage, so a zero value is not a named screen.
+/// </summary>
+public enum MigrateFrom
+{
+	SCREEN_LOGIN = 1,
+	SCREEN_LOBBY = 2,
+	SCREEN_SETTINGS = 3,
+	SCREEN_MARKET = 4,
+	SCREEN_LEADERBOARD = 5,
+	SCREEN_INVITEFRIENDS = 6,
+	SCREEN_GAME = 7
+};
+
+public enum InviteState
+{
+	INVITE_NONE = 1,
+	INVITE_NOW = 2,
+	INVITE_LATER = 3,
+	INVITE_PUSH_NOTIFICATION = 4,
+	INVITE_MIGRATION_WAIT = 5
+};
+
+public enum StarterPackTriggerFlags
+{
+	STARTER_FLAG_GAME,
+	STARTER_FLAG_LOBBY
+};
+
+public enum jumpTracking
+{
+	NewtableJump,
+	PackedJump
+};
+
+public enum JUMPTPState
+{
+	JUMPTP_NOT_PLAYED = 0,
+	JUMPTP_PLAYED = 1
+};
+
+public enum GameFlags
+{
+	GAME_FLAG_SHOWN_LOBBY_LCB,
+	GAME_FLAG_SHOWN_GAME_LCB,
+	GAME_FLAG_SHOWN_VARIATION_LCB,
+	GAME_FLAG_SET_SESSION_START_CHIPS,
+    GAME_FLAG_LOBBY_ENTRY_NOT_FIRST,
+	GAME_FLAG_IN_LCB_MODE
+};
+
+public enum DefaultPopUp
+{
+	AUTOPOPUP,
+	USER_CLICKED
+}
+/// <summary>
+/// NONE is 0, so an unset OORTrigger reads as NONE.
+/// </summary>
+public enum OORTrigger
+{
+	NONE,
+	CHAAL,
+	BLIND,
+	SHOW,
+	SIDESHOW,
+	TIP,
+	GIFT,
+    FLEXI,
+    BOOT,
+    PLAY,
+    BOOTSELECTION
+};
+
+public enum GameChangeAnimState
+{
+	GAME_CHANGE_ANIM_NONE,
+	GAME_CHANGE_ANIM_WINWAIT,
+	GAME_CHANGE_ANIM_CHAT_START,
+	GAME_CHANGE_ANIM_NEW_START,
+	GAME_CHANGE_ANIM_INFOWAIT,
+	GAME_CHANGE_ANIM_DEAL_CARDS,
+	GAME_CHANGE_ANIM_DEAL_CARDSWAIT,
+	GAME_CHANGE_ANIM_FINAL_CHAT_START,
+	GAME_CHANGE_ANIM_END
+};
+
+public enum GameInfoType
+{
+	GAME_NO_CHANGE,
+	GAME_DEFAULT_START,
+	GAME_TYPE_CHANGE,
+	GAME_PARAM_INCR,
+	GAME_PARAM_DECR
+};
+
+public enum OnCardText
+{
+	NORMAL,
+	VARIATION
+};
+
+public enum UIType
+{
+	StackedView,
+	NormalView,
+    BaseView
+}
+
+/// <summary>
+/// QC_ID_n equals n and QC_ID_REPLY_n equals n + 8, so QC_ID_REPLY_3 is 11.
+/// </summary>
+public enum QuickChatID
+{
+	QC_ID_NONE,
+	QC_ID_1,
+	QC_ID_2,
+	QC_ID_3,
+	QC_ID_4,
+	QC_ID_5,
+	QC_ID_6,
+	QC_ID_7,
+	QC_ID_8,
+	QC_ID_REPLY_1,
+	QC_ID_REPLY_2,
+	QC_ID_REPLY_3,
+	QC_ID_REPLY_4,
+	QC_ID_REPLY_5,
+	QC_ID_REPLY_6,
+	QC_ID_REPLY_7,
+	QC_ID_REPLY_8
+}
+
+/// <summary>
+/// Each Description holds two entries split by one space: the server base with its scheme, then the
+/// same host without it.
+/// </summary>
+[System.Serializable]
+public enum GameServerType
+{
+	[Description("https://cardroom.example/ cardroom.example/") ]  Production,
+    [Description("https://cardroom-stage.example/ cardroom-stage.example/") ] Stage,
+	[Description("http://203.0.113.10:8080/ 203.0.113.10:8080/") ]  LocalIP,
+	[Description("http://localhost:8080/ localhost:8080/")]  LocalHost
+};
+
+public enum LeaderboardMode{
+	NORMAL,
+	CLAIM
+};
+
+/// <summary>
+/// The Description string is the endpoint name. Renaming a member leaves it unchanged.
+/// </summary>
+[System.Serializable]
+public enum LotteryEndPoint
+{
+	[Description("getLottery")] GET_LOTTERY_TICKET,
+	[Description("getLotteryTickets")] GET_USER_TICKETS,
+	[Description("fetchAllLotteryWinners")] GET_PREVIOUS_WINNERS,
+	[Description("getLotteryInfo")]  GET_LOTTERY_INFO,
+	[Description("getLotteryLeaders")] GET_LOTTERY_LEADERS
+};
+
+/// <summary>
+/// Values are explicit. NONE is 4, so a default MarketTab is FREECHIPSTAB, not NONE.
+/// </summary>
+public enum MarketTab
+{
+	FREECHIPSTAB = 0,
+	BUYCHIPSTAB = 1,
+	INSURANCETAB = 2,
+	STARTERPACKTAB = 3,
+	NONE = 4,
+};
+
+public enum Gender{
+	MALE,
+	FEMALE};
+
+public enum LoginType
+{
+	ANON,
+	FB
+};
+
+#region Migration
+public enum PaymentPurchaseType
+{
+	Regular,
+	Starter,
+	Insurance
+}
+#endregion

@@ -1,0 +1,67 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Tap-to-dismiss info popup with an optional close callback.
+/// </summary>
+public class GameInfoDialogBehavior : MonoBehaviour {
+
+	/// <summary>
+	/// Static, so the newest LoadGameInfo call replaces the callback of any other instance.
+	/// </summary>
+	public static System.Action finishCallback = null;
+	public UILabel textLbl;
+	
+	// Use this for initialization
+	void Start () 
+	{
+		UIEventListener.Get (this.gameObject).onClick += ClickHandler;
+	}
+	
+	void ClickHandler (GameObject go)
+	{
+
+				DeActivate();
+	}
+
+	public void LoadGameInfo (string info, System.Action closeCallback = null, int fontSize = 18)
+	{
+				textLbl.text = info;
+				// Only sizes above 18 are applied; smaller values keep the label's current size.
+				if (fontSize > 18)
+						textLbl.fontSize = fontSize;
+
+				finishCallback = closeCallback;
+	}
+
+	/// <summary>
+	/// Deactivating triggers OnDisable, so with a callback set it runs here and again in OnDisable,
+	/// and once more on destroy.
+	/// </summary>
+	void DeActivate()
+	{
+		this.gameObject.SetActive (false);
+		if(finishCallback != null) //If there is close callback..
+		{
+			finishCallback();	
+		}
+	}
+
+	void OnDisable()
+	{
+		Util.Log("On Disable of Game info Dialog");
+		if(finishCallback != null) //If there is close callback..
+		{
+			finishCallback();	
+		}
+	}
+
+	void OnDestroy()
+	{
+		Util.Log("On Destroy of Game info Dialog");
+		if(finishCallback != null) //If there is close callback..
+		{
+			finishCallback();	
+		}
+	}
+}

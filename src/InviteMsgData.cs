@@ -1,0 +1,10 @@
+using System.Security.Cryptography;
+using System.Runtime.Serialization.Json;
+
+/// <summary>
+/// Lets a JSON object holding an invites array map onto a class.
+/// </summary>
+public class InviteMsgData
+{
+	public string[] invites;
+}

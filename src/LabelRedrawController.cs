@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LabelRedrawController : MonoBehaviour {
+	private string lblString = string.Empty;
+	
+}

@@ -1,0 +1,14 @@
+using System.Runtime.CompilerServices;
+
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class WebSocketGLBehavior:MonoBehaviour
+{
+	public WebSocketGLBehavior()
+	{
+
+	}
+
+	
+}

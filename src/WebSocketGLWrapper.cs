@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+
+
+public class WebSocketGLWrapper
+{
+	
+}
