@@ -1,7 +1,7 @@
 using UnityEngine;
 using LitJson;
 
-public class AndroidPaymentsManager : DevicePaymentsManager 
+public partial class AndroidPaymentsManager : DevicePaymentsManager 
 {	
 	public AndroidPaymentsManager()
 	{

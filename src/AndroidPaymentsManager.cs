@@ -1,10 +1,9 @@
 using UnityEngine;
 using System;
 using LitJson;
-using OpenIAB_NS;
 
 //For Android IAP using OpenIAB
-public class AndroidPaymentsManager : DevicePaymentsManager
+public partial class AndroidPaymentsManager : DevicePaymentsManager
 {
 
 	/// <summary>

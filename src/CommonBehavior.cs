@@ -68,7 +68,7 @@ public class CommonBehavior : MonoBehaviour
         GameManager.Instance.GeneralBroadcaster("MarketPlaceIcon", "UpdateLabel");
     }
 
-    public IEnumerator ShowIAPAnimation(string prefabName, GameObject parent, int size)
+    public IEnumerator ShowIAPAnimation(string prefabName, GameObject parent, int size = 3)
     {
         int i = 0;
         float offset = 0;

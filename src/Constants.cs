@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// Underlying values follow declaration order (BUYCHIPSTAB = 0, INSURANCETAB = 1, FREECHIPSTAB = 2,
-/// STARTERPACKTAB = 3). Reordering changes them for any code that casts to or from int.
-/// </summary>
-public enum MarketTab{BUYCHIPSTAB,INSURANCETAB,FREECHIPSTAB, STARTERPACKTAB};
 //================================================================
 public class Constants
 {
+	public const string JSON_KEY_DATA_MESSAGE = "Msg", JSON_KEY_DATA = "Data", JSON_KEY_XTRADATA = "XtraData";
 	public const string BLIND						= "Blind";
 	public const string PACKED						= "Packed";
 	public const string SPECTATOR					= "Spectator";

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using LitJson;
-using OpenIAB_NS;
 
 //For Android IAP using OpenIAB
 

@@ -11,7 +11,8 @@ public enum GameState {
 	GAME_STATE_PROGRESS,
 	GAME_STATE_CLOSING,
 	GAME_STATE_DEALER_GUIDE,
-	GAME_STATE_BEFORE_START
+	GAME_STATE_BEFORE_START,
+	GAME_STATE_RUNNING = GAME_STATE_PROGRESS, GAME_STATE_OVER = GAME_STATE_CLOSING, GAME_STATE_IDLE = GAME_STATE_NOTSTARTED, GAME_STATE_WAITING_FOR_PLAYER = GAME_STATE_WAITING
 }
 
 public enum PlayerState{
@@ -66,7 +67,7 @@ public enum Suit{
 	SUIT_JOKER
 }
 
-public enum InitActionState{INIT,PENDING,FIN};
+public enum InitActionState{INIT,PENDING,FIN,NOT_STARTED};
 	
 /// <summary>
 /// Values are implicit, counted from 0 in declaration order, so adding a code anywhere but the end,
@@ -149,7 +150,9 @@ public enum Message{
 	MESSAGE_WAIT_FOR_PLAYER,
 	MESSAGE_LOTTERY_INVALID,
 	MESSAGE_SWITCH_STATE,
-	MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE
+	MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE,
+	MESSAGE_POLL,
+	NONE = MESSAGE_SUCCESS, Success = MESSAGE_SUCCESS, MSG_SWITCH_TABLE_SUCCESS = MESSAGE_SUCCESS, DATA_ALL = MESSAGE_SUCCESS
 };
 
 public enum GameEvent
@@ -277,7 +280,8 @@ public enum GameInfoType
 public enum OnCardText
 {
 	NORMAL,
-	VARIATION
+	VARIATION,
+	OC = NORMAL
 };
 
 public enum UIType

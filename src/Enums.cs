@@ -33,6 +33,10 @@ public enum EarningActivity
 {
   FB = 0x0,
   ONLYBUY = 0x1,
+  None = 0x2,
+  NORMAL = 0x3,
+  ACTIVE_VIDEO = 0x4,
+  ALL = 0x5,
 }
 
 public enum Events

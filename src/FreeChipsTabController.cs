@@ -32,7 +32,7 @@ public class FreeChipsTabController : MonoBehaviour
 	{
 		LevelData levelData = GameManager.Instance.GetLevelData (GameManager.Instance.GetUser().level);
 
-		if (LoginManager.Instance.LoginNetwork == LoginType.ANNON) {
+		if (LoginManager.Instance.LoginNetwork == LoginType.ANON) {
 
 			annonMode.gameObject.SetActive (true);
 			

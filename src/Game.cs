@@ -4826,8 +4826,8 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	public void OnNotify(GameEvent evnt, JsonData data){
 		switch (evnt) {
 		case GameEvent.INSURANCE_EXPIRY:
-			if(InsuranceManager.Instance.InsuranceMode != InsuranceMode.NONE){
-				if(InsuranceManager.Instance.InsuranceMode == InsuranceMode.GAME){
+			if(InsuranceManager.Instance.InsuranceMode != (int)InsuranceMode.NONE){
+				if(InsuranceManager.Instance.InsuranceMode == (int)InsuranceMode.GAME){
 					Util.Log("Got Insurance game update Event: Showing game info dialog");
 					ShowGameInformationDialog("Your current insurance expires in  " + InsuranceManager.Instance.insuranceGameLeft + " games");
 					InsuranceManager.Instance.shouldDisplayInsuranceGameDialog = false;

@@ -8,6 +8,7 @@ using DG.Tweening;
 
 public class GameManager : MonoBehaviour {
 	private static bool OpenIABInitted = false;
+	public const string GAME_TYPE_INSTANT = Constants.GAME_TYPE_INSTANT, GAME_TYPE_NOLIMITS = Constants.GAME_TYPE_NO_LIMITS;
 	
 	// Game Socket Callbacks
 	public delegate void CallBackForTableInfo (GameInfoType input);
@@ -1597,7 +1598,7 @@ public class GameManager : MonoBehaviour {
 		levelAlert = GetLevelData(user.level).startingBal - levelAlert;
 		
 		if(chipsAlert >= user.ChipsCur || user.ChipsCur < levelAlert){
-			if(MFSManager.Instance.GetValidInvitableFriendsCount() >= Globals.DEFAULT_INVITE_COUNT || LoginManager.Instance.LoginNetwork == LoginType.GUEST){
+			if(MFSManager.Instance.GetValidInvitableFriendsCount() >= Globals.DEFAULT_INVITE_COUNT || LoginManager.Instance.LoginNetwork == LoginType.ANON){
 				GameObject free_Chips_gift_button = GameObject.Find("chips");
 				ChipsButtonBehavior chipsButtonBehavior = free_Chips_gift_button.GetComponent<ChipsButtonBehavior>();
 				chipsButtonBehavior.DoFreeChipsAnim();
@@ -2037,7 +2038,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public bool HasPrivateTableAccessForUser(){
-		if(LoginManager.Instance.LoginNetwork == LoginType.GUEST){
+		if(LoginManager.Instance.LoginNetwork == LoginType.ANON){
 			JsonData isPrivateAllowedForGuest = RuntimeManager.Instance.GetFlag("private_table_all");
 			if(isPrivateAllowedForGuest == null || (isPrivateAllowedForGuest.IsBoolean && !(bool)isPrivateAllowedForGuest))
 				return false; 

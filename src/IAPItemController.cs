@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.shephertz.app42.gaming.multiplayer.client.events;
 using LitJson;
 
 public class IAPItemController : MonoBehaviour {

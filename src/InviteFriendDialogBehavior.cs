@@ -5,7 +5,6 @@ using System.Linq;
 
 using System.Collections.Generic;
 using LitJson;
-using DaVikingCode.RectanglePacking;
 
 /// <summary>
 /// Dialog for inviting friends: the game-friends tab lists buddies not yet in the game, and the

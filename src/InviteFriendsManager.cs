@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using LitJson;
-using DaVikingCode.RectanglePacking;
 
 /// <summary>
 /// Holds the scroll counters and selection flags shared between the dialog and its rows.

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using System.Runtime.Serialization.Json;
 
 /// <summary>
 /// Invite payload: identifiers, inviter name and picture, two flags.

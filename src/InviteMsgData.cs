@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using System.Runtime.Serialization.Json;
 
 /// <summary>
 /// Lets a JSON object holding an invites array map onto a class.

@@ -396,7 +396,7 @@ public class LeaderBoardDialogBehavior : MonoBehaviour
         
         // Anonymous users get the login panel instead of a buddies list, and the old container is
         // destroyed either way.
-        if(LoginManager.Instance.LoginNetwork == SocialNetwork.ANON)
+        if(LoginManager.Instance.LoginNetwork == LoginType.ANON)
         {
 			fbLoginPanel.gameObject.SetActive(true);
 			SetAnon();

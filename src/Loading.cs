@@ -1,5 +1,4 @@
 using System.Collections;
-using FacebookIntegration;
 using Facebook.Unity;
 using LitJson;
 using UnityEngine;

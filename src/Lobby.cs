@@ -76,7 +76,7 @@ public class Lobby : MonoBehaviour, IDisposable, IReceiver
 			if (GameManager.Instance.GetFlag(GameManager.Instance.SHOW_RATEUS_DIALOG)) {
 				Util.Log("Session count is  " + Util.GetPreferenceAsInt("rateus_session_count"));
 				GameManager.Instance.ShowRateUsFlowDialog();
-				GameManager.Instance.SetFlag(GameManager.Instance.SHOW_RATEUS_DIALOG, value: false);
+				GameManager.Instance.SetFlag(GameManager.Instance.SHOW_RATEUS_DIALOG, flag: false);
 			}
 			StatsManager.Instance.LogPushDau();
 			StatsManager.Instance.LogPushInvites();

@@ -12,6 +12,7 @@ using UnityEngine;
 /// </summary>
 public class LoginManager : MonoBehaviour
 {
+    public enum NetworkType { NETWORK_FACEBOOK, NETWORK_ANON }
     #region Members
 
     private static LoginManager instance = null;

@@ -172,7 +172,7 @@ public class LoginScreenBtnBehavior : MonoBehaviour
         // Globals.picURL is keyed by the avatar button's GameObject name, so button names must
         // match its keys.
         data["image"] = Globals.picURL[go.name];
-        if (go.GetComponent<GuestLoginSelectionController>().gender == GuestLoginSelectionController.Gender.Male)
+        if (go.GetComponent<GuestLoginSelectionController>().gender == Gender.MALE)
         {
             data["gender"] = "male";
         }
@@ -181,7 +181,7 @@ public class LoginScreenBtnBehavior : MonoBehaviour
             data["gender"] = "female";
         }
 
-        if (go.GetComponent<GuestLoginSelectionController>().gender == GuestLoginSelectionController.Gender.Male)
+        if (go.GetComponent<GuestLoginSelectionController>().gender == Gender.MALE)
         {
             name.text = GenerateAnonDefaultName(name.text, DEFAULT_MALE_NAMES);
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using Rensaren.Adapter;
 using System.Linq;
 
 /// <summary>

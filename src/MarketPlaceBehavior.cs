@@ -259,7 +259,7 @@ public class MarketPlaceBehavior : MonoBehaviour
 		marketPlaceTab.gameObject.SetActive(true);
 
 		// show free chips on normal earning activity
-		if(GameManager.Instance.marketDialogMode == MarketDialogMode.FREE_CHIPS && !mgr.IsSaleOn())
+		if(GameManager.Instance.marketDialogMode == MarketTab.FREECHIPSTAB && !mgr.IsSaleOn())
 		{
 			OpenFreeChipsTab();
             Util.LogError("Free Chips tab opening");

@@ -4,12 +4,6 @@ using System;
 
 using LitJson;
 
-public enum PaymentPurchaseType
-{
-	Regular,
-	Starter,
-	Insurance
-}
 
 /// <summary>
 /// Base for platform payment managers. Keeps the parsed IAP packages keyed by item index and
@@ -68,7 +62,7 @@ public abstract class PaymentsManager : MonoBehaviour
 	{
 		if (IAPConfigManager.IAP_DATA_INFO != null)
 		{
-			for (int i = 0; i < IAPConfigManager.IAP_DATA_INFO.Length; i++)
+			for (int i = 0; i < IAPConfigManager.IAP_DATA_INFO.Count; i++)
 			{
 				PaymentItem pItem = PaymentsManager.GetPaymentItem(IAPConfigManager.IAP_DATA_INFO[i]);
             	// A later row with the same itemIdx replaces the earlier one, so indexes stay

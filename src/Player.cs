@@ -76,7 +76,7 @@ public abstract class Player : MonoBehaviour
 
     public abstract bool RemoveBetAmount(double amount);
     public abstract bool HasBetAmount(double amount);
-    public abstract void DoAction(Message msg, object data);
+    public abstract void DoAction(Message msg, object data = null);
     public abstract void DoWinAction(JsonData input);
     public abstract void UpdateStatus(JsonData player, bool init = false);
     public abstract void UpdateData(JsonData player);
@@ -111,7 +111,7 @@ public abstract class Player : MonoBehaviour
         chipsAnim.gameObject.SetActive(true);
     }
 
-    public virtual void DoWinAnimation(uint seconds)
+    public virtual void DoWinAnimation(uint seconds = 3)
     {
         SoundManager.Instance.PlaySound("sfx/Win");
         // Without a banner the win is only logged, but the particle effect still plays.
@@ -173,7 +173,7 @@ public abstract class Player : MonoBehaviour
 
     }
 
-    public virtual void DoJoinAnimation(uint seconds)
+    public virtual void DoJoinAnimation(uint seconds = 3)
     {
 		// The join effect is skipped while a game-change animation is running. It plays only when
 		// that state is none or ended.
@@ -230,7 +230,7 @@ public abstract class Player : MonoBehaviour
     /// Cards are removed before the join effect replays, so the leave uses the same visual as a
     /// join.
     /// </summary>
-    protected void DoLeaveAnimation(uint seconds)
+    protected void DoLeaveAnimation(uint seconds = 3)
     {
         cards.RemoveCards();
         StartParticleAnimation(joinVfxPrefab, seconds);

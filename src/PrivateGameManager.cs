@@ -3,11 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 
-public enum GameChangeAnimState
-{
-	GAME_CHANGE_ANIM_INFOWAIT,
-	GAME_CHANGE_ANIM_DEAL_CARDS
-}
 
 /// <summary>
 /// Keeps private table settings across scene loads and starts the next game or the sign-in prompt

@@ -1,5 +1,4 @@
 #pragma warning disable 649 // Assigned through the editor.
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 public class SettingsUnchangedFieldsController : MonoBehaviour

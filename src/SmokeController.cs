@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.shephertz.app42.gaming.multiplayer.client.events;
 public class SmokeController : GiftController {
 	public UISprite ashtrayWithoutSmoke;
 	public UISprite ashtrayWithSmoke;

@@ -382,7 +382,7 @@ public class StatsManager : MonoBehaviour, IDisposable, IReceiver
 		}
 	}
 
-	public void LogUserStats(long iapPurchase)
+	public void LogUserStats(long iapPurchase = 0)
 	{
 		UserStats userStats = new UserStats();
 

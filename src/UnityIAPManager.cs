@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.Purchasing;
 using LitJson;
 using UnityEngine.Purchasing.Security;
-using strange.extensions.mediation.impl;
-using strange.extensions.signal.impl;
 
 public class UnityIAPManager:MonoBehaviour,IStoreListener {
 
