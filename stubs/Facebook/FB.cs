@@ -139,7 +139,7 @@ namespace Facebook.Unity
 			{
 				if (profile == null) {
 					string path = ProfilePath ?? Path.Combine(AppContext.BaseDirectory, "fb_profile.json");
-					if (!File.Exists(path))
+					if (ProfilePath == null && !File.Exists(path))
 						path = Path.Combine(Path.GetDirectoryName(SourceFile()), "fb_profile.json");
 					profile = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
 				}

@@ -24,7 +24,8 @@ namespace GameServer
 
 		public void Send(int msg, JsonNode data, JsonNode xtra)
 		{
-			string text = new JsonObject { ["Msg"] = msg, ["Data"] = data, ["XtraData"] = xtra }.ToJsonString(Server.JsonOptions);
+			JsonObject o = new JsonObject { ["Msg"] = msg, ["Data"] = data == null ? null : data.DeepClone(), ["XtraData"] = xtra == null ? null : xtra.DeepClone() };
+			string text = o.ToJsonString(Server.JsonOptions);
 			Sent.Add(text);
 			Out.Writer.TryWrite(text);
 		}
@@ -74,7 +75,10 @@ namespace GameServer
 					try { m = JsonNode.Parse(text.ToString()) as JsonObject; } catch (Exception) { }
 					text.Clear();
 					if (m != null)
-						lock (Server.Lock) { OnMessage(c, m); }
+						lock (Server.Lock)
+						{
+							try { OnMessage(c, m); } catch (Exception e) { Server.Log("message " + m.ToJsonString() + " failed: " + e); }
+						}
 				}
 			}
 			catch (Exception e)
@@ -89,7 +93,12 @@ namespace GameServer
 				Conns.Remove(c);
 			}
 			c.Out.Writer.TryComplete();
-			try { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); } catch (Exception) { }
+			try
+			{
+				await sender;
+				await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+			}
+			catch (Exception) { }
 		}
 
 		public static void CloseAll()
@@ -142,7 +151,7 @@ namespace GameServer
 					t = All.FirstOrDefault(x => !x.Private && x != except && x.Type == gType && x.Boot == b && x.Seats.Count(s => s.User != null) < 3);
 				if (t == null)
 				{
-					t = new Table { Gid = "g" + nextGid++, Type = gType, Boot = b, Private = priv, Level = row.Level, Cid = c.User.Uid,
+					t = new Table { Gid = "g" + nextGid++, Type = gType, Boot = b, Bea = b, Private = priv, Level = row.Level, Cid = c.User.Uid,
 						AdminName = c.User.Name, AdminPic = c.User.Pic };
 					t.MaxChaal = gType == "nolimits" ? Table.NoLimit : row.MaxChaal * b / row.Boot;
 					t.PotLimit = gType == "nolimits" ? Table.NoLimit : row.PotLimit * b / row.Boot;

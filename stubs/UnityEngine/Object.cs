@@ -18,7 +18,6 @@ namespace UnityEngine
 			get { Component c = this as Component; return (object)c != null && (object)c.m_go != null ? c.m_go.m_name : m_name; }
 			set { Component c = this as Component; if ((object)c != null && (object)c.m_go != null) c.m_go.m_name = value; else m_name = value; }
 		}
-		public HideFlags hideFlags;
 		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && m_destroyed); }
@@ -58,7 +57,6 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { Object[] all = FindObjectsOfType(type); return all.Length > 0 ? all[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type) { return EngineHost.FindAll(type, false).ToArray(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return EngineHost.FindAll(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
 	}
 
 	internal class PosRot
@@ -66,8 +64,6 @@ namespace UnityEngine
 		public Vector3 pos; public Quaternion rot;
 		public PosRot(Vector3 p, Quaternion r) { pos = p; rot = r; }
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 
 	public sealed class GameObject : Object
 	{
@@ -99,7 +95,6 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic;
 		public void SetActive(bool value) { EngineHost.SetActive(this, value); }
 		public bool CompareTag(string t) { return tag == t; }
 
@@ -111,32 +106,21 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { object c = GetComponent(typeof(T)); return c == null ? default(T) : (T)c; }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components) if (c.GetType().Name == type && !c.m_destroyed) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) { return Collect(type, false, true, false).ToArray(); }
 		public T[] GetComponents<T>() { return Collect(typeof(T), false, true, false).ConvertAll(c => (T)(object)c).ToArray(); }
-		public Component GetComponentInChildren(Type type) { List<Component> l = Collect(type, true, false, true); return l.Count > 0 ? l[0] : null; }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { List<Component> l = Collect(type, true, includeInactive, true); return l.Count > 0 ? l[0] : null; }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { object c = GetComponentInChildren(typeof(T), includeInactive); return c == null ? default(T) : (T)c; }
-		public Component[] GetComponentsInChildren(Type type) { return Collect(type, true, false, false).ToArray(); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Collect(type, true, includeInactive, false).ToArray(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { List<Component> l = Collect(typeof(T), true, includeInactive, true); return l.Count > 0 ? (T)(object)l[0] : default(T); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect(typeof(T), true, includeInactive, false).ConvertAll(c => (T)(object)c).ToArray(); }
-		public Component GetComponentInParent(Type type)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = m_transform; (object)t != null; t = t.m_parent)
 			{
 				if (!t.m_go.activeInHierarchy) continue;
-				Component c = t.m_go.GetComponent(type);
-				if ((object)c != null) return c;
+				Component c = t.m_go.GetComponent(typeof(T));
+				if ((object)c != null) return (T)(object)c;
 			}
-			return null;
+			return default(T);
 		}
-		public T GetComponentInParent<T>() { object c = GetComponentInParent(typeof(T)); return c == null ? default(T) : (T)c; }
 
 		internal List<Component> Collect(Type type, bool children, bool includeInactive, bool first)
 		{
@@ -159,18 +143,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessage(string methodName) { EngineHost.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 0); }
-		public void SendMessage(string methodName, object value) { EngineHost.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 0); }
-		public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, false, options, 0); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { EngineHost.Send(this, methodName, value, true, options, 0); }
-		public void BroadcastMessage(string methodName) { EngineHost.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 1); }
-		public void BroadcastMessage(string methodName, object value) { EngineHost.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 1); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, false, options, 1); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { EngineHost.Send(this, methodName, value, true, options, 1); }
-		public void SendMessageUpwards(string methodName) { EngineHost.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, 2); }
-		public void SendMessageUpwards(string methodName, object value) { EngineHost.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, 2); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, false, options, 2); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { EngineHost.Send(this, methodName, value, true, options, 2); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 0); }
+		public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 0); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 1); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 1); }
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { EngineHost.Send(this, methodName, value, options, 2); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { EngineHost.Send(this, methodName, null, options, 2); }
 
 		public static GameObject Find(string name) { return EngineHost.FindByName(name); }
 		public static GameObject FindWithTag(string tag) { GameObject[] all = FindGameObjectsWithTag(tag); return all.Length > 0 ? all[0] : null; }
@@ -195,30 +173,17 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return m_go.tag == t; }
 		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_go.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_go.GetComponentInChildren(type); }
-		public Component GetComponentInChildren(Type type, bool includeInactive) { return m_go.GetComponentInChildren(type, includeInactive); }
 		public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_go.GetComponentInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return m_go.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_go.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return m_go.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_go.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { m_go.BroadcastMessage(methodName, value); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_go.BroadcastMessage(methodName, value, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_go.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_go.BroadcastMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName) { m_go.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { m_go.SendMessageUpwards(methodName, value); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_go.SendMessageUpwards(methodName, options); }
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_go.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -253,7 +218,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
 		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -9,19 +9,12 @@ namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-	public enum SystemLanguage { English = 10, Unknown = 43 }
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
 	public static class Application
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.DataPath); return EngineHost.DataPath; } }
-		public static string temporaryCachePath { get { return persistentDataPath; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return EngineHost.ResourcesRoot; } }
 		public static NetworkReachability internetReachability
 		{
 			get { return EngineHost.NetworkReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
@@ -29,11 +22,7 @@ namespace UnityEngine
 		public static string version = "1.0";
 		public static string bundleIdentifier = "com.example.cardtable";
 		public static string identifier { get { return bundleIdentifier; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static string productName = "CardTable";
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate = -1;
-		public static bool runInBackground;
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; }
 
@@ -42,8 +31,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.LoadScene(name, true); }
 		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(SceneName(index)); }
 		public static string loadedLevelName { get { return EngineHost.activeScene; } }
-		public static int loadedLevel { get { return EngineHost.sceneOrder.IndexOf(EngineHost.activeScene); } }
-		public static int levelCount { get { return EngineHost.sceneOrder.Count; } }
 		public static bool CanStreamedLevelBeLoaded(string name) { return EngineHost.scenes.ContainsKey(name); }
 		public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < EngineHost.sceneOrder.Count; }
 		internal static string SceneName(int index) { return index >= 0 && index < EngineHost.sceneOrder.Count ? EngineHost.sceneOrder[index] : null; }
@@ -52,11 +39,7 @@ namespace UnityEngine
 	public static class Screen
 	{
 		public static int width = 1280, height = 720;
-		public static float dpi = 320;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static bool fullScreen = true;
-		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
 	}
 
 	public static class SleepTimeout
@@ -79,24 +62,13 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return "StandIn Phone"; } }
-		public static string deviceName { get { return "StandIn"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-		public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-		public static int systemMemorySize { get { return 2048; } }
 	}
 
 	public static class Input
 	{
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.KeyDownThisFrame == key; }
 		public static bool GetKey(KeyCode key) { return EngineHost.KeyDownThisFrame == key; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool anyKeyDown { get { return EngineHost.KeyDownThisFrame != null; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled;
 	}
 
 	public static class Handheld
@@ -157,7 +129,6 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance) { return EngineHost.LoadResource(path, systemTypeInstance); }
 		public static T Load<T>(string path) where T : Object { return EngineHost.LoadResource(path, typeof(T)) as T; }
 		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.m_done = true; op.progress = 1; return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }
 
@@ -171,7 +142,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return m_name; } }
 		public int buildIndex { get { return EngineHost.sceneOrder.IndexOf(m_name); } }
 		public bool isLoaded { get { return m_name != null && m_name == EngineHost.activeScene; } }
-		public bool IsValid() { return m_name != null; }
 	}
 
 	public static class SceneManager
@@ -179,12 +149,8 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName, false); }
 		public static void LoadScene(int sceneBuildIndex) { LoadScene(Application.SceneName(sceneBuildIndex)); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(sceneName); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return EngineHost.LoadScene(sceneName, true); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(Application.SceneName(sceneBuildIndex)); }
 		public static Scene GetActiveScene() { Scene s = new Scene(); s.m_name = EngineHost.activeScene; return s; }
-		public static int sceneCount { get { return 1; } }
-		public static int sceneCountInBuildSettings { get { return EngineHost.sceneOrder.Count; } }
 
 		internal static void RaiseLoaded(string name)
 		{

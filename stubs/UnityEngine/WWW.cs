@@ -11,51 +11,17 @@ namespace UnityEngine
 {
 	public class WWWForm
 	{
-		List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
-		List<string> fileNames = new List<string>();
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", null); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+		StringBuilder body = new StringBuilder();
+		public void AddField(string fieldName, string value)
 		{
-			files.Add(new KeyValuePair<string, byte[]>(fieldName, contents)); fileNames.Add(fileName);
+			body.Append(body.Length > 0 ? "&" : "").Append(WWW.EscapeURL(fieldName)).Append('=').Append(WWW.EscapeURL(value ?? ""));
 		}
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public Dictionary<string, string> headers
 		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = files.Count > 0 ? "multipart/form-data; boundary=\"standin-boundary\"" : "application/x-www-form-urlencoded";
-				return h;
-			}
+			get { Dictionary<string, string> h = new Dictionary<string, string>(); h["Content-Type"] = "application/x-www-form-urlencoded"; return h; }
 		}
-		public byte[] data
-		{
-			get
-			{
-				StringBuilder sb = new StringBuilder();
-				if (files.Count == 0)
-				{
-					foreach (KeyValuePair<string, string> f in fields)
-						sb.Append(sb.Length > 0 ? "&" : "").Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL(f.Value));
-					return Encoding.UTF8.GetBytes(sb.ToString());
-				}
-				MemoryStream ms = new MemoryStream();
-				foreach (KeyValuePair<string, string> f in fields)
-					Write(ms, "--standin-boundary\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
-				for (int i = 0; i < files.Count; i++)
-				{
-					Write(ms, "--standin-boundary\r\nContent-Disposition: form-data; name=\"" + files[i].Key + "\"; filename=\"" + fileNames[i]
-						+ "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-					ms.Write(files[i].Value, 0, files[i].Value.Length);
-					Write(ms, "\r\n");
-				}
-				Write(ms, "--standin-boundary--\r\n");
-				return ms.ToArray();
-			}
-		}
-		static void Write(MemoryStream ms, string s) { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
+		public byte[] data { get { return Encoding.UTF8.GetBytes(body.ToString()); } }
 	}
 
 	public class WWW : IDisposable
@@ -65,13 +31,11 @@ namespace UnityEngine
 		volatile bool m_done;
 		string m_error;
 		byte[] m_bytes = new byte[0];
-		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		CancellationTokenSource cts = new CancellationTokenSource();
 		Texture2D m_texture;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_url = url;
@@ -110,11 +74,6 @@ namespace UnityEngine
 				using (HttpResponseMessage res = await client.SendAsync(req, cts.Token))
 				{
 					byte[] b = await res.Content.ReadAsByteArrayAsync();
-					Dictionary<string, string> h = new Dictionary<string, string>();
-					h["STATUS"] = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase;
-					foreach (KeyValuePair<string, IEnumerable<string>> p in res.Headers) h[p.Key.ToUpperInvariant()] = string.Join(", ", p.Value);
-					foreach (KeyValuePair<string, IEnumerable<string>> p in res.Content.Headers) h[p.Key.ToUpperInvariant()] = string.Join(", ", p.Value);
-					m_headers = h;
 					m_bytes = b;
 					if (!res.IsSuccessStatusCode) m_error = (int)res.StatusCode + " " + res.ReasonPhrase;
 				}
@@ -126,11 +85,9 @@ namespace UnityEngine
 		public string url { get { return m_url; } }
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return m_headers; } }
 		public Texture2D texture
 		{
 			get
@@ -139,10 +96,8 @@ namespace UnityEngine
 				return m_texture;
 			}
 		}
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public void Dispose() { if (!m_done) cts.Cancel(); }
 
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return s == null ? null : WebUtility.UrlDecode(s); }
 	}
 }

@@ -1,0 +1,140 @@
+// What each scene and prefab holds, standing in for the scene and prefab files, which are not written. Fields that
+// are not set here are filled by the engine stand-in's scene wiring (a child named after the field).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Scenes
+{
+	/// <summary>The persistent managers, as the "Scripts" prefab carries them.</summary>
+	static readonly Type[] Managers = {
+		typeof(GameManager), typeof(StatsManager), typeof(RuntimeManager), typeof(LoginManager), typeof(PrivateGameManager),
+		typeof(GiftManager), typeof(ScriptManager), typeof(CommonBehavior), typeof(SoundManager),
+		typeof(FriendsManager), typeof(GoogleAnalytics), typeof(GoogleAnalyticsV3), typeof(MFSManager), typeof(LotteryManager),
+		typeof(InviteFriendsManager), typeof(MigrationManager), typeof(FBWrapper), typeof(LeaderboardManager),
+		typeof(StarterPackManager), typeof(InsuranceManager), typeof(NotificationManager), typeof(LocalStorageManager),
+		typeof(NetworkManager), typeof(HandleNativeKeys), typeof(FacebookEventsManager), typeof(UnityIAPManager),
+		typeof(AndroidPaymentsManager)
+	};
+
+	/// <summary>Prefab names the scripts look their copies up by ("name(Clone)").</summary>
+	static readonly Dictionary<string, string> PrefabNames = new Dictionary<string, string> {
+		{ "playerProfile", "player_stats_ui" }, { "playerProfilenodb", "player_stats_ui_nodb" },
+		{ "playerProfilenodetails", "player_stats_ui_nodetails" }, { "infoBox", "info_box_ui" },
+		{ "connectOverlay", "connect_overlay" }, { "gameStartDialog", "game_info_dialog" },
+		{ "inviteDialog", "invite_dialog_ui" }, { "inviteFriendsDialog", "invite_friend_ui" },
+		{ "marketDialog", "market_place_ui" }, { "newTableMessage", "loading_new_table_ui" }
+	};
+
+	public static void Register()
+	{
+		EngineHost.MapAbstract(typeof(Player), typeof(PlayerOther));
+		EngineHost.MapAbstract(typeof(Cards), typeof(CardsOther));
+		EngineHost.RegisterPrefab("host/Scripts", MakeScripts);
+		EngineHost.RegisterScene("loading", delegate {
+			Common();
+			GameObject loading = new GameObject("Loading");
+			loading.AddComponent<Loading>().statusController = Status(loading.transform);
+		});
+		EngineHost.RegisterScene("login", delegate {
+			Common();
+			new GameObject("Login").AddComponent<Login>();
+			GameObject screen = new GameObject("LoginScreen");
+			LoginSceneBtnBehavior login = screen.AddComponent<LoginSceneBtnBehavior>();
+			login.statusController = Status(screen.transform);
+			login.statusController.gameObject.SetActive(false);
+			login.annonContainer = Child(screen.transform, "GuestContainer").AddComponent<UIWidget>();
+			login.fbLogin = Child(screen.transform, "FB_Button").AddComponent<UIButton>();
+			login.annonLogin = Child(login.annonContainer.transform, "Guest_Button").AddComponent<UIButton>();
+			login.anonCreateDialog = Prefab("anon_create_dialog", typeof(LoginScreenBtnBehavior));
+		});
+		EngineHost.RegisterScene("lobby", delegate {
+			Common();
+			new GameObject("Lobby").AddComponent<Lobby>();
+			GameObject ui = new GameObject("LobbyUI");
+			LobbySceneBtnBehavior lobby = ui.AddComponent<LobbySceneBtnBehavior>();
+			lobby.statusController = Status(ui.transform);
+			lobby.statusController.gameObject.SetActive(false);
+			new GameObject("NativeKeys").AddComponent<HandleBGToFGKeysLobby>();
+			lobby.GameSceneObj = Child(null, "GameSceneObj");
+			lobby.GameScriptsObject = Child(null, "GameScriptsObject");
+			lobby.GameScriptsObject.AddComponent<Game>();
+			lobby.GameSceneObj.SetActive(false);
+			lobby.GameScriptsObject.SetActive(false);
+		});
+	}
+
+	/// <summary>Loads the first scene, as the player starts the app.</summary>
+	public static void Start()
+	{
+		SceneManager.LoadScene("loading");
+		EngineHost.Frame();
+	}
+
+	/// <summary>What every scene holds: the initializer that brings the managers in, and the NGUI root with its popup panel.</summary>
+	static void Common()
+	{
+		new GameObject("LoadInitializer").AddComponent<LoadInitializer>().scripts = (GameObject)Resources.Load("host/Scripts");
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		Child(root.transform, "PopupPanel").AddComponent<UIPanel>();
+	}
+
+	static GameObject MakeScripts()
+	{
+		GameObject scripts = new GameObject("Scripts");
+		foreach (Type t in Managers) {
+			scripts.AddComponent(t);
+		}
+		scripts.GetComponent<AndroidPaymentsManager>().enabled = false;
+		// The managers' prefab fields hold prefabs (assets), not children of the managers.
+		foreach (MonoBehaviour c in scripts.GetComponentsInChildren<MonoBehaviour>(true)) {
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+				bool prefabType = f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract);
+				if (!serialized || !prefabType || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), true) || f.GetValue(c) != null) {
+					continue;
+				}
+				string name;
+				if (!PrefabNames.TryGetValue(f.Name, out name)) {
+					name = f.Name;
+				}
+				GameObject prefab = Prefab(name, f.FieldType == typeof(GameObject) ? null : f.FieldType);
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.GetComponent(f.FieldType));
+			}
+		}
+		return scripts;
+	}
+
+	/// <summary>A prefab (an asset, not live) named name, carrying a component of type t.</summary>
+	public static GameObject Prefab(string name, Type t)
+	{
+		EngineHost.RegisterPrefab("host/" + name, delegate {
+			GameObject go = new GameObject(name);
+			if (t != null) {
+				go.AddComponent(t);
+			}
+			return go;
+		});
+		return (GameObject)Resources.Load("host/" + name);
+	}
+
+	static GameObject Child(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null) {
+			go.transform.parent = parent;
+		}
+		return go;
+	}
+
+	/// <summary>The loading-status widget: its message label and the spinning chip (an Animator it replaces with a tween).</summary>
+	static LoadingStatusController Status(Transform parent)
+	{
+		GameObject go = Child(parent, "LoadingStatus");
+		Child(go.transform, "chip").AddComponent<Animator>();
+		return go.AddComponent<LoadingStatusController>();
+	}
+}
