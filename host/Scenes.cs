@@ -32,6 +32,7 @@ public static class Scenes
 	{
 		EngineHost.MapAbstract(typeof(Player), typeof(PlayerOther));
 		EngineHost.MapAbstract(typeof(Cards), typeof(CardsOther));
+		EngineHost.MapAbstract(typeof(UIRect), typeof(UIPanel));
 		EngineHost.RegisterPrefab("host/Scripts", MakeScripts);
 		EngineHost.RegisterScene("loading", delegate {
 			Common();
@@ -52,18 +53,55 @@ public static class Scenes
 		});
 		EngineHost.RegisterScene("lobby", delegate {
 			Common();
-			new GameObject("Lobby").AddComponent<Lobby>();
-			GameObject ui = new GameObject("LobbyUI");
-			LobbySceneBtnBehavior lobby = ui.AddComponent<LobbySceneBtnBehavior>();
-			lobby.statusController = Status(ui.transform);
-			lobby.statusController.gameObject.SetActive(false);
 			new GameObject("NativeKeys").AddComponent<HandleBGToFGKeysLobby>();
+			LobbySceneBtnBehavior lobby = LobbyUI();
 			lobby.GameSceneObj = Child(null, "GameSceneObj");
 			lobby.GameScriptsObject = Child(null, "GameScriptsObject");
 			lobby.GameScriptsObject.AddComponent<Game>();
 			lobby.GameSceneObj.SetActive(false);
 			lobby.GameScriptsObject.SetActive(false);
 		});
+	}
+
+	/// <summary>The lobby's controls, named as LobbySceneBtnBehavior.HandleLobbyClick tells them apart.</summary>
+	static LobbySceneBtnBehavior LobbyUI()
+	{
+		GameObject ui = new GameObject("Lobby");
+		ui.AddComponent<Lobby>();
+		LobbySceneBtnBehavior lobby = ui.AddComponent<LobbySceneBtnBehavior>();
+		lobby.statusController = Status(ui.transform);
+		lobby.statusController.gameObject.SetActive(false);
+		lobby.threeBtnContainer = Child(ui.transform, "threeBtnContainer");
+		lobby.fourBtnContainer = Child(ui.transform, "fourBtnContainer");
+		Transform three = lobby.threeBtnContainer.transform, four = lobby.fourBtnContainer.transform;
+		lobby.threeBtn_playButton = Button(three, "instant_play", typeof(Animation));
+		lobby.threeBtn_ptButton = Button(three, "private_table");
+		lobby.threeBtn_variation3 = Button(three, "variation_3", typeof(TweenScale));
+		lobby.playButton = Button(four, "instant_play", typeof(Animation));
+		lobby.ptButton = Button(four, "private_table");
+		lobby.votdButton = Button(four, "game_of_the_day", typeof(CycleSprite));
+		lobby.variation1 = Button(four, "variation_1");
+		lobby.variation2 = Button(four, "variation_2");
+		lobby.variation3 = Button(four, "variation_3", typeof(TweenScale));
+		lobby.variationButton = Button(four, "variation_button");
+		lobby.chipsButton = Button(ui.transform, "chips");
+		lobby.profileButton = Button(ui.transform, "profile");
+		lobby.settingsButton = Button(ui.transform, "Settings/Close_Button");
+		lobby.fbLogInButton = Button(ui.transform, "FaceBook_LoginButton");
+		lobby.leaderboardButton = Button(ui.transform, "leaderboard");
+		lobby.starterPackButton = Button(ui.transform, "starter_pack_button");
+		lobby.JumpTPPlayBtn = Button(ui.transform, "PlayJumpTP");
+		return lobby;
+	}
+
+	static UIButton Button(Transform parent, string name, params Type[] extra)
+	{
+		GameObject go = Child(parent, name);
+		foreach (Type t in extra) {
+			go.AddComponent(t);
+		}
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<UIButton>();
 	}
 
 	/// <summary>Loads the first scene, as the player starts the app.</summary>

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,7 +14,7 @@ public class EngineLifecycleTests
 		EngineHost.Frame();
 		SceneManager.LoadScene("login");
 		EngineHost.Frame();
-		Assert.Single(EngineHost.AllObjects().Where(g => g.name == "Scripts"));
+		Assert.Single(EngineHost.AllObjects(), g => g.name == "Scripts");
 		Assert.NotNull(GameManager.Instance);
 	}
 }

@@ -100,9 +100,10 @@ namespace GameServer
 			app = null;
 		}
 
-		/// <summary>Forgets users, calls and tables; flags back to their defaults.</summary>
+		/// <summary>Forgets users, calls and tables (their sockets are dropped); flags back to their defaults.</summary>
 		public static void Reset()
 		{
+			Tables.CloseAll();
 			lock (Lock)
 			{
 				Users.Clear();

@@ -108,6 +108,7 @@ namespace GameServer
 				foreach (Table t in All)
 					t.Close();
 				All.Clear();
+				nextGid = 1;
 				foreach (Conn c in Conns)
 					c.Socket.Abort();
 				Conns.Clear();
