@@ -6,8 +6,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class Scenes
+public static partial class Scenes
 {
+	/// <summary>What a prefab holds beyond its main component, by prefab name (filled by the area files Scenes.*.cs).</summary>
+	static readonly Dictionary<string, Action<GameObject>> Fills = new Dictionary<string, Action<GameObject>>();
+
 	/// <summary>The persistent managers, as the "Scripts" prefab carries them.</summary>
 	static readonly Type[] Managers = {
 		typeof(GameManager), typeof(StatsManager), typeof(RuntimeManager), typeof(LoginManager), typeof(PrivateGameManager),
@@ -153,6 +156,10 @@ public static class Scenes
 			GameObject go = new GameObject(name);
 			if (t != null) {
 				go.AddComponent(t);
+			}
+			Action<GameObject> fill;
+			if (Fills.TryGetValue(name, out fill)) {
+				fill(go);
 			}
 			return go;
 		});
