@@ -10,6 +10,8 @@ public static class Harness
 	public static void Begin()
 	{
 		EngineHost.Reset();
+		EngineHost.ClockSpeed = 1;
+		Facebook.Unity.FB.StandIn.Reset();
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "cardgame-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(EngineHost.DataPath);
 	}
