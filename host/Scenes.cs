@@ -42,27 +42,19 @@ public static partial class Scenes
 			GameObject loading = new GameObject("Loading");
 			loading.AddComponent<Loading>().statusController = Status(loading.transform);
 		});
-		EngineHost.RegisterScene("login", delegate {
-			Common();
-			new GameObject("Login").AddComponent<Login>();
-			GameObject screen = new GameObject("LoginScreen");
-			LoginSceneBtnBehavior login = screen.AddComponent<LoginSceneBtnBehavior>();
-			login.statusController = Status(screen.transform);
-			login.statusController.gameObject.SetActive(false);
-			login.annonContainer = Child(screen.transform, "GuestContainer").AddComponent<UIWidget>();
-			login.fbLogin = Child(screen.transform, "FB_Button").AddComponent<UIButton>();
-			login.annonLogin = Child(login.annonContainer.transform, "Guest_Button").AddComponent<UIButton>();
-			login.anonCreateDialog = Prefab("anon_create_dialog", typeof(LoginScreenBtnBehavior));
-		});
+		RegisterLogin();
+		RegisterLeaderboard();
+		RegisterTable();
+		RegisterStore();
+		RegisterLobby();
 		EngineHost.RegisterScene("lobby", delegate {
 			Common();
 			new GameObject("NativeKeys").AddComponent<HandleBGToFGKeysLobby>();
 			LobbySceneBtnBehavior lobby = LobbyUI();
-			lobby.GameSceneObj = Child(null, "GameSceneObj");
-			lobby.GameScriptsObject = Child(null, "GameScriptsObject");
-			lobby.GameScriptsObject.AddComponent<Game>();
-			lobby.GameSceneObj.SetActive(false);
-			lobby.GameScriptsObject.SetActive(false);
+			LobbyLeaderboard(lobby);
+			TableInLobby(lobby);
+			LobbyStore(lobby);
+			LobbyMain(lobby);
 		});
 	}
 

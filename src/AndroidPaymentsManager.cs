@@ -36,18 +36,21 @@ public partial class AndroidPaymentsManager : DevicePaymentsManager
 	}
 	
 	/// <summary>
-	/// These overrides do not call the base class, so purchase requests made through this manager
-	/// do nothing.
+	/// Purchases go to the store through Unity IAP; a failed purchase comes back to purchaseFailedEvent,
+	/// which answers the caller's callback with false.
 	/// </summary>
 	public override void PurchaseProduct (int itemIdx, PaymentCallbackType cbDelegate)
 	{
-
+		base.PurchaseProduct (itemIdx, cbDelegate);
+		if (GetItem (itemIdx) != null)
+			UnityIAPManager.GetInstance ().BuyProductID (GetItem (itemIdx).itemName, purchaseFailedEvent);
 	}
 
 	public override void PurchaseProductOther (string package_name, double cost, PaymentCallbackType cbDelegate)
 	{
-		
-
+		base.PurchaseProductOther (package_name, cost, cbDelegate);
+		callback = cbDelegate;
+		UnityIAPManager.GetInstance ().BuyProductID (package_name, purchaseFailedEvent);
 	}
 
 	// ---------------------------- OpenIAB Events --------------------------------

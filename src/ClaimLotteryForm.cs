@@ -12,8 +12,8 @@ public class ClaimLotteryForm : MonoBehaviour {
 
     public void OnSubmitButtonClick() {
         
-        string email = mEmailId.label.text;
-        string mobileNumber = mMobileNumber.label.text;
+        string email = mEmailId.value;
+        string mobileNumber = mMobileNumber.value;
         // Only the email is checked; the phone number is sent as typed, empty included.
         if (Util.IsValidEmail(email)) {
             User user = GameManager.Instance.GetUser();
@@ -35,8 +35,8 @@ public class ClaimLotteryForm : MonoBehaviour {
 			StartCoroutine (Util.DoPost (url, wwwForm, OnSubmit,true));
 			// Fields are cleared and the confirmation shown right away, before the server replies,
 			// so the message appears even if the post fails.
-			mEmailId.label.text = string.Empty;
-			mMobileNumber.label.text = string.Empty;
+			mEmailId.value = string.Empty;
+			mMobileNumber.value = string.Empty;
 			LotteryScreenUI.Instance.StartLoader();
 			StartCoroutine(LotteryScreenUI.Instance.mLobbySceneButtonBehavior.ShowVariationScreenMsg("Our Representative Will Get Back To You Shortly", 5));
         } else {

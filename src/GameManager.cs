@@ -2067,6 +2067,10 @@ public class GameManager : MonoBehaviour {
                 return EarningActivity.FB;
             case "onlybuy":
                 return EarningActivity.ONLYBUY;
+            case "active_video":
+                return EarningActivity.ACTIVE_VIDEO;
+            case "all":
+                return EarningActivity.ALL;
 		}
 		return EarningActivity.FB;
 	}

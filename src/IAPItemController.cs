@@ -98,6 +98,7 @@ public class IAPItemController : MonoBehaviour {
 			GameManager.Instance.PaymentsMgr.SetPaymentMode("buy chips");
 		}
 		// The payment mode must be set before the purchase starts.
+		GameManager.Instance.marketDialogGameObj.GetComponent<MarketPlaceController>().CheckTwiceIsNiceFlow();
 		UnityIAPManager.GetInstance().BuyProductID(iapItemInfo.itemName);
 	}
 }

@@ -204,8 +204,7 @@ public class LeaderBoardDialogBehavior : MonoBehaviour
         //Repopulate the prizes
         LoadAllPrizes();
 		
-        // When the regional tab is hidden this repopulates buddies, even if the chips tab is the
-        // one open.
+        // Only the open tab is rebuilt.
         if(regionalTab.gameObject.activeSelf)
 		{
 			// Checking for the user state and resetting the mode accordingly - for claim mode it does not
@@ -219,6 +218,10 @@ public class LeaderBoardDialogBehavior : MonoBehaviour
 			{
 				LoadClaimData();
 			}
+		}
+		else if(chipsTab.gameObject.activeSelf)
+		{
+			PopulateChips();
 		}
 		else
 		{
@@ -319,13 +322,11 @@ public class LeaderBoardDialogBehavior : MonoBehaviour
                         ltController.EnableRankProgress(entry.rank, oldRank);
                     }
 					
-					// Chip-tab rows also land in globalMe, so ClosePopup may store the chip rank
-					// as the global rank.
 					if(contentContainer.name == (buddiesContentContainer.name+"(Clone)"))
 					{
 						buddyMe = entry;
 					}
-					else
+					else if(contentContainer.name == (regionalContentContainer.name+"(Clone)"))
 					{
 						globalMe = entry;
 					}

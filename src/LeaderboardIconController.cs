@@ -79,19 +79,19 @@ public class LeaderboardIconController : MonoBehaviour
 		}
 		lbMovement.gameObject.SetActive(true);
 		// Each branch subtracts the smaller rank from the larger, so the unsigned difference never
-		// wraps. For example, current 12 and new 15 shows green plus 3. Equal ranks hide the
-		// badge.
-		if (newRank > currentRank) {
+		// wraps. A lower number is a better rank: current 15 and new 12 shows green plus 3. Equal
+		// ranks hide the badge.
+		if (currentRank > newRank) {
 			glow.color = glowRingGreen;
 			outerSign.color = glowRingGreen;
 			innerSign.spriteName = "icon_plus";
-			number.text = (newRank - currentRank).ToString();
+			number.text = (currentRank - newRank).ToString();
 			StartCoroutine(StopAnimation());
-		} else if (currentRank > newRank) {
+		} else if (newRank > currentRank) {
 			glow.color = glowRingRed;
 			outerSign.color = glowRingRed;
 			innerSign.spriteName = "icon_minus";
-			number.text = (currentRank - newRank).ToString();
+			number.text = (newRank - currentRank).ToString();
 			StartCoroutine(StopAnimation());
 		} else {
 			lbMovement.gameObject.SetActive(false);

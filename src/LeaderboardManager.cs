@@ -375,7 +375,7 @@ public class LeaderboardManager : MonoBehaviour
         User u = GameManager.Instance.GetUser();
         sortedDict.Add("method", "all");
         sortedDict.Add("uid", u.uid);
-        sortedDict.Add("token", Facebook.Unity.AccessToken.CurrentAccessToken.TokenString);
+        sortedDict.Add("token", Facebook.Unity.AccessToken.CurrentAccessToken != null ? Facebook.Unity.AccessToken.CurrentAccessToken.TokenString : string.Empty);
         string winnerInfo = "0";
         // Winner info is requested when a reset is under a minute away or none has been received
         // yet.

@@ -57,12 +57,14 @@ public class LogRemoteManager
 	{
         // Before Inited is set, messages are kept whatever LogRemote says; once inited with
         // LogRemote off, the queue is emptied on each call.
+        lock (queueLock) {
         if(logRemote || !inited) {	
 		    logQueue.Enqueue(message);
         }
 
         if(!logRemote && inited) {
             logQueue.Clear();
+        }
         }
 	}
 

@@ -17,7 +17,7 @@ public class LoginScreenBtnBehavior : MonoBehaviour
     public const int MIN_FIRST_NAME_CHAR = 4;
     public const string NAME = "Name";
 
-    string[] DEFAULT_MALE_NAMES = new string[] { "Bademiyan", "CrimeMaster", "Stud", "Don", "Superstar", "Rockstar", "Prince", "Tiger", "Casanova", "Gambler", " Dancer", "Dawood"};
+    string[] DEFAULT_MALE_NAMES = new string[] { "Bademiyan", "CrimeMaster", "Stud", "Don", "Superstar", "Rockstar", "Prince", "Tiger", "Casanova", "Gambler", "Dancer", "Dawood"};
     string[] DEFAULT_FEMALE_NAMES = new string[] {"Diva", "Queen", "Cuddles", "Pretty", "Preity", "Lovely", "Cute", "Gorgeous", "Sweet", "Adorable", "Beauty Queen"};
 
 
@@ -116,9 +116,7 @@ public class LoginScreenBtnBehavior : MonoBehaviour
             return name;
         }
 
-        // The integer Random.Range excludes its upper bound, so with 12 male names the index is
-        // 0..10. The last name is reached only through the bump below.
-        int index = UnityEngine.Random.Range(0, defaultNames.Length - 1);
+        int index = UnityEngine.Random.Range(0, defaultNames.Length);
 
         // If the pick equals the current name, the next entry is used so the name visibly changes.
         if(name.Equals(defaultNames[index]))

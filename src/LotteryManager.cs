@@ -96,9 +96,9 @@ public class LotteryManager : GenericSingleton<LotteryManager>
 	{
 		Util.LogError("QueryServerForData() : " + GameManager.Instance.GetUser().uid);
 
-		// Nothing is fetched if a week is already stored. FlushData or the announcement must clear
-		// it first.
-		if (!IsLotteryWeekDataAvailable()) {
+		// A stored week is not fetched again: its announcement is scheduled and the leaders are
+		// refreshed. FlushData or the announcement clears it for the next fetch.
+		{
 			if (RuntimeManager.Instance.IsLotteryOn() || RuntimeManager.Instance.IsLotteryIconOn())
 			{
 				if(GetLotteryWeekData() == null)
@@ -394,7 +394,8 @@ public class LotteryManager : GenericSingleton<LotteryManager>
 
 	private void OnGetLotteryLeaders ()
 	{
-		mLotteryLeaders =  GetLotteryLeaders (mLotteryLeaderQuery.GetQueryData ());
+		if (mLotteryLeaderQuery.GetQueryData () != null)
+			mLotteryLeaders =  GetLotteryLeaders (mLotteryLeaderQuery.GetQueryData ());
 		OnQuerySuccess.SafeInvoke ();
 		if (canShowLottery)
 		{
@@ -413,6 +414,10 @@ public class LotteryManager : GenericSingleton<LotteryManager>
 	private void OnQueryLotteryTicket ()
 	{
 		isQuerying = false;
+		if (mLotteryClaimTicketQuery.GetQueryData () == null) {
+			OnQueryFailure.SafeInvoke ();
+			return;
+		}
 		Util.Log ("GetUserLotteryData : Success ");
 		var mLotteryWeekData = GetLotteryWeekData ();
 		// Applies the returned user data, which may include a new nextLotteryTime used by

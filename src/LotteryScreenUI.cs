@@ -483,7 +483,7 @@ public class LotteryScreenUI : UICustomView {
 			TimeSpan timeLeft = LotteryManager.Instance.GetLotteryWeekData().GetTimeSpanLeftForAnnouncement();
 			// Only the Seconds component is checked, not the whole span.
 			if (timeLeft.Seconds >= 0) {
-				string text = string.Format("{0}:{1}:{2} ", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
+				string text = string.Format("{0}:{1}:{2} ", (int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
 				SetText(mLotteryEndTimeLabel, text);
 			}
 		}

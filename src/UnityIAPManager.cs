@@ -18,6 +18,7 @@ public class UnityIAPManager:MonoBehaviour,IStoreListener {
 	public static System.Action<double, string> OnPurchaseSuccess;
 	public static System.Action<double, string> OnPurchaseFail;
 	private Payload OriginalJson;
+	private System.Action<int, string> purchaseFailed;
 
 	UnityIAPManager() { }
 
@@ -178,7 +179,7 @@ public class UnityIAPManager:MonoBehaviour,IStoreListener {
 			if(twiceIsNice != null)
 			{
 				GameManager.Instance.twiceIsNicePackage = twiceIsNice;
-				twiceIsNiceCallBack = GameManager.Instance.ShowTwiceIsNiceDialog;
+				GameManager.Instance.PaymentsMgr.twiceIsNiceCallBack = GameManager.Instance.ShowTwiceIsNiceDialog;
 			}
 		}
 	}
@@ -219,15 +220,17 @@ public class UnityIAPManager:MonoBehaviour,IStoreListener {
 	public void OnPurchaseFailed (Product i, PurchaseFailureReason p)
 	{
 		ExtensionMethods.SafeInvoke(OnPurchaseFail, Convert.ToDouble(i.metadata.localizedPrice), i.definition.id);
+		ExtensionMethods.SafeInvoke(purchaseFailed, (int)p, p.ToString());
 
 		Util.LogError ("Purchase Failed, product name :: " + i.metadata.localizedTitle + " Reason for failure :: " + p);
 	}
 
-	public void BuyProductID(string productId)
+	public void BuyProductID(string productId, System.Action<int, string> onFail = null)
 	{
         PaymentItem item = GetItemFromPackageName(productId);
+        purchaseFailed = onFail;
 
-        ExtensionMethods.SafeInvoke(OnPurchaseAttempt, item.newPrice, productId);
+        ExtensionMethods.SafeInvoke(OnPurchaseAttempt, item != null ? item.newPrice : 0, productId);
 
 		// If Purchasing has been initialized ...
 		try {
@@ -247,11 +250,13 @@ public class UnityIAPManager:MonoBehaviour,IStoreListener {
 						else
 						{
 							Util.Log ("BuyProductID: FAIL. Not purchasing product, either is not found or is not available for purchase");
+							ExtensionMethods.SafeInvoke(purchaseFailed, (int)PurchaseFailureReason.ProductUnavailable, "unavailable");
 						}
 					} 
 					else
 					{
 						Util.Log ("BuyProductID FAIL. Not initialized.");
+						ExtensionMethods.SafeInvoke(purchaseFailed, (int)PurchaseFailureReason.PurchasingUnavailable, "not_initialized");
 					}
 			
 		}

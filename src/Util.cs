@@ -33,19 +33,23 @@ public static class Util
 	private static readonly string[] CARD_VALUES = { "", "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
 
 	#region Logging
+	// Each line is also queued for the remote log (flag log_remote), which uploads it in batches.
 	public static void Log(string message)
 	{
 		Debug.Log(message);
+		LogRemoteManager.Instance.QueueMessage(message);
 	}
 
 	public static void LogError(string message)
 	{
 		Debug.LogError(message);
+		LogRemoteManager.Instance.QueueMessage(message);
 	}
 
 	public static void LogWarning(string message)
 	{
 		Debug.LogWarning(message);
+		LogRemoteManager.Instance.QueueMessage(message);
 	}
 
 	public static void LogException(Exception e)

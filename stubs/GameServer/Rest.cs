@@ -28,6 +28,7 @@ namespace GameServer
 		/// <summary>Answers one REST method; null for a method the stand-in does not know. Called under Lock.</summary>
 		public static JsonObject Call(string method, Dictionary<string, string> f)
 		{
+			RollWeeks();
 			UserRecord u = Find(F(f, "uid") != "" ? F(f, "uid") : F(f, "ruid"));
 			switch (method)
 			{
@@ -44,7 +45,6 @@ namespace GameServer
 				case "logstatsbasic":
 				case "logremote":
 				case "sendemail":
-				case "lotteryClaim":
 				case "setfbinvitescooldown":
 				case "blockuser":
 				case "unblockuser":
@@ -86,7 +86,9 @@ namespace GameServer
 						cds[kv.Key] = kv.Value.ToString();
 					return Reply(SUCCESS, cds);
 				case "updateuserprofile":
+					// The name dialog sends the whole name (it showed first and last name together).
 					u.Name = F(f, "name");
+					u.LastName = "";
 					u.Gender = F(f, "gender");
 					if (F(f, "pic") != "")
 						u.Pic = F(f, "pic");
@@ -149,37 +151,9 @@ namespace GameServer
 						pics[p.Uid] = p.Pic;
 					return Reply(SUCCESS, pics);
 				case "leaderboardClaim":
-					if (u.ClaimPrize == null)
-						return Reply(ERROR);
-					if (!(bool)u.ClaimPrize["isCash"])
-						u.Chips += (double)u.ClaimPrize["prize"] * LevelOf(u.Level).DailyBonus;
-					u.ClaimPrize = null;
-					u.Touch();
-					return Reply(SUCCESS, u.ToJson());
-				case "getLotteryInfo":
-					long start = WeekStart();
-					return Reply(SUCCESS, new JsonObject { ["sd"] = start, ["ed"] = start + 7 * 86400, ["lp"] = "phone" });
-				case "getLotteryTickets":
-					return Reply(SUCCESS, string.Join(",", u.Tickets));
-				case "fetchAllLotteryWinners":
-					return Reply(SUCCESS, new JsonArray());
-				case "getLotteryLeaders":
-					JsonArray leaders = new JsonArray();
-					int rank = 0;
-					foreach (UserRecord l in Users.Values.Where(x => x.Tickets.Count > 0).OrderByDescending(x => x.Tickets.Count).Take(10))
-						leaders.Add(new JsonObject { ["nm"] = l.FullName, ["lvl"] = l.Level, ["nt"] = l.Tickets.Count, ["rk"] = ++rank, ["pic"] = l.Pic });
-					return Reply(SUCCESS, leaders);
-				case "getLottery":
-					if (Now < u.NextLottery)
-						return Reply(LOTTERY_INVALID, u.ToJson(), "");
-					string ticket = rng.Next(100000, 1000000).ToString();
-					u.Tickets.Add(ticket);
-					u.LastLottery = Now;
-					u.NextLottery = Now + LotteryInterval() * 60;
-					u.Touch();
-					return Reply(SUCCESS, u.ToJson(), ticket);
+					return LeaderboardClaim(u, f);
 			}
-			return null;
+			return Lottery(method, u, f);
 		}
 
 		static JsonObject Connect(Dictionary<string, string> f)
@@ -289,14 +263,14 @@ namespace GameServer
 
 		public static List<string[]> IapItems()
 		{
-			return Csv(File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles["IAPConfig_v1.csv"])));
+			return Csv(ConfigSource("IAPConfig_v1.csv"));
 		}
 
 		static JsonObject StarterPack(UserRecord u)
 		{
 			return new JsonObject { ["product_id"] = "starter_pack_1", ["indx"] = 100, ["chips"] = 5 * LevelOf(u.Level).StartingBal, ["amt"] = 50,
-				["fb_url"] = BaseUrl + "fbproduct/starter_pack_1", ["oamt"] = 100, ["cgm"] = new JsonObject { ["2"] = new JsonObject { ["fc"] = 3 } },
-				["InsuranceParam"] = new JsonObject { ["ip"] = 50, ["stl"] = Now, ["itl"] = 3 * 86400, ["ig"] = 20 }, ["samt"] = 0, ["fs"] = false };
+				["fb_url"] = BaseUrl + "fbproduct/starter_pack_1", ["oamt"] = 250, ["cgm"] = new JsonObject { ["2"] = new JsonObject { ["fc"] = 3 } },
+				["InsuranceParam"] = new JsonObject { ["ip"] = 0.5, ["stl"] = Now, ["itl"] = 3 * 86400, ["ig"] = 20 }, ["samt"] = 100, ["fs"] = false };
 		}
 
 		static List<JsonNode> InsurancePacks(UserRecord u)
@@ -304,9 +278,9 @@ namespace GameServer
 			double chips = 3 * LevelOf(u.Level).StartingBal;
 			return new List<JsonNode> {
 				new JsonObject { ["product_id"] = "insurance_pack_1", ["indx"] = 201, ["chips"] = chips, ["amt"] = 100, ["fb_url"] = BaseUrl + "fbproduct/insurance_pack_1",
-					["oamt"] = 0, ["InsuranceParam"] = new JsonObject { ["ip"] = 50, ["stl"] = 0, ["itl"] = 86400, ["ig"] = 0 } },
+					["oamt"] = 0, ["InsuranceParam"] = new JsonObject { ["ip"] = 0.5, ["stl"] = 0, ["itl"] = 86400, ["ig"] = 0 } },
 				new JsonObject { ["product_id"] = "insurance_pack_2", ["indx"] = 202, ["chips"] = 2 * chips, ["amt"] = 200, ["fb_url"] = BaseUrl + "fbproduct/insurance_pack_2",
-					["oamt"] = 0, ["InsuranceParam"] = new JsonObject { ["ip"] = 100, ["stl"] = 0, ["itl"] = 0, ["ig"] = 25 } },
+					["oamt"] = 0, ["InsuranceParam"] = new JsonObject { ["ip"] = 0.75, ["stl"] = 0, ["itl"] = 0, ["ig"] = 25 } },
 			};
 		}
 
@@ -356,57 +330,12 @@ namespace GameServer
 				Paid(u, chips);
 				JsonNode p = insurance["InsuranceParam"];
 				int itl = (int)p["itl"], ig = (int)p["ig"];
-				u.Insurance = new JsonObject { ["ip"] = (int)p["ip"], ["ist"] = Now, ["itl"] = itl, ["ig"] = ig, ["iis"] = ig > 0 ? (itl > 0 ? 1 : 3) : 4 };
+				// iis: 1 = games (then time), 2 = time, as InsuranceManager counts them down (the cover text reads the same).
+				u.Insurance = new JsonObject { ["ip"] = (double)p["ip"], ["ist"] = Now, ["itl"] = itl, ["ig"] = ig, ["iis"] = ig > 0 ? 1 : 2 };
 			}
 			else
 				return Reply(ERROR_ADDCHIPS, u.ToJson());
 			return Reply(SUCCESS_ADDCHIPS, u.ToJson());
-		}
-
-		// ---- leaderboard and lottery ----
-
-		static long WeekStart()
-		{
-			long days = Now / 86400;
-			return (days - (days + 3) % 7) * 86400; // 1970-01-01 was a Thursday; weeks start on Monday
-		}
-
-
-		static JsonArray Ranked(IEnumerable<UserRecord> users, Func<UserRecord, double> score)
-		{
-			JsonArray a = new JsonArray();
-			int rank = 0;
-			foreach (UserRecord x in users.OrderByDescending(score).ThenBy(x => x.Uid).Take(20))
-				a.Add(new JsonObject { ["r"] = ++rank, ["n"] = x.Name, ["ln"] = x.LastName, ["p"] = x.Pic, ["u"] = x.Uid, ["s"] = score(x) });
-			return a;
-		}
-
-		static JsonObject Prize(double prize, int rank)
-		{
-			return new JsonObject { ["prize"] = prize, ["text"] = prize + "x daily bonus", ["isCash"] = false, ["rank"] = rank };
-		}
-
-		static JsonObject Leaderboard(UserRecord u)
-		{
-			long start = WeekStart();
-			List<UserRecord> buddies = u.Friends.Select(Find).Where(x => x != null).ToList();
-			buddies.Add(u);
-			JsonObject info = new JsonObject { ["name"] = "week-" + start, ["prev"] = "week-" + (start - 7 * 86400), ["winners"] = new JsonArray(),
-				["claimMode"] = u.ClaimPrize != null, ["remainingTime"] = start + 7 * 86400 - Now };
-			if (u.ClaimPrize != null)
-				info["claimInfo"] = new JsonObject { ["globalRank"] = GlobalRank(u), ["friendsRank"] = 1, ["score"] = u.ChipsWon,
-					["prize"] = u.ClaimPrize.DeepClone(), ["firstPrize"] = Prize(10, 1) };
-			return new JsonObject { ["info"] = info, ["friends"] = Ranked(buddies, x => x.ChipsWon), ["global"] = Ranked(Users.Values, x => x.ChipsWon),
-				["chips"] = Ranked(Users.Values, x => x.Chips), ["prizes"] = new JsonArray(Prize(10, 1), Prize(5, 2), Prize(2, 3)) };
-		}
-
-		/// <summary>Minutes between lottery tickets at the current hour in India (LotteryInterval.json).</summary>
-		static int LotteryInterval()
-		{
-			int hour = DateTimeOffset.FromUnixTimeSeconds(Now).ToOffset(new TimeSpan(5, 30, 0)).Hour;
-			JsonArray rows = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles["LotteryInterval.json"])));
-			JsonNode row = rows.FirstOrDefault(r => hour >= (int)r["start_time"] && hour < (int)r["end_time"]);
-			return row == null ? 60 : (int)row["grant_interval"];
 		}
 	}
 }

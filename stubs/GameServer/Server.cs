@@ -56,6 +56,9 @@ namespace GameServer
 			{ "LotteryInterval.json", "lottery_data_config/LotteryInterval.json" },
 		};
 
+		/// <summary>New versions of config files published by the operator (flag -> text); cleared by Reset.</summary>
+		public static Dictionary<string, string> ConfigEdits = new Dictionary<string, string>();
+
 		static WebApplication app;
 		public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
@@ -70,7 +73,21 @@ namespace GameServer
 		public static void Main(string[] args)
 		{
 			Verbose = true;
-			Start(args.Length > 0 ? args[0] : DefaultUrl).WaitForShutdown();
+			WebApplication web = Start(args.Length > 0 && !args[0].Contains("=") ? args[0] : DefaultUrl);
+			// name=value arguments set runtime flags (the value as JSON, else as text), e.g. ftue_flow=2;
+			// week_ends_in=N moves the clock to N seconds before the leaderboard and lottery week ends.
+			foreach (string a in args.Where(x => x.Contains("=")))
+			{
+				string value = a.Substring(a.IndexOf('=') + 1);
+				JsonNode node;
+				try { node = JsonNode.Parse(value); } catch (JsonException) { node = JsonValue.Create(value); }
+				if (a.StartsWith("week_ends_in="))
+					ClockOffset = WeekStart() + 7 * 86400 - long.Parse(value) - Now;
+				else
+					Flags[a.Substring(0, a.IndexOf('='))] = node;
+			}
+			new System.Threading.Thread(ReadConsole) { IsBackground = true }.Start();
+			web.WaitForShutdown();
 		}
 
 		/// <summary>Starts listening (non-blocking) with empty state.</summary>
@@ -110,11 +127,14 @@ namespace GameServer
 				UsersByDevice.Clear();
 				UsersByFacebook.Clear();
 				Received.Clear();
+				Gets.Clear();
 				Flags = DefaultFlags();
 				FlagsVersion = 1;
 				ClockOffset = 0;
 				levels = null;
+				ConfigEdits.Clear();
 				guestCount = 0;
+				ResetWeeks();
 			}
 		}
 
@@ -142,7 +162,7 @@ namespace GameServer
 					Received.Add(new Post { Method = method, Form = form, Time = Now });
 					reply = Call(method, form);
 				}
-				Log("POST " + method + " " + (reply == null ? "-> 404" : "-> Msg " + reply["Msg"]));
+				Log("POST " + method + " " + (reply == null ? "-> 404" : "-> Msg " + reply["Msg"]) + PostNote(method, form));
 				if (reply == null)
 				{
 					ctx.Response.StatusCode = 404;
@@ -152,6 +172,8 @@ namespace GameServer
 				await ctx.Response.WriteAsync(reply.ToJsonString(JsonOptions));
 				return;
 			}
+			lock (Lock)
+				Gets.Add(path);
 			if (path.StartsWith("config/"))
 			{
 				string text = ConfigText(path.Substring(7));
@@ -168,6 +190,7 @@ namespace GameServer
 			if (path.StartsWith("pic/") || path.StartsWith("images/") || path.EndsWith(".png") || path.EndsWith(".jpg"))
 			{
 				// Remote pictures: every one is the same blank image.
+				Log("GET " + path);
 				ctx.Response.ContentType = "image/png";
 				await ctx.Response.Body.WriteAsync(BlankPng);
 				return;
@@ -210,12 +233,19 @@ namespace GameServer
 			return Path.Combine(Directory.GetCurrentDirectory(), "src", "Resources");
 		}
 
+		/// <summary>The current text of a config file: a published new version (ConfigEdits), else src/Resources' copy.</summary>
+		public static string ConfigSource(string flag)
+		{
+			string text;
+			return ConfigEdits.TryGetValue(flag, out text) ? text : File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles[flag]));
+		}
+
 		/// <summary>Text of a served config file, by flag name ("LevelConfig.csv"), by version or by "name-version".</summary>
 		public static string ConfigText(string name)
 		{
 			foreach (string flag in ConfigFiles.Keys)
 			{
-				string text = File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles[flag]));
+				string text = ConfigSource(flag);
 				string version = Md5(text).Substring(0, 8);
 				if (name == flag || name == version || name == flag + "-" + version)
 					return text;
@@ -237,9 +267,12 @@ namespace GameServer
 				o[kv.Key] = kv.Value == null ? null : kv.Value.DeepClone();
 			foreach (string flag in ConfigFiles.Keys)
 			{
-				string md5 = Md5(File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles[flag])));
-				o[flag] = md5.Substring(0, 8);
-				o[flag + "_md5"] = md5;
+				// A flag set in Flags wins (an operator can publish a wrong MD5).
+				string md5 = Md5(ConfigSource(flag));
+				if (!Flags.ContainsKey(flag))
+					o[flag] = md5.Substring(0, 8);
+				if (!Flags.ContainsKey(flag + "_md5"))
+					o[flag + "_md5"] = md5;
 			}
 			return o;
 		}

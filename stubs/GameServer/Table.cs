@@ -578,6 +578,7 @@ namespace GameServer
 			winner.Chips += won;
 			Pot = 0;
 			string hand = HandNames[Score(winner.Cards)[0]];
+			Dictionary<Seat, int> ranks = Seats.Where(x => x.Conn != null).ToDictionary(x => x, x => Server.GlobalRank(x.User));
 			foreach (Seat s in Seats.Where(x => x.Cards.Count > 0))
 			{
 				bool win = s == winner;
@@ -594,6 +595,9 @@ namespace GameServer
 			JsonObject cc = new JsonObject { ["uid"] = winner.Uid, ["cc"] = winner.Chips };
 			foreach (Seat s in Seats.Where(x => x.Conn != null))
 				s.Conn.Send(36, s == winner ? (JsonNode)s.User.ToJson() : hand, cc);
+			// A changed leaderboard rank goes to its player (Data: the rank before, XtraData: the rank now).
+			foreach (Seat s in ranks.Keys.Where(x => Server.GlobalRank(x.User) != ranks[x]))
+				s.Conn.Send(50, ranks[s], Server.GlobalRank(s.User));
 			After(Tables.WinnerSeconds, Closing);
 		}
 

@@ -25,6 +25,8 @@ namespace GameServer
 	{
 		public string Uid, Snuid, DeviceId, FacebookId, Token, Name, LastName = "", Pic, Gender = "", Email = "", Locale = "";
 		public int Nid, Level = 1, HandsWon, HandsPlayed, Sessions, Jtps;
+		/// <summary>Games won before this leaderboard week.</summary>
+		public int WeekBase;
 		public double Chips, ChipsLost, ChipsWon, BiggestPot, MigrateBonus, InviteChipsToday;
 		public bool Payer;
 		public string StatsType = "new";
@@ -92,6 +94,7 @@ namespace GameServer
 	public static partial class Server
 	{
 		static List<LevelRow> levels;
+		static string levelsText;
 		static int guestCount = 0;
 
 		/// <summary>The level table, read from the served LevelConfig.csv.</summary>
@@ -99,10 +102,12 @@ namespace GameServer
 		{
 			get
 			{
-				if (levels == null)
+				string text = ConfigSource("LevelConfig.csv");
+				if (levels == null || text != levelsText)
 				{
+					levelsText = text;
 					levels = new List<LevelRow>();
-					foreach (string[] c in Csv(File.ReadAllText(Path.Combine(ResourcesDir, ConfigFiles["LevelConfig.csv"]))))
+					foreach (string[] c in Csv(text))
 					{
 						levels.Add(new LevelRow { Level = int.Parse(c[0]), StartingBal = Num(c[1]), Boot = Num(c[2]), MaxChaal = Num(c[3]),
 							PotLimit = Num(c[4]), InviteChips = Num(c[5]), DailyBonus = Num(c[6]), Title = c[7] });
@@ -154,10 +159,10 @@ namespace GameServer
 			return uid != null && Users.TryGetValue(uid, out u) ? u : null;
 		}
 
-		/// <summary>Leaderboard rank among all players by chips won (1 = first).</summary>
+		/// <summary>Leaderboard rank among all players by games won this week (1 = first).</summary>
 		public static int GlobalRank(UserRecord u)
 		{
-			return Users.Values.OrderByDescending(x => x.ChipsWon).ThenBy(x => x.Uid).ToList().IndexOf(u) + 1;
+			return Users.Values.OrderByDescending(WeekWon).ThenBy(x => x.Uid).ToList().IndexOf(u) + 1;
 		}
 	}
 }
