@@ -24,6 +24,7 @@ public static partial class Scenes
 			s.accountInfoLabel = LobbyLabel(go.transform, "accountInfoLabel", "");
 			s.deviceInfoLabel = LobbyLabel(go.transform, "deviceInfoLabel", "");
 			s.csPrefab = Prefab("customer_support_ui", typeof(CustomerSupportController));
+			s.mSettings = LobbyRemoved<SettingsUI>(go.transform);
 		};
 		Fills["customer_support_ui"] = go => {
 			go.tag = "Popup";
@@ -106,7 +107,7 @@ public static partial class Scenes
 		p.loading = Child(go.transform, "loading");
 		p.profileContainer = Child(go.transform, "profileContainer");
 		p.profileContainer.SetActive(false);
-		Transform c = p.profileContainer.transform;
+		Transform c = go.transform;
 		p.userName = LobbyLabel(c, "userName", "");
 		p.level = LobbyLabel(c, "level", "");
 		p.levelTitle = LobbyLabel(c, "levelTitle", "");
@@ -139,9 +140,10 @@ public static partial class Scenes
 		p.reportUserButtonLateral = Button(p.otherProfileSingleSide.transform, "report_user_lateral");
 		p.addBuddyContainerLateral = Child(p.otherProfileSingleSide.transform, "addBuddyContainerLateral").AddComponent<UIWidget>();
 		p.addFriendButtonLateral = Button(p.addBuddyContainerLateral.transform, "add_friend_lateral");
-		p.JumpTpDescription = LobbyLabel(c, "JumpTpDescription", "Playing the Jump tutorial");
+		p.JumpTpDescription = Child(c, "JumpTpDescription").AddComponent<UIWidget>();
 		p.JumpTpDescription.alpha = 0f;
-		// Best hand ever: one layout per card count, or the no-hand text.
+		// Best hand ever: one layout per card count, or the no-hand text; shown with the picture once filled.
+		c = p.profileContainer.transform;
 		p.bheNoHand = LobbyLabel(c, "bheNoHand", "No best hand yet");
 		p.cardsBhe = Child(c, "cardsBhe").AddComponent<UIWidget>();
 		p.bestHandEverDefault = LobbyHand(c, "bestHandEverDefault", 3);
@@ -153,25 +155,33 @@ public static partial class Scenes
 		p.closeBtn = Button(go.transform, "close_btn");
 	}
 
-	/// <summary>A best-hand layout with count cards; the unused card fields hold a removed card (null to the scripts).</summary>
+	/// <summary>A best-hand layout with count cards; the unused card fields stay empty.</summary>
 	static ProfileControllerCardsBehavior LobbyHand(Transform parent, string name, int count)
 	{
 		ProfileControllerCardsBehavior hand = Child(parent, name).AddComponent<ProfileControllerCardsBehavior>();
 		hand.gameObject.SetActive(false);
 		Card[] cards = new Card[4];
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < count; i++) {
 			cards[i] = Child(hand.transform, "card" + (i + 1)).AddComponent<Card>();
 			cards[i].suitGo = Child(cards[i].transform, "suit").AddComponent<UISprite>();
 			cards[i].valueGo = Child(cards[i].transform, "value").AddComponent<UISprite>();
-			if (i >= count) {
-				UnityEngine.Object.DestroyImmediate(cards[i].gameObject);
-			}
+		}
+		for (int i = count; i < 4; i++) {
+			cards[i] = LobbyRemoved<Card>(hand.transform);
 		}
 		hand.card1 = cards[0];
 		hand.card2 = cards[1];
 		hand.card3 = cards[2];
 		hand.card4 = cards[3];
 		return hand;
+	}
+
+	/// <summary>A removed component: a field the prefab leaves empty (null to the scripts, not filled by the wiring).</summary>
+	static T LobbyRemoved<T>(Transform parent) where T : Component
+	{
+		T c = Child(parent, "removed").AddComponent<T>();
+		UnityEngine.Object.DestroyImmediate(c.gameObject);
+		return c;
 	}
 
 	static UILabel LobbyLabel(Transform parent, string name, string text)

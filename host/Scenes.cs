@@ -47,6 +47,8 @@ public static partial class Scenes
 		RegisterTable();
 		RegisterStore();
 		RegisterLobby();
+		RegisterBackground();
+		RegisterFacebook();
 		EngineHost.RegisterScene("lobby", delegate {
 			Common();
 			new GameObject("NativeKeys").AddComponent<HandleBGToFGKeysLobby>();
@@ -55,6 +57,7 @@ public static partial class Scenes
 			TableInLobby(lobby);
 			LobbyStore(lobby);
 			LobbyMain(lobby);
+			LobbyBackground(lobby);
 		});
 	}
 

@@ -29,7 +29,7 @@ public class ChatBox : MonoBehaviour
 		TweenAlpha.Begin(this.gameObject, 1.0f, 0.0f).onFinished.Add( ed );
 		//Trigger dealer chat single time
 		string message = msg.text;
-		GameManager.Instance.GetGame().TriggerDealerChat(message);
+		GameManager.Instance.GetGame().TriggerDealerChat(message, true);
 
 
 	}

@@ -97,10 +97,9 @@ public class FriendsManager : MonoBehaviour {
                 Dictionary<string, string> items = JsonMapper.ToObject<Dictionary<string, string>>(data["Data"].ToJson());
                 if ( items.Count > 0 ) {
                     foreach( KeyValuePair<string, string> item in items ) { 
-                        // Add throws on a key already present, which jumps to the catch and drops
-                        // the remaining entries; values are absolute expiry times compared against
-                        // server time in IsInCooldown.
-                        cooldownDictionary.Add(item.Key, ulong.Parse(item.Value));
+                        // Values are absolute expiry times compared against server time in
+                        // IsInCooldown.
+                        cooldownDictionary[item.Key] = ulong.Parse(item.Value);
                         Util.Log("Dumping Cool down keys : [ "+item.Key+"]  :  "+ulong.Parse(item.Value) + " Server Time : "+GameManager.Instance.GetServerTime());
                     }
                 }

@@ -428,7 +428,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	{
 		GameSocketManager.Instance.ResetGameEvents ();
 		Util.Log ("Connecting the Game Socket Messaage listeners");
-        GameSocketManager.Instance.AddGameEvents(new GameSocketManager.OnSockOpen(onOpen), new GameSocketManager.OnSockMessage(onMessage), new GameSocketManager.OnSockError(onError), new GameSocketManager.OnSockClose(onOpen),new GameSocketManager.OnSockPing(onPingRecieved));
+        GameSocketManager.Instance.AddGameEvents(new GameSocketManager.OnSockOpen(onOpen), new GameSocketManager.OnSockMessage(onMessage), new GameSocketManager.OnSockError(onError), new GameSocketManager.OnSockClose(onClose),new GameSocketManager.OnSockPing(onPingRecieved));
 	}
 	
 	//socket event to when connection is opened.
@@ -1855,6 +1855,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	private void processMessageGameNotFound(JsonData message) {
 		string errMsg = string.Empty;
 		GameSocketManager.Instance.TerminateConnection = true;
+		GameManager.Instance.playerInGame = false;
 		if (GameSocketManager.Instance.InviterName != string.Empty) {
 			errMsg = GameSocketManager.Instance.InviterName + " Has Left The Table He Invited You To";
 			GameSocketManager.Instance.InviterName = string.Empty;

@@ -407,7 +407,7 @@ public class GameManager : MonoBehaviour {
 		GameSocketManager.Instance.ResetGameEvents();
 		GameSocketManager.Instance.CloseConnection(shouldClean);
 		Util.Log("Connecting the Game Socket Messaage listeners");
-		GameSocketManager.Instance.AddGameEvents(new GameSocketManager.OnSockOpen(onOpen), new GameSocketManager.OnSockMessage (onMessage), new GameSocketManager.OnSockError (onError), new GameSocketManager.OnSockClose (onOpen), new GameSocketManager.OnSockPing(onPingRecieved) );
+		GameSocketManager.Instance.AddGameEvents(new GameSocketManager.OnSockOpen(onOpen), new GameSocketManager.OnSockMessage (onMessage), new GameSocketManager.OnSockError (onError), new GameSocketManager.OnSockClose (onClose), new GameSocketManager.OnSockPing(onPingRecieved) );
 		GameSocketManager.Instance.CreateAndKeepGameSocket();
 	}
 
@@ -1657,6 +1657,7 @@ public class GameManager : MonoBehaviour {
 
 		marketPlaceController.Oor_Message = dialogMsg;
 		marketPlaceController.CurrentTab = en;
+		marketPlaceController.ShowTab(dialogMsg);
 		MFSManager.Instance.lcbMode = Globals.Flags[GameFlags.GAME_FLAG_IN_LCB_MODE];
         
 		Util.Log("Trigger End");

@@ -63,7 +63,7 @@ public class MFSManager : MonoBehaviour
 		{	
 			Util.Log ("appRequestCallback");
 			if (result != null) {
-				Dictionary<string, object> dict2 = Json.Deserialize (result.ToString ()) as Dictionary<string, object>;
+				Dictionary<string, object> dict2 = Json.Deserialize (result.RawResult) as Dictionary<string, object>;
 				object cancel = 0;
 				if (dict2.TryGetValue ("cancelled", out cancel)) {
 					Util.Log ("Request cancelled");
@@ -158,7 +158,7 @@ public class MFSManager : MonoBehaviour
 		public void FbInvitableFriendsNoCashCallback (IResult response)
 		{
 		
-			Dictionary<string, object> dict2 = Json.Deserialize (response.ToString()) as Dictionary<string, object>;
+			Dictionary<string, object> dict2 = Json.Deserialize (response.RawResult) as Dictionary<string, object>;
 
 
 			if (string.IsNullOrEmpty (response.Error) && !dict2.ContainsKey("error") && !dict2.ContainsKey("cancelled") && dict2.ContainsKey("to")) {
@@ -281,7 +281,7 @@ public class MFSManager : MonoBehaviour
 			if (string.IsNullOrEmpty (response.Error)) {
 				
 				Util.Log ("calling InviteFriendsPagingCallback...");
-				StartCoroutine (InviteFriendsPagingCallback (response.ToString ()));
+				StartCoroutine (InviteFriendsPagingCallback (response.RawResult));
 			}
 		}
 
@@ -366,7 +366,7 @@ public class MFSManager : MonoBehaviour
 			if (string.IsNullOrEmpty (response.Error)) {
 				friendsIdsToNames.Clear ();
 				friendsNamesToIds.Clear ();
-				Dictionary<string, object> dict2 = Json.Deserialize (response.ToString ()) as Dictionary<string, object>;
+				Dictionary<string, object> dict2 = Json.Deserialize (response.RawResult) as Dictionary<string, object>;
 				List<object> friends = (List<object>)dict2 ["data"];
 				for (int i = 0; i < friends.Count; i++) {
 					Dictionary<string, object> friend = (Dictionary<string, object>)friends [i];

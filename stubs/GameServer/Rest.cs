@@ -324,18 +324,42 @@ namespace GameServer
 				u.StarterPaid = Now;
 				foreach (KeyValuePair<string, JsonNode> g in (JsonObject)starter["cgm"])
 					u.FreeGifts[g.Key] = (u.FreeGifts.ContainsKey(g.Key) ? u.FreeGifts[g.Key] : 0) + (int)g.Value["fc"];
+				Cover(u, starter["InsuranceParam"]);
 			}
 			else if (insurance != null)
 			{
 				Paid(u, chips);
-				JsonNode p = insurance["InsuranceParam"];
-				int itl = (int)p["itl"], ig = (int)p["ig"];
-				// iis: 1 = games (then time), 2 = time, as InsuranceManager counts them down (the cover text reads the same).
-				u.Insurance = new JsonObject { ["ip"] = (double)p["ip"], ["ist"] = Now, ["itl"] = itl, ["ig"] = ig, ["iis"] = ig > 0 ? 1 : 2 };
+				Cover(u, insurance["InsuranceParam"]);
 			}
 			else
 				return Reply(ERROR_ADDCHIPS, u.ToJson());
 			return Reply(SUCCESS_ADDCHIPS, u.ToJson());
+		}
+
+		/// <summary>The player's insurance cover from a pack's InsuranceParam. iis: 1 = games (then time), 2 = time, as
+		/// InsuranceManager counts them down (the store's cover text reads the same values).</summary>
+		static void Cover(UserRecord u, JsonNode p)
+		{
+			double ig = Num(p["ig"].ToJsonString()), itl = Num(p["itl"].ToJsonString());
+			u.Insurance = new JsonObject { ["ip"] = Num(p["ip"].ToJsonString()), ["ist"] = Now, ["itl"] = itl, ["ig"] = ig, ["iis"] = ig > 0 ? 1 : 2 };
+		}
+
+		/// <summary>An insured player's finished hand: one game of a game cover is used up, and a loss while covered is
+		/// refunded (ip of the chips bet). Returns the refund.</summary>
+		public static double Insure(UserRecord u, double lost)
+		{
+			JsonObject ins = u.Insurance;
+			if (ins == null)
+				return 0;
+			double ig = Num(ins["ig"].ToJsonString());
+			if (ig <= 0 && Num(ins["ist"].ToJsonString()) + Num(ins["itl"].ToJsonString()) <= Now)
+				return 0;
+			if (ig > 0)
+				ins["ig"] = ig - 1;
+			double refund = Math.Floor(Num(ins["ip"].ToJsonString()) * lost);
+			u.Chips += refund;
+			u.Touch();
+			return refund;
 		}
 	}
 }

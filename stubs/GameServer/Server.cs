@@ -174,6 +174,16 @@ namespace GameServer
 			}
 			lock (Lock)
 				Gets.Add(path);
+			if (path == "fb/invitable_friends")
+			{
+				int page;
+				JsonObject friends;
+				lock (Lock)
+					friends = InvitableFriendsPage(int.TryParse(ctx.Request.Query["page"], out page) ? page : 2);
+				ctx.Response.ContentType = "application/json";
+				await ctx.Response.WriteAsync(friends.ToJsonString(JsonOptions));
+				return;
+			}
 			if (path.StartsWith("config/"))
 			{
 				string text = ConfigText(path.Substring(7));

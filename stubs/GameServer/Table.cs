@@ -182,7 +182,7 @@ namespace GameServer
 			c.Table = this;
 			Broadcast(8, State_(), s.Uid);
 			if (!Private)
-				while (Seats.Count < 3)
+				while (Seats.Count < Tables.BotSeats)
 					AddBot();
 			if (State == G_WAITING)
 				After(2, StartOrWait);
@@ -323,7 +323,7 @@ namespace GameServer
 		}
 
 		/// <summary>Stake bounds as the client computes them: from the last bet (bea), the bettor's and the previous player's state.</summary>
-		void Bounds(Seat s, out double min, out double max)
+		public void Bounds(Seat s, out double min, out double max)
 		{
 			Seat prev = Neighbour(s, -1);
 			bool prevSeen = prev != null && prev.Seen;
@@ -595,6 +595,13 @@ namespace GameServer
 			JsonObject cc = new JsonObject { ["uid"] = winner.Uid, ["cc"] = winner.Chips };
 			foreach (Seat s in Seats.Where(x => x.Conn != null))
 				s.Conn.Send(36, s == winner ? (JsonNode)s.User.ToJson() : hand, cc);
+			// Insured players: a game of cover used, a loss refunded (MESSAGE_PLAYER_INSURANCE_UPDATE, XtraData the refund).
+			foreach (Seat s in Seats.Where(x => x.Conn != null && x.Cards.Count > 0))
+			{
+				double refund = Server.Insure(s.User, s == winner ? 0 : s.Bet);
+				if (refund > 0)
+					s.Conn.Send(72, s.User.ToJson(), refund);
+			}
 			// A changed leaderboard rank goes to its player (Data: the rank before, XtraData: the rank now).
 			foreach (Seat s in ranks.Keys.Where(x => Server.GlobalRank(x.User) != ranks[x]))
 				s.Conn.Send(50, ranks[s], Server.GlobalRank(s.User));

@@ -35,6 +35,8 @@ namespace GameServer
 	{
 		/// <summary>Seconds a player has to act before being packed; bots' thinking time; pause after a hand.</summary>
 		public static double TurnSeconds = 20, BotSeconds = 1.5, WinnerSeconds = 5, ClosingSeconds = 3.5;
+		/// <summary>Public tables are filled with bots up to this many seats.</summary>
+		public static int BotSeats = 3;
 		public static List<Table> All = new List<Table>();
 		public static List<Conn> Conns = new List<Conn>();
 		static int nextGid = 1;
@@ -128,6 +130,11 @@ namespace GameServer
 			Table t = null;
 			if (!string.IsNullOrEmpty(gid))
 			{
+				if (!System.Text.RegularExpressions.Regex.IsMatch(gid, "^g[0-9]+$"))
+				{
+					c.Send(53, null, null);
+					return;
+				}
 				t = All.FirstOrDefault(x => x.Gid == gid);
 				if (t == null)
 				{
@@ -169,7 +176,9 @@ namespace GameServer
 			Table t = c.Table;
 			switch (msg)
 			{
-				case 5: // join (createSocket)
+				case 5: // join (createSocket); a repeated join for the table the player sits at changes nothing
+					if (t != null && S(data["gid"]) == "" && t.Type == (S(data["gType"]) == "" ? "instant" : S(data["gType"])))
+						return;
 					if (t != null)
 						t.Leave(c);
 					Join(c, S(data["gType"]), S(data["gid"]), S(data["boot"]), S(data["lvl"]), data["pvt"] != null && S(data["pvt"]) == "true", null);

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// The store and its offers (issue 10) from the program's start. Every purchase the program makes answers unpaid; only a
+// test's own PayNextPurchaseForTest makes the next one pay.
+public class StoreTests : IDisposable
+{
+	const string Market = "market_place_ui(Clone)";
+	int mark;
+
+	public void Dispose()
+	{
+		lock (Server.Lock) {
+			Server.Reset();
+		}
+	}
+
+	/// <summary>A fresh server with these flags (name, value pairs); a new guest (or the Facebook profile) run to the lobby.</summary>
+	UserRecord Start(bool facebook, params object[] flags)
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		EngineHost.ClockSpeed = 3;
+		lock (Server.Lock) {
+			Server.Reset();
+			for (int i = 0; i < flags.Length; i += 2) {
+				Server.Flags[(string)flags[i]] = System.Text.Json.Nodes.JsonValue.Create(flags[i + 1]);
+			}
+		}
+		if (facebook) {
+			Facebook.Unity.FB.LogInWithReadPermissions();
+		}
+		StartTests.StartToLobby();
+		Assert.True(Until(() => Commands.Find("chips").GetComponent<UIEventListener>() != null));
+		lock (Server.Lock) {
+			mark = Server.Received.Count;
+			return Server.Find(GameManager.Instance.GetUser().uid);
+		}
+	}
+
+	static bool Until(Func<bool> cond, float seconds = 20)
+	{
+		return EngineHost.RunUntil(cond, seconds);
+	}
+
+	static void Click(string name)
+	{
+		Assert.NotNull(Commands.Find(name));
+		Commands.Run("click " + name);
+	}
+
+	static string Label(string name)
+	{
+		return StartTests.Label(name);
+	}
+
+	List<Post> Sent(string method)
+	{
+		lock (Server.Lock) {
+			return Server.Received.Skip(mark).Where(p => p.Method == method).ToList();
+		}
+	}
+
+	static double Chips(UserRecord u)
+	{
+		lock (Server.Lock) {
+			return u.Chips;
+		}
+	}
+
+	static List<GameObject> Packages()
+	{
+		return EngineHost.AllObjects().Where(go => go.activeInHierarchy && go.name == "iap_item_ui(Clone)").ToList();
+	}
+
+	static string Text(GameObject go, string child)
+	{
+		return go.transform.Find(child).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TheStoreOpensFromTheLobbyAndTheOutOfChipsFlowShowsItsTabsAndCloses()
+	{
+		Start(false);
+		Click("chips");
+		// A starter pack on offer takes the first view: its tab, "LIMITED TIME OFFER!" and the pack's texts.
+		Assert.True(Until(() => Label("marketTabStatement") == "LIMITED TIME OFFER!"));
+		Assert.Equal(new string[] { "Buy Chips", "Insurance", "Starter Pack" },
+			new string[] { Label("tab_1/tabName"), Label("tab_2/tabName"), Label("tab_3/tabName") });
+		Assert.Equal("Get 50,000 chips\nworth 250", Label("chipsContainerDesc"));
+		Assert.Equal("Rs.50", Label("buyButtonLabel"));
+		Click("tab_2");
+		Assert.Equal("GET CHIPS BACK WHEN YOU LOSE!", Label("marketTabStatement"));
+		Assert.Equal("Insurance for 24 hours !", Label("insurance_item_1/insuredGamesText"));
+		Assert.Equal("Get 75% chips back when you lose.", Label("insurance_item_2/insuredPrecentText"));
+		Click("tab_1");
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
+		List<GameObject> packs = Packages();
+		Assert.Equal(6, packs.Count);
+		Assert.Equal("Rs.10", Text(packs[0], "normalMode/cost"));
+		Assert.Equal("Best\nValue", Text(packs[5], "bestDealSprite/sacheText"));
+		Click("market_place_back_but");
+		EngineHost.Frame();
+		Assert.Null(Commands.Find(Market));
+
+		// Out of chips (as the table's and the gift's flows call it): the buy-chips tab with the reason.
+		Commands.Run("call Scripts(Clone) HandleOORFlow You dont have enough chips for a Rose!");
+		Assert.True(Until(() => Label("marketTabStatement") == "MORE CHIPS,MORE FUN!"));
+		Assert.Equal("You dont have enough chips for a Rose!", Label("marketPlaceMessage"));
+		Assert.Equal(6, Packages().Count);
+	}
+
+	[Fact]
+	public void AChipPackageIsDeclinedAndOnlyATestsPaymentGrantsItsChips()
+	{
+		UserRecord me = Start(false);
+		double chips = Chips(me);
+		Click("chips");
+		Click("tab_1");
+		Packages()[1].SendMessage("OnClick");
+		Commands.Run("click " + Commands.Path(Packages()[1]));
+		EngineHost.RunFrames(2);
+		Assert.Empty(Sent("grantchips"));
+		Assert.Equal(chips, Chips(me));
+
+		UnityPurchasing.StandIn.PayNextPurchaseForTest();
+		NGUIHost.Click(Packages()[1]);
+		Assert.True(Until(() => Chips(me) == chips + 120000));
+		Assert.Equal("true", Sent("grantchips")[0].Form["isPurchase"]);
+		// The sparkle waits for the store to close; then the lobby shows the new balance.
+		Click("market_place_back_but");
+		Assert.True(Until(() => Commands.Find("iap_sparkle_lobby(Clone)") != null));
+		Assert.True(Until(() => Label("chipsAmt") == "₹130,000"));
+	}
+}
