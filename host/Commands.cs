@@ -22,7 +22,9 @@ public static class Commands
 		switch (parts[0]) {
 			case "click":
 				GameObject go = Find(line.Substring(6).Trim());
-				if (go == null || !NGUIHost.Click(go)) {
+				bool clicked = false;
+				EngineHost.Input(() => clicked = NGUIHost.Click(go));
+				if (!clicked) {
 					Debug.Log("host: nothing to click named " + line.Substring(6).Trim());
 				}
 				break;
@@ -32,11 +34,17 @@ public static class Commands
 				if (input == null) {
 					Debug.Log("host: no input named " + arg1);
 				} else {
-					NGUIHost.Submit(input, arg2 ?? string.Empty);
+					EngineHost.Input(() => NGUIHost.Submit(input, arg2 ?? string.Empty));
 				}
 				break;
 			case "call":
-				Call(arg1, arg2);
+				EngineHost.Input(() => Call(arg1, arg2));
+				break;
+			case "network":
+				EngineHost.NetworkReachable = arg1 != "off";
+				break;
+			case "fb":
+				Facebook.Unity.FB.StandIn.CancelNextLogin = arg1 == "cancel";
 				break;
 			case "show":
 				Debug.Log(Show());
@@ -125,7 +133,7 @@ public static class Commands
 	{
 		StringBuilder sb = new StringBuilder("---- screen (" + SceneManager.GetActiveScene().name + ")\n");
 		foreach (GameObject go in EngineHost.AllObjects()) {
-			if (!go.activeInHierarchy) {
+			if (!go.activeInHierarchy || Faded(go)) {
 				continue;
 			}
 			UILabel label = go.GetComponent<UILabel>();
@@ -137,6 +145,18 @@ public static class Commands
 			}
 		}
 		return sb.Append("----").ToString();
+	}
+
+	/// <summary>Faded out: the object or one above it has an NGUI alpha of about 0 (views hide so, staying active).</summary>
+	static bool Faded(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent) {
+			UIRect r = t.GetComponent<UIRect>();
+			if (r != null && r.alpha < 0.01f) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public static string Path(GameObject go)

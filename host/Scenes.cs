@@ -115,6 +115,10 @@ public static partial class Scenes
 		new GameObject("LoadInitializer").AddComponent<LoadInitializer>().scripts = (GameObject)Resources.Load("host/Scripts");
 		GameObject root = new GameObject("UI Root");
 		root.AddComponent<UIRoot>();
+		root.AddComponent<UIPanel>();
+		GameObject cam = Child(root.transform, "Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
 		Child(root.transform, "PopupPanel").AddComponent<UIPanel>();
 	}
 

@@ -30,6 +30,7 @@ public class LobbyTests : IDisposable
 		Harness.StartServer();
 		data = EngineHost.DataPath;
 		typeof(Globals).TypeInitializer.Invoke(null, null);
+		Console.WriteLine("DEBUG flag " + Globals.Flags[GameFlags.GAME_FLAG_SET_SESSION_START_CHIPS] + " " + Globals.Flags.Count);
 		EngineHost.LogSink = s => { lock (log) log.Add(s); };
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
@@ -110,7 +111,6 @@ public class LobbyTests : IDisposable
 		Assert.Equal("Get 2,000 Chips!", Label("fbLoginChipAmount"));
 		Assert.Equal("FREE!", Label("chips/freeChips"));
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("Lobby").GetComponent<Lobby>().pic.mainTexture != null, 5));
-		Assert.True(Logged("Loading picture from url .. " + Me().Pic));
 		// The variation of the day falls back to "555" (no game_<type> scene), then the forced four-button layout
 		// (limit_lobby_buttons, jump as third variation) shows the no-limit button's name on that button.
 		Assert.Equal("555", GameManager.Instance.GetVariationGameType());

@@ -31,7 +31,14 @@ public class LoginTests : System.IDisposable
 		}
 		Scenes.Register();
 		Scenes.Start();
-		Assert.True(EngineHost.RunUntil(() => Scene() == "login" && Commands.Find("FB_Button") != null, 20));
+		AtLogin(20);
+	}
+
+	/// <summary>Runs until the login scene is up and its first frame (Start) has run.</summary>
+	static void AtLogin(float seconds)
+	{
+		Assert.True(EngineHost.RunUntil(() => Scene() == "login" && Commands.Find("FB_Button") != null, seconds));
+		EngineHost.Frame();
 	}
 
 	void Begin()
@@ -151,8 +158,8 @@ public class LoginTests : System.IDisposable
 		try {
 			Scenes.Register();
 			Scenes.Start();
-			Assert.True(EngineHost.RunUntil(() => Toaster() == "No Internet Connectivity!", 20));
-			Assert.Equal("login", Scene());
+			AtLogin(20);
+			Assert.Equal("No Internet Connectivity!", Toaster());
 		} finally {
 			Server.Start();
 		}
@@ -181,7 +188,7 @@ public class LoginTests : System.IDisposable
 		Util.SetPreferenceAsBool("fbSignedIn", true);
 		Scenes.Register();
 		Scenes.Start();
-		Assert.True(EngineHost.RunUntil(() => Scene() == "login" && Commands.Find("FB_Button") != null, 20));
+		AtLogin(20);
 		Assert.Null(Commands.Find("Guest_Button"));
 		Assert.Empty(Sent("connect"));
 	}

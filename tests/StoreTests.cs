@@ -25,6 +25,8 @@ public class StoreTests : IDisposable
 	UserRecord Start(bool facebook, params object[] flags)
 	{
 		Harness.Begin();
+		System.IO.File.WriteAllText("/tmp/store/tlog.txt", "");//DEBUG
+		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/store/tlog.txt", l + "\n");//DEBUG
 		Harness.StartServer();
 		EngineHost.ClockSpeed = 3;
 		lock (Server.Lock) {
@@ -110,7 +112,7 @@ public class StoreTests : IDisposable
 		Assert.Null(Commands.Find(Market));
 
 		// Out of chips (as the table's and the gift's flows call it): the buy-chips tab with the reason.
-		Commands.Run("call Scripts(Clone) HandleOORFlow You dont have enough chips for a Rose!");
+		Commands.Run("call Scripts HandleOORFlow You dont have enough chips for a Rose!");
 		Assert.True(Until(() => Label("marketTabStatement") == "MORE CHIPS,MORE FUN!"));
 		Assert.Equal("You dont have enough chips for a Rose!", Label("marketPlaceMessage"));
 		Assert.Equal(6, Packages().Count);
@@ -123,8 +125,7 @@ public class StoreTests : IDisposable
 		double chips = Chips(me);
 		Click("chips");
 		Click("tab_1");
-		Packages()[1].SendMessage("OnClick");
-		Commands.Run("click " + Commands.Path(Packages()[1]));
+		NGUIHost.Click(Packages()[1]);
 		EngineHost.RunFrames(2);
 		Assert.Empty(Sent("grantchips"));
 		Assert.Equal(chips, Chips(me));

@@ -109,6 +109,7 @@ public class TableTests : IDisposable
 	{
 		Harness.Begin();
 		Harness.StartServer();
+		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/table/test.log", l + "\n"); // DEBUG
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = otherPlayers >= 0 ? 0 : 3;
 		Tables.BotSeconds = 0.5;
@@ -168,6 +169,23 @@ public class TableTests : IDisposable
 		Run("click show_btn");
 		Assert.True(EngineHost.RunUntil(() => iWin ? Label("player_me/banner/text") == "WINNER"
 			: Label("info_box/text") != null && Label("info_box/text").StartsWith("Asha won with a "), 15));
+	}
+
+	[Fact]
+	public void JoinsOnTheKeptSocketAndLeavesWithTheLeaveMessage()
+	{
+		Sit(true);
+		WebSocketSharp.WebSocket socket = GameSocketManager.Instance.Connection;
+		Assert.Contains("/createSocket?", socket.Url.ToString());
+		lock (Server.Lock) {
+			Assert.Equal(3, T().Seats.Count);
+		}
+		Run("click back_btn");
+		Run("click exit_to_lobby");
+		Assert.Equal("Do you really want to abandon this game?", Label("exitDialog(Clone)/lbl"));
+		Run("click yes_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("chipsAmt") != null && T() == null, 10));
+		Assert.Same(socket, GameSocketManager.Instance.Connection);
 	}
 
 	static string Q(string s)

@@ -13,8 +13,8 @@ namespace GameServer
 
 		static readonly string[] NoteKeys = { "counter", "kingdom", "phylum", "class_name", "amount", "currency", "source", "from_id" };
 
-		/// <summary>" tag key=value ..." for a stats post (each record of a batch), " N lines: first" for logremote.</summary>
-		static string PostNote(string method, Dictionary<string, string> f)
+		/// <summary>" tag key=value ..." for a stats post (each record of a batch), " N lines: first" for logremote (log and tests).</summary>
+		public static string PostNote(string method, Dictionary<string, string> f)
 		{
 			try
 			{

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServer;
+using LitJson;
+using Microsoft.Data.Sqlite;
+using UnityEngine;
+using Xunit;
+
+// Background jobs (issue 13): server statistics, analytics, the remote log, the event bus, the local cache database,
+// remote pictures, music and sounds, the level-up celebration, and pause, resume, back key and quit.
+public class BackgroundTests : IDisposable
+{
+	string data;
+	int mark;
+
+	public void Dispose()
+	{
+		LogRemoteManager.Instance.LogRemote = false;
+		LogRemoteManager.Instance.Inited = false;
+		Server.Reset();
+	}
+
+	/// <summary>A new install (fresh process state) against the server stand-in, with these runtime flags ("name=json").</summary>
+	void Begin(params string[] flags)
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		data = EngineHost.DataPath;
+		typeof(Globals).TypeInitializer.Invoke(null, null);
+		CommonBehavior.textureCache.Clear();
+		lock (Server.Lock) {
+			mark = Server.Received.Count;
+			foreach (string f in flags) {
+				Server.Flags[f.Substring(0, f.IndexOf('='))] = JsonNode.Parse(f.Substring(f.IndexOf('=') + 1));
+			}
+		}
+	}
+
+	/// <summary>The program started again on the same device.</summary>
+	void Restart()
+	{
+		EngineHost.Reset();
+		EngineHost.DataPath = data;
+		typeof(Globals).TypeInitializer.Invoke(null, null);
+		StartTests.StartToLobby();
+	}
+
+	/// <summary>The log posts received since the test began, as the server's log tells them ("logstats mysql.count counter=…").</summary>
+	List<string> Posts()
+	{
+		lock (Server.Lock) {
+			return Server.Received.Skip(mark).Where(p => p.Method.StartsWith("log")).Select(p => p.Method + Server.PostNote(p.Method, p.Form)).ToList();
+		}
+	}
+
+	int Count(string post)
+	{
+		return Posts().Count(p => p.StartsWith(post));
+	}
+
+	bool Until(Func<bool> cond, float seconds = 10)
+	{
+		return EngineHost.RunUntil(cond, seconds);
+	}
+
+	static User Me()
+	{
+		return GameManager.Instance.GetUser();
+	}
+
+	UserRecord MyRecord()
+	{
+		lock (Server.Lock) {
+			return Server.Users[Me().uid];
+		}
+	}
+
+	class Ear : IReceiver
+	{
+		public readonly List<GameEvent> Heard = new List<GameEvent>();
+		public bool Fails;
+
+		public void OnNotify(GameEvent evnt, JsonData data)
+		{
+			Heard.Add(evnt);
+			if (Fails) {
+				throw new InvalidOperationException("ear");
+			}
+		}
+
+		public void AddObservers()
+		{
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	[Fact]
+	public void StatisticsRecordTheInstallTheSessionAndTheDailyActiveUser()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Assert.True(Until(() => Count("logstats mysql.count counter=flow kingdom=lobby phylum=enter") == 1));
+		Assert.Equal(1, Count("logstatsbasic mysql.install source=direct"));
+		Assert.Equal(1, Count("logstatsbasic mysql.associate from_id=" + PlatformGlobals.DeviceId));
+		Assert.Equal(1, Count("logstats mysql.count counter=session kingdom=started"));
+		Assert.Equal(1, Count("logstats mysql.dau source=direct"));
+		Assert.Equal(1, Count("logstats mysql.users"));
+	}
+
+	[Fact]
+	public void TheInstallIsSentOnceAndTheDailyUserAndBonusOncePerServerDay()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Restart();
+		Assert.True(Until(() => Count("logstats mysql.count counter=flow kingdom=lobby phylum=enter") == 2));
+		Assert.Equal(1, Count("logstatsbasic mysql.install"));
+		Assert.Equal(1, Count("logstats mysql.dau"));
+		Assert.Equal(0, Count("logstats mysql.economy"));
+
+		Server.ClockOffset = 86400;
+		Restart();
+		Assert.True(Until(() => Count("logstats mysql.economy amount=") == 1));
+		Assert.Contains(Posts(), p => p.StartsWith("logstats mysql.economy") && p.EndsWith("currency=chips kingdom=daily_bonus"));
+		Assert.Equal(2, Count("logstats mysql.dau"));
+		Assert.Equal(1, Count("logstatsbasic mysql.install"));
+	}
+
+	[Fact]
+	public void BatchedStatisticsGoOutInFoursAndTheRestWhenBatchingStops()
+	{
+		Begin("stats_batched=true");
+		StartTests.StartToLobby();
+		for (int i = 0; i < 4; i++) {
+			Commands.Run("click starter_pack_button");
+		}
+		Assert.True(Until(() => Count("logstatsbatched") == 1));
+		string batch = Posts().First(p => p.StartsWith("logstatsbatched"));
+		Assert.Equal(4, batch.Split(new string[] { "mysql." }, StringSplitOptions.None).Length - 1);
+		Assert.StartsWith("logstatsbatched [mysql.count counter=flow kingdom=lobby phylum=enter, ", batch);
+		int regular = Count("logstats ");
+
+		lock (Server.Lock) {
+			Server.Flags["stats_batched"] = false;
+			Server.FlagsVersion++;
+		}
+		EngineHost.ClockSpeed = 100;
+		Assert.True(Until(() => !(bool)RuntimeManager.Instance.GetFlag("stats_batched")));
+		EngineHost.ClockSpeed = 1;
+		Commands.Run("click starter_pack_button");
+		Assert.True(Until(() => Count("logstatsbatched") == 2 && Count("logstats ") > regular));
+		Assert.Contains("kingdom=starterpack", Posts().Last(p => p.StartsWith("logstatsbatched")));
+	}
+
+	[Fact]
+	public void AnalyticsHearTheScreensShown()
+	{
+		Begin();
+		lock (GoogleAnalyticsV3.Hits) {
+			GoogleAnalyticsV3.Hits.Clear();
+		}
+		StartTests.StartToLobby();
+		Commands.Run("click chips");
+		Assert.True(Until(() => Commands.Find("market_place_back_but") != null));
+		Commands.Run("click market_place_back_but");
+		lock (GoogleAnalyticsV3.Hits) {
+			Assert.Equal(new[] { "screen Loading", "screen Lobby" }, GoogleAnalyticsV3.Hits.Take(2));
+			Assert.Equal("screen Lobby", GoogleAnalyticsV3.Hits.Last());
+		}
+	}
+
+	[Fact]
+	public void TheRemoteLogUploadsLoggedLinesInFivesWhileItsFlagIsOn()
+	{
+		Begin("log_remote=true");
+		StartTests.StartToLobby();
+		Assert.True(Until(() => Count("logremote") >= 2, 15));
+		List<string> lines = new List<string>();
+		lock (Server.Lock) {
+			foreach (Post p in Server.Received.Skip(mark).Where(p => p.Method == "logremote")) {
+				Assert.Equal(Me().uid, p.Form["uid"]);
+				string[] batch = JsonMapper.ToObject<string[]>(p.Form["msg"]);
+				Assert.Equal(5, batch.Length);
+				lines.AddRange(batch);
+			}
+		}
+		Assert.Contains("application started", lines);
+	}
+
+	[Fact]
+	public void WithTheRemoteLogOffNothingIsUploaded()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		EngineHost.RunFrames(4);
+		Assert.Equal(0, Count("logremote"));
+	}
+
+	[Fact]
+	public void FreshRuntimeFlagsReachTheEventBusObservers()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Ear ear = new Ear();
+		NotificationManager.Instance.AddObserver(GameEvent.MRT_UPDATE, ear);
+		EngineHost.ClockSpeed = 100;
+		Assert.True(Until(() => ear.Heard.Contains(GameEvent.MRT_UPDATE)));
+	}
+
+	[Fact]
+	public void ObserversAreToldOnTheNextFrameAndOneFailingDoesNotStopTheOthers()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Ear failing = new Ear { Fails = true }, other = new Ear();
+		NotificationManager.Instance.AddObserver(GameEvent.GAME_UPDATE, failing);
+		NotificationManager.Instance.AddObserver(GameEvent.GAME_UPDATE, other);
+		NotificationManager.Instance.AddObserver(GameEvent.GAME_UPDATE, other);
+		NotificationManager.Instance.Notify(GameEvent.GAME_UPDATE);
+		Assert.Empty(other.Heard);
+		EngineHost.Frame();
+		Assert.Single(failing.Heard);
+		Assert.Single(other.Heard);
+		NotificationManager.Instance.RemoveObserver(GameEvent.GAME_UPDATE, failing);
+		NotificationManager.Instance.RemoveObserver(GameEvent.GAME_UPDATE, other);
+		NotificationManager.Instance.Notify(GameEvent.GAME_UPDATE);
+		EngineHost.Frame();
+		Assert.Single(other.Heard);
+	}
+
+	[Fact]
+	public void TheLocalCacheDatabaseIsCreatedAtStartAndOpensAgain()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Restart();
+		string file = Path.Combine(data, "localcache.db");
+		Assert.True(File.Exists(file));
+		using (SqliteConnection c = new SqliteConnection("Data Source=" + file + ";Pooling=False")) {
+			c.Open();
+			SqliteCommand q = c.CreateCommand();
+			q.CommandText = "SELECT sql FROM sqlite_master WHERE name = 'TblNonInvitableFriends'";
+			Assert.Equal("CREATE TABLE TblNonInvitableFriends (uid TEXT UNIQUE,timestamp bigint)", q.ExecuteScalar());
+		}
+	}
+
+	[Fact]
+	public void PicturesAreFetchedOnceThenServedFromTheCache()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		string url = Me().pic;
+		UITexture avatar = Commands.Find("pic").GetComponent<UITexture>();
+		Assert.True(Until(() => avatar.mainTexture != null));
+		Assert.Equal(1, avatar.mainTexture.width);
+		Commands.Run("click profile");
+		UIRemoteImage profilePic = null;
+		Assert.True(Until(() => (profilePic = UnityEngine.Object.FindObjectOfType<UIRemoteImage>()) != null && profilePic.mTexture.mainTexture != null));
+		Assert.Same(CommonBehavior.textureCache[url], profilePic.mTexture.mainTexture);
+		lock (Server.Lock) {
+			Assert.Equal(1, Server.Gets.Count(g => url.EndsWith("/" + g)));
+		}
+	}
+
+	[Fact]
+	public void AMissingPictureIsTriedFourTimesAndABitsAddressAsksForBots()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		lock (Server.Lock) {
+			MyRecord().Pic = Server.BaseUrl + "nopic/rabbits";
+		}
+		Restart();
+		EngineHost.RunFrames(2);
+		lock (Server.Lock) {
+			Assert.Equal(4, Server.Gets.Count(g => g == "nopic/rabbots"));
+			Assert.DoesNotContain("nopic/rabbits", Server.Gets);
+		}
+		Assert.Null(Commands.Find("pic").GetComponent<UITexture>().mainTexture);
+	}
+
+	[Fact]
+	public void LobbyMusicAndSoundsFollowTheSettingsSwitches()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		AudioSource music = SoundManager.Instance.musicSrc;
+		Assert.Equal("MusicLobby", music.clip.name);
+		Assert.True(music.isPlaying);
+		Assert.NotNull(SoundManager.Instance.PlaySound("sfx/LevelUp"));
+
+		Commands.Run("click Settings/Close_Button");
+		Commands.Run("click music_button");
+		Commands.Run("click sound_button");
+		Assert.False(music.isPlaying);
+		Assert.Null(SoundManager.Instance.PlaySound("sfx/LevelUp"));
+		Restart();
+		Assert.False(SoundManager.Instance.musicSrc.isPlaying);
+		Assert.Null(SoundManager.Instance.PlaySound("sfx/LevelUp"));
+
+		Commands.Run("click Settings/Close_Button");
+		Commands.Run("click music_button");
+		Assert.True(SoundManager.Instance.musicSrc.isPlaying);
+	}
+
+	[Fact]
+	public void PauseAndResumeInTheLobbyKeepTheSessionAndTheBackKeyClosesPopupsThenQuits()
+	{
+		Begin();
+		StartTests.StartToLobby();
+		Util.SetPreferenceAsBool(GameManager.Instance.RATEUS_DONE, true);
+		Commands.Run("pause");
+		Assert.True(Globals.AppBackground);
+		Assert.True(Util.GetPreferenceAsBool(GameManager.Instance.RATEUS_BG_SUCCESS));
+		Commands.Run("resume");
+		Assert.False(Globals.AppBackground);
+		Assert.True(Util.GetPreferenceAsBool(GameManager.Instance.RATEUS_FG_SUCCESS));
+		EngineHost.RunFrames(1);
+		Assert.Equal(1, Count("logstats mysql.count counter=session kingdom=started"));
+		Assert.Equal(0, Count("logstats mysql.count counter=session kingdom=ended"));
+
+		Commands.Run("click chips");
+		Assert.True(Until(() => Commands.Find("market_place_back_but") != null));
+		Assert.True(Commands.Run("back"));
+		Assert.True(Until(() => Commands.Find("market_place_back_but") == null));
+		Assert.False(Commands.Run("back"));
+		EngineHost.ApplicationQuit();
+		Assert.True(Until(() => Count("logstats mysql.count counter=session kingdom=ended") == 1));
+	}
+
+	[Fact]
+	public void OnTheLoginScenePauseAndResumeSendNothingAndTheBackKeyQuits()
+	{
+		Begin("ftue_flow=2");
+		Scenes.Register();
+		Scenes.Start();
+		Assert.True(Until(() => Commands.Find("Guest_Button") != null));
+		Commands.Run("pause");
+		Assert.True(Globals.AppBackground);
+		Commands.Run("resume");
+		Assert.False(Globals.AppBackground);
+		Assert.False(Commands.Run("back"));
+		EngineHost.ApplicationQuit();
+		EngineHost.RunFrames(1);
+		Assert.Equal(0, Count("logstats"));
+	}
+}
