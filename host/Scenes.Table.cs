@@ -55,7 +55,7 @@ public static partial class Scenes
 		Fills["chatUI"] = go => {
 			go.tag = "Popup";
 			ChatDialogBehavior d = go.GetComponent<ChatDialogBehavior>();
-			d.chatUI = go.AddComponent<UIWidget>();
+			d.chatUI = Child(go.transform, "chat_panel").AddComponent<UIWidget>();
 			d.inputBox = TableLabel(go.transform, "chat_input", "");
 			d.inputBox.gameObject.AddComponent<UIInput>().label = d.inputBox;
 			d.sendMsg = Button(go.transform, "chat_send");
@@ -66,9 +66,19 @@ public static partial class Scenes
 			GameObject quick = Child(go.transform, "quick_chat");
 			quick.AddComponent<BoxCollider>();
 			QuickChatController q = quick.AddComponent<QuickChatController>();
-			q.chatUI = d.chatUI;
+			q.chatUI = go.AddComponent<UIWidget>();
 			q.btn = Prefab("quick_chat_btn", typeof(BoxCollider));
 			Child(quick.transform, "options");
+		};
+		Fills["hand_rank_one"] = Fills["hand_rank_two"] = Fills["hand_rank_four"] = Fills["hand_rank_none"] = go =>
+			go.GetComponent<RankPrefabController>().remoteImg = Missing<RemoteImage>();
+		Fills["muteUIDialog"] = go => {
+			go.tag = "Popup";
+			MuteDialogBehavior d = go.GetComponent<MuteDialogBehavior>();
+			d.yesBtn = Button(go.transform, "yes_btn");
+			d.noBtn = Button(go.transform, "no_btn");
+			d.yesLabel = TableLabel(d.yesBtn.transform, "text", "");
+			d.noLabel = TableLabel(d.noBtn.transform, "text", "");
 		};
 		Fills["quick_chat_btn"] = go => TableLabel(go.transform, "text", "");
 		Fills["sideshow_ui"] = go => {

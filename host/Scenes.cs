@@ -22,6 +22,9 @@ public static partial class Scenes
 		typeof(AndroidPaymentsManager)
 	};
 
+	/// <summary>Manager fields that hold objects made at run time, not prefabs.</summary>
+	static readonly HashSet<string> RuntimeReferences = new HashSet<string> { "inviteFriendDialog" };
+
 	/// <summary>Prefab names the scripts look their copies up by ("name(Clone)").</summary>
 	static readonly Dictionary<string, string> PrefabNames = new Dictionary<string, string> {
 		{ "playerProfile", "player_stats_ui" }, { "playerProfilenodb", "player_stats_ui_nodb" },
@@ -134,7 +137,7 @@ public static partial class Scenes
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
 				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 				bool prefabType = f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract);
-				if (!serialized || !prefabType || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), true) || f.GetValue(c) != null) {
+				if (!serialized || !prefabType || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), true) || f.GetValue(c) != null || RuntimeReferences.Contains(f.Name)) {
 					continue;
 				}
 				string name;

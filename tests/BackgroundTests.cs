@@ -21,6 +21,7 @@ public class BackgroundTests : IDisposable
 		LogRemoteManager.Instance.LogRemote = false;
 		LogRemoteManager.Instance.Inited = false;
 		Server.Reset();
+		File.AppendAllText("/tmp/bg/tlog.txt", "==== END\n" + Commands.Show() + "\n");//DEBUG
 	}
 
 	/// <summary>A new install (fresh process state) against the server stand-in, with these runtime flags ("name=json").</summary>
@@ -29,8 +30,14 @@ public class BackgroundTests : IDisposable
 		Harness.Begin();
 		Harness.StartServer();
 		data = EngineHost.DataPath;
+		EngineHost.LogSink = l => File.AppendAllText("/tmp/bg/tlog.txt", l + "\n");//DEBUG
 		typeof(Globals).TypeInitializer.Invoke(null, null);
 		CommonBehavior.textureCache.Clear();
+		// The remote log's queue starts empty, as in a new process.
+		LogRemoteManager.Instance.Inited = true;
+		LogRemoteManager.Instance.LogRemote = false;
+		LogRemoteManager.Instance.QueueMessage("");
+		LogRemoteManager.Instance.Inited = false;
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
 			foreach (string f in flags) {
@@ -39,13 +46,20 @@ public class BackgroundTests : IDisposable
 		}
 	}
 
+	/// <summary>From the program's start to the lobby, its buttons listening.</summary>
+	void ToLobby()
+	{
+		StartTests.StartToLobby();
+		Assert.True(Until(() => Commands.Find("chips").GetComponent<UIEventListener>() != null));
+	}
+
 	/// <summary>The program started again on the same device.</summary>
 	void Restart()
 	{
 		EngineHost.Reset();
 		EngineHost.DataPath = data;
 		typeof(Globals).TypeInitializer.Invoke(null, null);
-		StartTests.StartToLobby();
+		ToLobby();
 	}
 
 	/// <summary>The log posts received since the test began, as the server's log tells them ("logstats mysql.count counter=…").</summary>
@@ -104,7 +118,7 @@ public class BackgroundTests : IDisposable
 	public void StatisticsRecordTheInstallTheSessionAndTheDailyActiveUser()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Assert.True(Until(() => Count("logstats mysql.count counter=flow kingdom=lobby phylum=enter") == 1));
 		Assert.Equal(1, Count("logstatsbasic mysql.install source=direct"));
 		Assert.Equal(1, Count("logstatsbasic mysql.associate from_id=" + PlatformGlobals.DeviceId));
@@ -117,7 +131,7 @@ public class BackgroundTests : IDisposable
 	public void TheInstallIsSentOnceAndTheDailyUserAndBonusOncePerServerDay()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Restart();
 		Assert.True(Until(() => Count("logstats mysql.count counter=flow kingdom=lobby phylum=enter") == 2));
 		Assert.Equal(1, Count("logstatsbasic mysql.install"));
@@ -136,7 +150,7 @@ public class BackgroundTests : IDisposable
 	public void BatchedStatisticsGoOutInFoursAndTheRestWhenBatchingStops()
 	{
 		Begin("stats_batched=true");
-		StartTests.StartToLobby();
+		ToLobby();
 		for (int i = 0; i < 4; i++) {
 			Commands.Run("click starter_pack_button");
 		}
@@ -165,7 +179,7 @@ public class BackgroundTests : IDisposable
 		lock (GoogleAnalyticsV3.Hits) {
 			GoogleAnalyticsV3.Hits.Clear();
 		}
-		StartTests.StartToLobby();
+		ToLobby();
 		Commands.Run("click chips");
 		Assert.True(Until(() => Commands.Find("market_place_back_but") != null));
 		Commands.Run("click market_place_back_but");
@@ -179,7 +193,7 @@ public class BackgroundTests : IDisposable
 	public void TheRemoteLogUploadsLoggedLinesInFivesWhileItsFlagIsOn()
 	{
 		Begin("log_remote=true");
-		StartTests.StartToLobby();
+		ToLobby();
 		Assert.True(Until(() => Count("logremote") >= 2, 15));
 		List<string> lines = new List<string>();
 		lock (Server.Lock) {
@@ -197,7 +211,7 @@ public class BackgroundTests : IDisposable
 	public void WithTheRemoteLogOffNothingIsUploaded()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		EngineHost.RunFrames(4);
 		Assert.Equal(0, Count("logremote"));
 	}
@@ -206,7 +220,7 @@ public class BackgroundTests : IDisposable
 	public void FreshRuntimeFlagsReachTheEventBusObservers()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Ear ear = new Ear();
 		NotificationManager.Instance.AddObserver(GameEvent.MRT_UPDATE, ear);
 		EngineHost.ClockSpeed = 100;
@@ -217,7 +231,7 @@ public class BackgroundTests : IDisposable
 	public void ObserversAreToldOnTheNextFrameAndOneFailingDoesNotStopTheOthers()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Ear failing = new Ear { Fails = true }, other = new Ear();
 		NotificationManager.Instance.AddObserver(GameEvent.GAME_UPDATE, failing);
 		NotificationManager.Instance.AddObserver(GameEvent.GAME_UPDATE, other);
@@ -238,7 +252,7 @@ public class BackgroundTests : IDisposable
 	public void TheLocalCacheDatabaseIsCreatedAtStartAndOpensAgain()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Restart();
 		string file = Path.Combine(data, "localcache.db");
 		Assert.True(File.Exists(file));
@@ -254,7 +268,7 @@ public class BackgroundTests : IDisposable
 	public void PicturesAreFetchedOnceThenServedFromTheCache()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		string url = Me().pic;
 		UITexture avatar = Commands.Find("pic").GetComponent<UITexture>();
 		Assert.True(Until(() => avatar.mainTexture != null));
@@ -272,7 +286,7 @@ public class BackgroundTests : IDisposable
 	public void AMissingPictureIsTriedFourTimesAndABitsAddressAsksForBots()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		lock (Server.Lock) {
 			MyRecord().Pic = Server.BaseUrl + "nopic/rabbits";
 		}
@@ -289,7 +303,7 @@ public class BackgroundTests : IDisposable
 	public void LobbyMusicAndSoundsFollowTheSettingsSwitches()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		AudioSource music = SoundManager.Instance.musicSrc;
 		Assert.Equal("MusicLobby", music.clip.name);
 		Assert.True(music.isPlaying);
@@ -313,7 +327,7 @@ public class BackgroundTests : IDisposable
 	public void PauseAndResumeInTheLobbyKeepTheSessionAndTheBackKeyClosesPopupsThenQuits()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		ToLobby();
 		Util.SetPreferenceAsBool(GameManager.Instance.RATEUS_DONE, true);
 		Commands.Run("pause");
 		Assert.True(Globals.AppBackground);

@@ -29,11 +29,21 @@ public class LobbyTests : IDisposable
 		Harness.Begin();
 		Harness.StartServer();
 		data = EngineHost.DataPath;
-		typeof(Globals).TypeInitializer.Invoke(null, null);
-		Console.WriteLine("DEBUG flag " + Globals.Flags[GameFlags.GAME_FLAG_SET_SESSION_START_CHIPS] + " " + Globals.Flags.Count);
+		NewProcess();
 		EngineHost.LogSink = s => { lock (log) log.Add(s); };
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
+		}
+	}
+
+	/// <summary>The process-wide flags as a new process starts them (Globals' static constructor).</summary>
+	static void NewProcess()
+	{
+		foreach (GameFlags f in Enum.GetValues(typeof(GameFlags))) {
+			Globals.Flags[f] = f == GameFlags.GAME_FLAG_SET_SESSION_START_CHIPS;
+		}
+		foreach (StarterPackTriggerFlags f in Enum.GetValues(typeof(StarterPackTriggerFlags))) {
+			Globals.StarerFlags[f] = false;
 		}
 	}
 
@@ -42,7 +52,7 @@ public class LobbyTests : IDisposable
 	{
 		EngineHost.Reset();
 		EngineHost.DataPath = data;
-		typeof(Globals).TypeInitializer.Invoke(null, null);
+		NewProcess();
 		StartTests.StartToLobby();
 	}
 

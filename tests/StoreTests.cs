@@ -137,6 +137,28 @@ public class StoreTests : IDisposable
 		// The sparkle waits for the store to close; then the lobby shows the new balance.
 		Click("market_place_back_but");
 		Assert.True(Until(() => Commands.Find("iap_sparkle_lobby(Clone)") != null));
-		Assert.True(Until(() => Label("chipsAmt") == "₹130,000"));
+		Assert.True(Until(() => Label("chipsAmt") == "130K"));
+	}
+
+	[Fact]
+	public void TheStarterPackIsOfferedAndItsPurchaseThroughTheAndroidStoreEndsUnpaid()
+	{
+		UserRecord me = Start(false);
+		lock (Server.Lock) {
+			Assert.Contains(Server.Received, p => p.Method == "getstarterpack" && p.Form["uid"] == me.Uid);
+		}
+		Click("starter_pack_button");
+		Assert.True(Until(() => Label("chipsContainerDesc") == "Get 50,000 chips\nworth 250"));
+		Assert.Equal("Get 50% chips back when\nyou lose, valid for 20 games.", Label("insuranceContainerDesc"));
+		Assert.Equal("Get gifts like Rose worth\n300 chips free!", Label("giftsContainerDesc"));
+		Assert.Equal("100", Label("actualPrice"));
+		Click("buy_btn");
+		// The store declines: the payments manager's failure reaches the dialog, which closes the store.
+		Assert.True(Until(() => Commands.Find(Market) == null));
+		Assert.Empty(Sent("grantchips"));
+		lock (Server.Lock) {
+			Assert.Equal(0, me.StarterPaid);
+		}
+		Assert.NotNull(Commands.Find("starter_pack_button"));
 	}
 }

@@ -66,6 +66,7 @@ public class TableTests : IDisposable
 	}
 
 	readonly List<Other> others = new List<Other>();
+	readonly List<string> log = new List<string>();
 
 	public void Dispose()
 	{
@@ -74,6 +75,7 @@ public class TableTests : IDisposable
 		}
 		GameSocketManager.Instance.CloseConnection(true);
 		Globals.AppBackground = false;
+		EngineHost.LogSink = Console.WriteLine;
 		lock (Server.Lock) {
 			Server.Flags["single_socket"] = false;
 		}
@@ -109,7 +111,12 @@ public class TableTests : IDisposable
 	{
 		Harness.Begin();
 		Harness.StartServer();
-		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/table/test.log", l + "\n"); // DEBUG
+		EngineHost.LogSink = delegate(string line) {
+			lock (log) {
+				log.Add(line);
+			}
+			System.IO.File.AppendAllText("/tmp/table/test.log", line + "\n"); // DEBUG
+		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = otherPlayers >= 0 ? 0 : 3;
 		Tables.BotSeconds = 0.5;
@@ -125,22 +132,52 @@ public class TableTests : IDisposable
 		return G;
 	}
 
-	/// <summary>Runs the table until it is the player's turn with the action buttons up; the others act by `act` on theirs.</summary>
-	void UntilMyTurn(Action<Other> act)
+	/// <summary>Runs the table until `until` holds; the others act by `act` on their turns.</summary>
+	void Drive(Action<Other> act, Func<bool> until, float seconds = 30)
 	{
 		Assert.True(EngineHost.RunUntil(delegate {
 			Table t = T();
 			string turn;
 			lock (Server.Lock) {
-				turn = t.State == 3 ? t.Turn : null;
+				turn = t != null && t.State == 3 ? t.Turn : null;
 			}
 			Other o = others.FirstOrDefault(x => x.User.Uid == turn);
 			if (o != null) {
 				act(o);
 				SpinWait.SpinUntil(delegate { lock (Server.Lock) { return t.Turn != turn; } }, 2000);
 			}
-			return turn == Me && G.gameMenu.activeInHierarchy;
-		}, 30));
+			return until();
+		}, seconds));
+	}
+
+	/// <summary>Until it is the player's turn with the action buttons up.</summary>
+	void UntilMyTurn(Action<Other> act)
+	{
+		Drive(act, delegate { lock (Server.Lock) { return T().Turn == Me && G.gameMenu.activeInHierarchy; } });
+	}
+
+	bool Logged(string line)
+	{
+		lock (log) {
+			return log.Contains(line);
+		}
+	}
+
+	/// <summary>An active label shows exactly this text.</summary>
+	static bool Shown(string text)
+	{
+		return EngineHost.AllObjects().Any(go => go.activeInHierarchy && go.GetComponent<UILabel>() != null && go.GetComponent<UILabel>().text == text);
+	}
+
+	static void Pack(Other o)
+	{
+		o.Send(14, Q(o.User.Uid));
+	}
+
+	static void See(Other o)
+	{
+		o.Send(17, Q(o.User.Uid));
+		SpinWait.SpinUntil(() => o.Seat.Seen, 2000);
 	}
 
 	[Fact]
@@ -152,7 +189,7 @@ public class TableTests : IDisposable
 		Assert.Equal("₹" + t.Boot.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Label("table_info/bootAmt"));
 		Run("click game_info_dialog(Clone)");
 		// Ravi packs, Asha plays blind; the player plays blind, sees, and asks for the show.
-		Action<Other> play = o => { if (o == others[1]) o.Send(14, Q(o.User.Uid)); else o.Bet(false); };
+		Action<Other> play = o => { if (o == others[1]) Pack(o); else o.Bet(false); };
 		UntilMyTurn(play);
 		double chips = GameManager.Instance.GetUser().ChipsCur;
 		Run("click blind_btn");
@@ -186,6 +223,206 @@ public class TableTests : IDisposable
 		Run("click yes_btn");
 		Assert.True(EngineHost.RunUntil(() => Label("chipsAmt") != null && T() == null, 10));
 		Assert.Same(socket, GameSocketManager.Instance.Connection);
+	}
+
+	[Fact]
+	public void OthersComeAndGo()
+	{
+		Sit();
+		others.Add(new Other("Asha"));
+		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Asha has joined the table."), 10));
+		Assert.NotNull(G.GetPlayer(others[0].User.Uid));
+		others[0].Close();
+		Assert.True(EngineHost.RunUntil(() => Shown("Asha has left the table"), 10));
+		Assert.Null(G.GetPlayer(others[0].User.Uid));
+	}
+
+	[Fact]
+	public void DoubleStakeFromTheBubbleThenPackAndTheNextHandStarts()
+	{
+		Sit(false, 2);
+		Action<Other> blind = o => o.Bet(false);
+		UntilMyTurn(blind);
+		Table t = T();
+		double chips = GameManager.Instance.GetUser().ChipsCur, pot;
+		lock (Server.Lock) {
+			pot = t.Pot;
+		}
+		Run("click blind_btn");
+		Assert.Equal("₹100", Label("bet_bubble/same/text"));
+		Assert.Equal("₹200", Label("bet_bubble/double/text"));
+		Run("click double");
+		Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetUser().ChipsCur == chips - 200 && Label("PotAmountText") == "₹" + (pot + 200).ToString("N0"), 10));
+		UntilMyTurn(blind);
+		Run("click pack_btn");
+		Assert.True(EngineHost.RunUntil(() => Shown("Guest1 has packed"), 10));
+		Drive(o => { if (o == others[0]) Pack(o); else o.Bet(false); }, () => Shown("Ravi Wins"));
+		Assert.True(EngineHost.RunUntil(() => Shown("Game Starting.."), 10));
+		Assert.True(EngineHost.RunUntil(() => Shown("Collecting boot amount...") && G.playerMe.State == PlayerState.PLAYER_STATE_BLIND, 20));
+	}
+
+	[Fact]
+	public void MaxStakeIsToldAndABetWithoutTheChipsOpensTheStore()
+	{
+		Sit(false, 2);
+		// The others raise on every turn, the player follows; at the table's max chaal the bubble has no double.
+		while (true) {
+			UntilMyTurn(o => o.Bet(true));
+			Run("click blind_btn");
+			if (Commands.Find("bet_bubble/double/overlay") != null) {
+				break;
+			}
+			Run("click same");
+		}
+		Assert.True(EngineHost.RunUntil(() => Shown("Max Blind Limit Reached"), 10));
+		Assert.Equal(Label("bet_bubble/same/text"), "₹" + G.MaxChaal.ToString("N0"));
+		double chips = GameManager.Instance.GetUser().ChipsCur;
+		Assert.True(chips < G.MaxChaal);
+		Run("click same");
+		Assert.True(Shown("You dont have enough chips to make that Blind."));
+		Assert.Equal(chips, GameManager.Instance.GetUser().ChipsCur);
+	}
+
+	[Fact]
+	public void NoChipsForTheBootOpensTheStore()
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		StartTests.StartToLobby();
+		lock (Server.Lock) {
+			Server.Users[Me].Chips = 50;
+		}
+		Run("call Lobby InstantPlay");
+		Assert.True(EngineHost.RunUntil(() => Shown("You dont have enough chips to make a play."), 20));
+		lock (Server.Lock) {
+			Assert.Equal(3, T().Seats.First(x => x.Uid == Me).Ps);
+		}
+	}
+
+	[Fact]
+	public void SideshowAskedAcceptedAndWon()
+	{
+		Sit(false, 2);
+		// Seats go Guest1, Asha, Ravi; Ravi (before the player) has seen his cards.
+		Action<Other> play = o => { if (o == others[1] && !o.Seat.Seen) See(o); o.Bet(false); };
+		UntilMyTurn(play);
+		Run("click player_me/cards");
+		Run("click chaal_btn");
+		Run("click same");
+		UntilMyTurn(play);
+		Assert.NotNull(Commands.Find("sideshow_btn"));
+		Run("click sideshow_btn");
+		Assert.True(EngineHost.RunUntil(() => others[1].Got.Any(m => m.StartsWith("{\"Msg\":13,") && m.Contains("\"XtraData\":\"" + others[1].User.Uid)), 10));
+		bool iWin;
+		lock (Server.Lock) {
+			iWin = Table.Compare(Table.Score(T().Seats.First(x => x.Uid == Me).Cards), Table.Score(others[1].Seat.Cards)) > 0;
+		}
+		others[1].Send(37, Q(others[1].User.Uid));
+		string ravi = G.GetPlayer(others[1].User.Uid).name;
+		Assert.True(EngineHost.RunUntil(() => Label(ravi + "/banner/text") == "Sideshow Accepted", 10));
+		Assert.True(EngineHost.RunUntil(() => Label((iWin ? "player_me" : ravi) + "/banner/text") == "Sideshow Won", 10));
+	}
+
+	[Fact]
+	public void SideshowRequestRejectedThenLeftToTheTimer()
+	{
+		Sit(false, 2);
+		// Asha sits after the player and asks him once both have seen; Ravi keeps playing blind.
+		int asked = 0;
+		Action<Other> play = delegate(Other o) {
+			if (o == others[0] && !o.Seat.Seen) {
+				See(o);
+			}
+			if (o == others[0] && T().Seats.First(x => x.Uid == Me).Seen) {
+				o.Send(13, Q(o.User.Uid));
+				asked++;
+			} else {
+				o.Bet(false);
+			}
+		};
+		UntilMyTurn(play);
+		Run("click player_me/cards");
+		Run("click chaal_btn");
+		Run("click same");
+		Drive(play, () => Shown("Sideshow request from Asha?"));
+		Run("click decline_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected", 10));
+		UntilMyTurn(play);
+		Run("click chaal_btn");
+		Run("click same");
+		Drive(play, () => asked == 2 && Shown("Sideshow request from Asha?"));
+		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15));
+	}
+
+	[Fact]
+	public void TipTheDealer()
+	{
+		Sit();
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("tip_btn") != null && G.dealer.IsIdleActive(), 20));
+		double chips = GameManager.Instance.GetUser().ChipsCur;
+		Run("click tip_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == "Thanks Guest1!", 10));
+		Assert.Equal(chips - G.BootAmount, GameManager.Instance.GetUser().ChipsCur);
+		lock (Server.Lock) {
+			Assert.Equal(G.BootAmount, T().Tips);
+		}
+	}
+
+	[Fact]
+	public void ChatQuickChatHistoryAndTheDealersReply()
+	{
+		Sit(false, 0);
+		Run("click chat_btn");
+		Run("type chat_input hello table");
+		Run("click chat_send");
+		Assert.Equal("hello table", Label("player_me/chat_box/text"));
+		Run("wait 2");
+		Assert.NotEqual("hello table", Label("dealer_chat(Clone)/text"));
+		Run("click chat_btn");
+		Run("click QC_ID_1");
+		Assert.Null(Commands.Find("chatUI(Clone)"));
+		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == QuickChat.QuickChatDealerInfo[QuickChatID.QC_ID_REPLY_1], 10));
+		others.Add(new Other("Asha"));
+		Assert.True(EngineHost.RunUntil(() => G.GetPlayer(others[0].User.Uid) != null, 10));
+		others[0].Send(32, Q("hi Guest1"));
+		string asha = G.GetPlayer(others[0].User.Uid).name;
+		Assert.True(EngineHost.RunUntil(() => Label(asha + "/chat_box/text") == "hi Guest1", 10));
+		Run("click chat_btn");
+		Assert.Equal(new[] { "hello table", "Play Fast!" }, EngineHost.AllObjects().Where(x => x.name == "chat_row_me(Clone)").Select(x => x.transform.Find("msg").GetComponent<UILabel>().text));
+		Assert.Equal("hi Guest1", Label("chat_row_others(Clone)/msg"));
+	}
+
+	[Fact]
+	public void RulesAndHandRanks()
+	{
+		Sit();
+		Run("click info_button");
+		Assert.Equal("HAND RANKS", Label("infoTab(Clone)/content_widget/hand_rank_one(Clone)/heading"));
+		Run("click back");
+		Run("wait 0.5");
+		Assert.Null(Commands.Find("infoTab(Clone)"));
+	}
+
+	[Fact]
+	public void ProfileFromASeatAddFriendBlockAndUnblock()
+	{
+		Sit(false, 1);
+		Other asha = others[0];
+		Assert.True(EngineHost.RunUntil(() => G.GetPlayer(asha.User.Uid) != null, 10));
+		string seat = G.GetPlayer(asha.User.Uid).name;
+		Run("click " + seat);
+		Assert.True(EngineHost.RunUntil(() => Label("player_stats_ui(Clone)/userName") == "Asha", 10));
+		Run("click add_friend");
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return Server.Users[Me].Friends.Contains(asha.User.Uid); } }, 10));
+		Assert.Equal("Block Player", Label("report_user/muteStatus"));
+		Run("click report_user");
+		Run("click yes_btn");
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return Server.Users[Me].Muted.Contains(asha.User.Uid); } }, 10));
+		Run("click " + seat);
+		Assert.True(EngineHost.RunUntil(() => Label("report_user/muteStatus") == "Unblock Player", 10));
+		Run("click report_user");
+		Run("click yes_btn");
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return !Server.Users[Me].Muted.Contains(asha.User.Uid); } }, 10));
 	}
 
 	static string Q(string s)

@@ -99,7 +99,8 @@ namespace GameServer
 					return Reply(SUCCESS, LevelOf(int.TryParse(F(f, "level"), out lv) ? lv : u.Level).ToJson());
 				case "getuserdata":
 					UserRecord other = Find(F(f, "guid"));
-					return other == null ? Reply(ERROR) : Reply(SUCCESS, other.Short());
+					Seat bot = Tables.All.SelectMany(t => t.Seats).FirstOrDefault(x => x.User == null && x.Uid == F(f, "guid"));
+					return other != null ? Reply(SUCCESS, other.Short()) : bot != null ? Reply(SUCCESS, bot.Short()) : Reply(ERROR);
 				case "addFriend":
 					UserRecord friend = Find(F(f, "friendUid"));
 					if (friend == null || friend == u)

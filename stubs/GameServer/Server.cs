@@ -180,6 +180,7 @@ namespace GameServer
 				JsonObject friends;
 				lock (Lock)
 					friends = InvitableFriendsPage(int.TryParse(ctx.Request.Query["page"], out page) ? page : 2);
+				Log("GET " + path + ctx.Request.QueryString + " -> " + friends["data"].AsArray().Count + " friends");
 				ctx.Response.ContentType = "application/json";
 				await ctx.Response.WriteAsync(friends.ToJsonString(JsonOptions));
 				return;

@@ -47,6 +47,13 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A bot's short profile (getuserdata), from its seat.</summary>
+		public JsonObject Short()
+		{
+			return new JsonObject { ["uid"] = Uid, ["na"] = Name, ["pi"] = Pic, ["lvl"] = 1, ["title"] = Server.LevelOf(1).Title, ["cc"] = BotChips,
+				["lbr"] = 0, ["hw"] = Hw, ["hp"] = Hp, ["bpw"] = 0, ["bhe"] = null, ["bhev"] = new JsonObject() };
+		}
+
 		public JsonObject ToJson()
 		{
 			return new JsonObject { ["php"] = User != null ? User.HandsPlayed : Hp, ["phw"] = User != null ? User.HandsWon : Hw,
