@@ -133,8 +133,8 @@ public static partial class Scenes
 		Transform home = (s.mLotteryHomePanel = LbView<UICustomView>(st, "HomePanel")).transform;
 		s.mLotteryCollectionDetailsLabel = LbLabel(home, "collect_details", "");
 		s.mLotteryPrizeLabel = LbLabel(home, "prize", "");
-		UIRemoteImage homePic = LbView<UIRemoteImage>(home, "home_prize_pic");
-		s.mClaimTicketsButton = s.mClaimTicketButton = LbButton(LbView<UICustomView>(home, "claim_ticket").gameObject, s, "OnClaimTicketsButtonClick");
+		UIRemoteImage homePic = LbView<UIRemoteImage>(home, "home_prize_pic", false);
+		s.mClaimTicketsButton = s.mClaimTicketButton = LbButton(LbView<UICustomView>(home, "claim_ticket", false).gameObject, s, "OnClaimTicketsButtonClick");
 		s.mClaimTicketsButtonLabel = LbLabel(s.mClaimTicketsButton.transform, "claim_ticket_label", "");
 		s.mUserTicketsButton = LbButton(Child(home, "my_tickets"), s, "OnUserTicketsButtonClick");
 		s.mUserTicketsButtonLabel = LbLabel(s.mUserTicketsButton.transform, "tickets_count", "");
@@ -160,7 +160,7 @@ public static partial class Scenes
 		Transform ann = (s.mLotteryAnnouncementPanel = LbView<UICustomView>(st, "AnnouncementPanel")).transform;
 		s.mWinnerLabel = LbLabel(ann, "winner_name", "");
 		s.mLotteryWeekLabel = LbLabel(ann, "week", "");
-		s.mLotteryWinner = LbView<UIRemoteImage>(ann, "winner_pic");
+		s.mLotteryWinner = LbView<UIRemoteImage>(ann, "winner_pic", false);
 		s.mLotteryWinnerAnnouncementPanel = LbView<UICustomView>(st, "WinnerPanel");
 		LbLabel(s.mLotteryWinnerAnnouncementPanel.transform, "won_text", "You won this week's lottery!");
 		LbButton(Child(s.mLotteryWinnerAnnouncementPanel.transform, "claim_prize"), s, "OnClaimLotteryPrizeButtonClicked");
@@ -175,7 +175,7 @@ public static partial class Scenes
 		LotteryIcon li = LbView<LotteryIcon>(ui, "lotteryIcon");
 		LbButton(li.gameObject, s, "OnLotteryIconButtonClick");
 		li.mPrize = LbLabel(li.transform, "lottery_prize", "");
-		li.mLobbyScreenLotteryIconPrizePic = LbView<UIRemoteImage>(li.transform, "icon_prize_pic");
+		li.mLobbyScreenLotteryIconPrizePic = LbView<UIRemoteImage>(li.transform, "icon_prize_pic", false);
 		li.mLotteryHomePanelPrizePic = homePic;
 		li.mIconParticleSystem = s.mIconParticleSystem;
 		lobby.lotteryIcon = li;
@@ -186,13 +186,18 @@ public static partial class Scenes
 				v.mButton = s.mCloseButton.GetComponent<UIButton>();
 			}
 		}
+		// The prize and winner pictures load as soon as their address is set.
+		foreach (UIRemoteImage pic in new UIRemoteImage[] { homePic, li.mLobbyScreenLotteryIconPrizePic, s.mLotteryWinner }) {
+			pic.isLoadOnRecieveUrl = true;
+			pic.isLoadOnVisible = false;
+		}
 	}
 
-	/// <summary>A faded-out panel: a widget carrying the view (its mUIRect and mWidget).</summary>
-	static T LbView<T>(Transform parent, string name) where T : UICustomView
+	/// <summary>A view on a widget (its mUIRect and mWidget); panels start faded out, pictures and buttons shown.</summary>
+	static T LbView<T>(Transform parent, string name, bool faded = true) where T : UICustomView
 	{
 		GameObject go = Child(parent, name);
-		go.AddComponent<UIWidget>().alpha = 0f;
+		go.AddComponent<UIWidget>().alpha = faded ? 0f : 1f;
 		return go.AddComponent<T>();
 	}
 

@@ -21,12 +21,6 @@ public static partial class Scenes
 			login.anonCreateDialog = Prefab("anonCreateDialog", typeof(LoginScreenBtnBehavior));
 		});
 		Fills["anonCreateDialog"] = AnonCreateDialog;
-		if (!Fills.ContainsKey("player_stats_ui")) Fills["player_stats_ui"] = go => { // TEMP(login): until lobby's fill
-			ProfileController p = go.GetComponent<ProfileController>();
-			p.profilePicBtn = Button(go.transform, "profilePicBtn");
-			p.editProfileBtn = Button(go.transform, "editProfileBtn");
-			p.anonCreateDialog = Prefab("anonCreateDialog", typeof(LoginScreenBtnBehavior));
-		};
 	}
 
 	/// <summary>Avatars (each with its selection highlight and gender), the name input (submit = SendName), the error

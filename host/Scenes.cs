@@ -48,6 +48,7 @@ public static partial class Scenes
 		RegisterLogin();
 		RegisterLeaderboard();
 		RegisterTable();
+		RegisterVariations();
 		RegisterStore();
 		RegisterLobby();
 		RegisterBackground();

@@ -32,7 +32,7 @@ public partial class AndroidPaymentsManager : DevicePaymentsManager
 	}
 
 	public override void Init (){
-
+		base.Init ();
 	}
 	
 	/// <summary>

@@ -2524,6 +2524,10 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 				Util.Log ("switch type up/low/same is"+switchState.ToString ());
 			}
 			break;
+		default:
+			// The messages this switch has no case for go to their static handler.
+			GameSocketManager.Instance.Dispatch (message);
+			break;
 		}
 	}
 	

@@ -31,7 +31,7 @@ public class Game555 : Game
 
     protected override void ProcessMessage()
     {
-        JsonData _message = null;
+        JsonData _message = GameSocketManager.Instance.Dequeue();
 
         if (_message == null)
         {
@@ -42,8 +42,6 @@ public class Game555 : Game
         {
             return;
         }
-
-        _message = GameSocketManager.Instance.Dequeue();
 
         UpdateStatDetails(_message);
     }

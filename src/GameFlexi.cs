@@ -208,7 +208,6 @@ public class GameFlexi : Game
             return;
         }
 
-        processIndividualMessage(_message);
         UpdateStatDetails(_message);
     }
 

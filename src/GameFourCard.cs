@@ -67,7 +67,7 @@ public class GameFourCard : Game
     {
         JsonData _message = null;
 
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {

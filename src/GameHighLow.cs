@@ -36,7 +36,7 @@ public class GameHighLow : Game
     {
         JsonData _message = null;
 
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {

@@ -103,7 +103,7 @@ public class GameHukam : Game
     {
         JsonData _message = null;
 
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {

@@ -166,7 +166,7 @@ public class GameSocketManager
 	/// Pops one message under the lock, then dispatches it outside the lock so a handler can
 	/// enqueue or clear without deadlocking. Returns null when the queue is empty.
 	/// </summary>
-	public JsonData Dequeue ()
+	public JsonData Dequeue (bool dispatch = true)
 	{
 		JsonData msg = null;
 		lock (queueLock) {
@@ -178,6 +178,15 @@ public class GameSocketManager
 				return msg;
 			}
 		}
+		if (dispatch) {
+			Dispatch (msg);
+		}
+		return msg;
+	}
+
+	/// <summary>Invokes the static handler field named after the message.</summary>
+	public void Dispatch (JsonData msg)
+	{
 		// Routing relies on the Message enum name matching a MESSAGE_* field name exactly;
 		// renaming either side silently stops that message from reaching its handler.
 		string functionName = ((Message)((int)(msg ["Msg"]))).ToString ();
@@ -204,7 +213,6 @@ public class GameSocketManager
 		} else {
 			Util.LogError ("NO DESCRIPTION FOR ENUM TYPE");
 		}
-		return msg;
 	}
 	#region handlers
 //Opening message from server

@@ -239,6 +239,7 @@ public class Lobby : MonoBehaviour, IDisposable, IReceiver
 		UnityEngine.Object.Destroy(go);
 		// The tween runs from current up to current + diff.
 		chipTweener.SetFinalValue(current + diff, current);
+		GameManager.Instance.GetUser().ChipsCur = current + diff;
 		chipAmoutText = Util.GetAbbreviatedValueForAmount(current + diff);
 		GameManager.Instance.DailyBonus = 0.0;
 	}

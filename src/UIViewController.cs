@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Panel navigation: one base view under a stack of panels. A stacked view hides the panel below
-/// it; a normal view replaces a normal view on top.
+/// Panel navigation: one base view under a stack of panels. A stacked view is shown over the panel
+/// below it; a normal view replaces a normal view on top and hides any other panel below it.
 /// </summary>
 public class UIViewController : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class UIViewController : MonoBehaviour
 		{
 			if (type == UIType.NormalView && mPanelStack.Peek().mType == UIType.NormalView)
 				mPanelStack.Pop().mPanel.DeactivatePanel();
-			else if (type == UIType.StackedView)
+			else if (type == UIType.NormalView)
 				mPanelStack.Peek().mPanel.DeactivatePanel();
 		}
 		PanelEntry entry = new PanelEntry();

@@ -140,8 +140,7 @@ public class BackgroundTests : IDisposable
 
 		Server.ClockOffset = 86400;
 		Restart();
-		Assert.True(Until(() => Count("logstats mysql.economy amount=") == 1));
-		Assert.Contains(Posts(), p => p.StartsWith("logstats mysql.economy") && p.EndsWith("currency=chips kingdom=daily_bonus"));
+		Assert.True(Until(() => Count("logstats mysql.economy kingdom=daily_bonus amount=2000") == 1));
 		Assert.Equal(2, Count("logstats mysql.dau"));
 		Assert.Equal(1, Count("logstatsbasic mysql.install"));
 	}
@@ -274,8 +273,9 @@ public class BackgroundTests : IDisposable
 		Assert.True(Until(() => avatar.mainTexture != null));
 		Assert.Equal(1, avatar.mainTexture.width);
 		Commands.Run("click profile");
-		UIRemoteImage profilePic = null;
-		Assert.True(Until(() => (profilePic = UnityEngine.Object.FindObjectOfType<UIRemoteImage>()) != null && profilePic.mTexture.mainTexture != null));
+		Assert.True(Until(() => Commands.Find("profileContainer/pic") != null));
+		UIRemoteImage profilePic = Commands.Find("profileContainer/pic").GetComponent<UIRemoteImage>();
+		Assert.True(Until(() => profilePic.mTexture.mainTexture != null));
 		Assert.Same(CommonBehavior.textureCache[url], profilePic.mTexture.mainTexture);
 		lock (Server.Lock) {
 			Assert.Equal(1, Server.Gets.Count(g => url.EndsWith("/" + g)));
@@ -310,6 +310,7 @@ public class BackgroundTests : IDisposable
 		Assert.NotNull(SoundManager.Instance.PlaySound("sfx/LevelUp"));
 
 		Commands.Run("click Settings/Close_Button");
+		EngineHost.RunFrames(1);
 		Commands.Run("click music_button");
 		Commands.Run("click sound_button");
 		Assert.False(music.isPlaying);
@@ -319,8 +320,29 @@ public class BackgroundTests : IDisposable
 		Assert.Null(SoundManager.Instance.PlaySound("sfx/LevelUp"));
 
 		Commands.Run("click Settings/Close_Button");
+		EngineHost.RunFrames(1);
 		Commands.Run("click music_button");
 		Assert.True(SoundManager.Instance.musicSrc.isPlaying);
+	}
+
+	[Fact]
+	public void ALevelRaisedOnTheServerIsCelebratedAtTheNextLobbyUserUpdate()
+	{
+		Begin("enable_lottery=true", "enable_lottery_icon=true");
+		Facebook.Unity.FB.LogInWithReadPermissions();
+		ToLobby();
+		Assert.True(Until(() => Commands.Find("claim_ticket") != null && Commands.Find("claim_ticket").GetComponent<UIButton>().isEnabled));
+		lock (Server.Lock) {
+			// Ten hands played: the server's level rule (one level per ten hands).
+			MyRecord().HandsPlayed = 10;
+			MyRecord().Level = 2;
+		}
+		Commands.Run("click claim_ticket");
+		Assert.True(Until(() => StartTests.Label("BottomBanner/bottomBanner(Clone)/msg") == "Congratulations, you just reached level 2!"));
+		Assert.NotNull(Commands.Find("levelUpFX(Clone)"));
+		Assert.True(Until(() => StartTests.Label("levelText") == "Level 2", 3));
+		Assert.False(GameManager.Instance.PlayerLevelledUp);
+		Assert.True(Count("logstats mysql.count counter=game_stats kingdom=level") > 0);
 	}
 
 	[Fact]
@@ -362,6 +384,7 @@ public class BackgroundTests : IDisposable
 		Assert.False(Commands.Run("back"));
 		EngineHost.ApplicationQuit();
 		EngineHost.RunFrames(1);
-		Assert.Equal(0, Count("logstats"));
+		Assert.Equal(1, Count("logstatsbasic mysql.install"));
+		Assert.Equal(0, Count("logstats "));
 	}
 }

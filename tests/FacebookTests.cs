@@ -32,11 +32,13 @@ public class FacebookTests : IDisposable
 	{
 		Harness.Begin();
 		Harness.StartServer();
+		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/fbh/test.log", l + "\n");//DEBUG
 		EngineHost.ClockSpeed = 3;
 		if (facebook) {
 			FB.LogInWithReadPermissions();
 		}
 		StartTests.StartToLobby();
+		Assert.True(Until(LobbyTakesClicks));
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
 		}
@@ -50,6 +52,14 @@ public class FacebookTests : IDisposable
 		EngineHost.Reset();
 		EngineHost.DataPath = data;
 		StartTests.StartToLobby();
+		Assert.True(Until(LobbyTakesClicks));
+	}
+
+	/// <summary>The lobby's buttons listen once its input is enabled.</summary>
+	static bool LobbyTakesClicks()
+	{
+		GameObject fb = Commands.Find("chips");
+		return fb != null && fb.GetComponent<UIEventListener>() != null;
 	}
 
 	static UserRecord Me()
@@ -71,10 +81,16 @@ public class FacebookTests : IDisposable
 		Commands.Run(command);
 	}
 
-	/// <summary>A tap on that object once it shows.</summary>
+	/// <summary>A tap on that object once it shows and listens.</summary>
 	static void Click(string name)
 	{
-		Assert.True(Until(() => Commands.Find(name) != null), name);
+		Assert.True(Until(delegate {
+			GameObject go = Commands.Find(name);
+			UIEventListener l = go != null ? go.GetComponent<UIEventListener>() : null;
+			UIButton b = go != null ? go.GetComponent<UIButton>() : null;
+			Collider c = go != null ? go.GetComponent<Collider>() : null;
+			return ((l != null && l.onClick != null) || (b != null && b.onClick.Count > 0)) && (b == null || b.isEnabled) && (c == null || c.enabled);
+		}), name);
 		Run("click " + name);
 	}
 
@@ -102,6 +118,7 @@ public class FacebookTests : IDisposable
 		UserRecord guest = Start();
 		Click("FaceBook_LoginButton");
 		Assert.True(Until(InFacebookLobby));
+		Assert.True(Until(LobbyTakesClicks));
 		Assert.Same(guest, Me());
 		return guest;
 	}
@@ -118,8 +135,8 @@ public class FacebookTests : IDisposable
 		Run("call Lobby InstantPlay");
 		Assert.True(Until(Seated));
 		Assert.True(Until(delegate {
-			PlayerOther empty = GameManager.Instance.GetGame().GetComponentsInChildren<PlayerOther>()
-				.FirstOrDefault(p => p.name.StartsWith("player_other") && string.IsNullOrEmpty(p.uid));
+			GameObject empty = new int[] { 1, 2, 3, 4 }.Select(i => Commands.Find("player_other" + i))
+				.FirstOrDefault(go => go != null && string.IsNullOrEmpty(go.GetComponent<PlayerOther>().uid));
 			if (empty != null) {
 				Run("click " + empty.name);
 			}
@@ -215,7 +232,7 @@ public class FacebookTests : IDisposable
 		Click("back_btn");
 		Click("exit_to_lobby");
 		Click("yes_btn");
-		Assert.True(Until(() => Commands.Find("hardgateBehavior(Clone)") != null));
+		Assert.True(Until(() => !string.IsNullOrEmpty(Label("hardgateBehavior(Clone)/message"))));
 		Assert.Equal("Connect to Facebook And Get 2,000 Chips As Bonus!", Label("hardgateBehavior(Clone)/message"));
 		Click("login_btn");
 		Assert.True(Until(InFacebookLobby));
@@ -230,7 +247,7 @@ public class FacebookTests : IDisposable
 		InvitationManager.Instance.Enqueue(new InviteMsg { inviterId = "100009", gid = "p1", pgame = true, gType = "instant" });
 		GameManager.Instance.HasPendingInvite = InviteState.INVITE_MIGRATION_WAIT;
 		PrivateGameManager.Instance.TriggerFBHardgateDialog();
-		Assert.True(Until(() => Commands.Find("hardgateBehavior(Clone)") != null));
+		Assert.True(Until(() => !string.IsNullOrEmpty(Label("hardgateBehavior(Clone)/message"))));
 		Assert.Equal("You Need To Login To Facebook To Play On A Private Table", Label("hardgateBehavior(Clone)/message"));
 		Click("reject_btn");
 		EngineHost.RunFrames(1);
@@ -277,6 +294,7 @@ public class FacebookTests : IDisposable
 		lock (Server.Lock) {
 			me.FbCooldowns["tokB"] = Server.Now + 3600;
 		}
+		Click("Settings/Close_Button");
 		Click("logo");
 		Click("FB_Button");
 		Assert.True(Until(InFacebookLobby));

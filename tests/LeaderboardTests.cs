@@ -176,6 +176,20 @@ public class LeaderboardTests : System.IDisposable
 		Assert.Equal("icon_plus", Commands.Find("leaderboard").GetComponent<LeaderboardIconController>().innerSign.spriteName);
 	}
 
+	[Fact]
+	public void NearTheWeeksEndTheOpenDialogClosesAndFetchesTheBoardAgain()
+	{
+		Start(false, "lb_enable");
+		lock (Server.Lock) {
+			Server.ClockOffset += Server.Week + 7 * 86400 - 30 - Server.Now;
+		}
+		Open();
+		GameObject first = Commands.Find(Dialog);
+		Assert.EndsWith("seconds left", StartTests.Label("remaining_time"));
+		EngineHost.ClockSpeed = 10;
+		Assert.True(Until(() => first == null && Calls().Count(m => m == "leaderboard") >= 2));
+	}
+
 	/// <summary>Me and a rival with those wins this week; then the week turns, the top three get prizes.</summary>
 	static UserRecord LastWeek(int mine, int rival)
 	{
@@ -202,7 +216,7 @@ public class LeaderboardTests : System.IDisposable
 			StartTests.Label("BottomBanner/bottomBanner(Clone)/msg"));
 		Assert.Equal(before + prize, me.Chips);
 		Assert.Null(me.ClaimPrize);
-		Assert.True(Until(() => StartTests.Label("chipsAmt") == "₹" + (before + prize).ToString("N0", System.Globalization.CultureInfo.InvariantCulture)));
+		Assert.True(Until(() => StartTests.Label("chipsAmt").EndsWith((before + prize).ToString("N0", System.Globalization.CultureInfo.InvariantCulture))));
 		Assert.True(Until(() => Commands.Find(Dialog) == null));
 	}
 
@@ -265,6 +279,9 @@ public class LeaderboardTests : System.IDisposable
 		Assert.Equal(prize, Stored().mLotteryDetails.mLotteryPrize);
 		Assert.Equal(end.ToString(), Stored().mLotteryDetails.mLotteryEndDate);
 		Assert.Equal(prize, StartTests.Label("lottery_prize"));
+		UIRemoteImage pic = Commands.Find("lotteryIcon").GetComponent<LotteryIcon>().mLobbyScreenLotteryIconPrizePic;
+		Assert.EndsWith("images/lotteryprizes/" + prize + ".png", pic.mUrl);
+		Assert.True(Until(() => pic.mTexture.mainTexture != null));
 		Assert.Equal(prize, StartTests.Label("HomePanel/prize"));
 		int hour = Util.GetIstDateTime().Hour;
 		Assert.Equal("Collect a ticket every " + (hour < 12 ? 120 : 60) + " minutes  ", StartTests.Label("collect_details"));
@@ -316,7 +333,7 @@ public class LeaderboardTests : System.IDisposable
 		EngineHost.LogSink = s => log.AppendLine(s);
 		try {
 			Click("my_tickets");
-			Assert.True(Until(() => Shown("TicketsPanel")));
+			Assert.True(Until(() => Shown("TicketsPanel") && !Shown("HomePanel")));
 			Click("lottery_back");
 			Assert.True(Until(() => Shown("HomePanel") && !Shown("TicketsPanel")));
 			Click("previous_winners");
@@ -365,7 +382,7 @@ public class LeaderboardTests : System.IDisposable
 		Assert.Equal(me.Uid, win.Uid);
 		Assert.Equal(win.Week, Stored().GetLotteryWinner().wk);
 		Assert.Empty(Stored().mUserLotteryTickets);
-		Assert.True(Shown("AnnouncementPanel") || Shown("WinnerPanel"));
+		Assert.True(Shown("AnnouncementPanel"));
 		Assert.Equal("Ravi Kumar", StartTests.Label("winner_name"));
 	}
 

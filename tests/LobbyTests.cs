@@ -47,13 +47,20 @@ public class LobbyTests : IDisposable
 		}
 	}
 
+	/// <summary>Runs the program to the lobby and until its buttons take taps (LobbySceneBtnBehavior.delayInput).</summary>
+	static void Enter()
+	{
+		StartTests.StartToLobby();
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("profile").GetComponent<UIEventListener>() != null, 5));
+	}
+
 	/// <summary>The program started again on the same device.</summary>
 	void Restart()
 	{
 		EngineHost.Reset();
 		EngineHost.DataPath = data;
 		NewProcess();
-		StartTests.StartToLobby();
+		Enter();
 	}
 
 	List<Post> Sent(string method)
@@ -113,7 +120,7 @@ public class LobbyTests : IDisposable
 	public void EnteringTheLobbyShowsBalanceLevelAvatarOnlineCountAndLabels()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		Assert.Equal("Level 1", Label("levelText"));
 		Assert.Equal("₹10,000", Label("chipsAmt"));
 		Assert.InRange(int.Parse(Label("onlineTextCentre").Replace(" Players online!", "")), 40000, 74999);
@@ -134,7 +141,7 @@ public class LobbyTests : IDisposable
 	public void ANewDayPaysTheDailyBonusOnceWithABannerAndTheChipsCountingUp()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		lock (Server.Lock) {
 			Server.ClockOffset = 86400;
 		}
@@ -163,7 +170,7 @@ public class LobbyTests : IDisposable
 		lock (Server.Lock) {
 			Server.Flags["motd_show"] = true;
 		}
-		StartTests.StartToLobby();
+		Enter();
 		Assert.Equal("Welcome to the table!", Label("motdFlowDialog(Clone)/motdMessage"));
 		Run("click accept_btn");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("motdFlowDialog(Clone)") == null, 5));
@@ -179,7 +186,7 @@ public class LobbyTests : IDisposable
 	public void LowChipsOnALaterLobbyEntryAnimateTheShopButtonWithABanner()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		lock (Server.Lock) {
 			Me().Chips = 3000;
 		}
@@ -203,7 +210,7 @@ public class LobbyTests : IDisposable
 	public void RuntimeFlagsAreRefreshedEvery300SecondsAndAppliedOnlyWhenNewer()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		Assert.Equal(1, RuntimeManager.Instance.GetCurrentRuntimeVersion());
 		Assert.Single(Sent("getruntimeflagsver"));
 		lock (Server.Lock) {
@@ -236,7 +243,7 @@ public class LobbyTests : IDisposable
 			Server.ConfigEdits["LevelConfig.csv"] = a;
 			Server.ConfigEdits["IAPConfig_v1.csv"] = iap.Replace("1&2&3&4&5&6&7&8&9&10&11&12&13&14&15&16&17&18&19&20,0,", "1&2&3&4&5&6&7&8&9&10&11&12&13&14&15&16&17&18&19&20,20,");
 		}
-		StartTests.StartToLobby();
+		Enter();
 		string versionA = Server.Md5(a).Substring(0, 8);
 		string fileA = LevelConfigManager.GetFileName("LevelConfig.csv", versionA);
 		Assert.Null(GameManager.Instance.GetLevelData(21));
@@ -271,7 +278,7 @@ public class LobbyTests : IDisposable
 	public void SettingsOpenAndCloseAndKeepTheSwitchesInPreferences()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		EngineHost.RunFrames(0.5f);
 		Assert.False(NGUIHost.Click(Commands.Find("sound_button")));
 		Run("click Settings/Close_Button");
@@ -307,7 +314,7 @@ public class LobbyTests : IDisposable
 	public void TheSupportFormNeedsAnEmailAndFiveWordsThenSendsIt()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		Run("click Settings/Close_Button");
 		Assert.True(EngineHost.RunUntil(() => Settings().IsPanelActive, 3));
 		Run("click cs_button");
@@ -342,7 +349,7 @@ public class LobbyTests : IDisposable
 	public void TheOwnProfileShowsLevelChipsNextLevelAndGameStats()
 	{
 		Begin();
-		StartTests.StartToLobby();
+		Enter();
 		lock (Server.Lock) {
 			UserRecord me = Me();
 			me.HandsWon = 7;
@@ -373,23 +380,25 @@ public class LobbyTests : IDisposable
 	}
 
 	[Fact]
-	public void AProfileLevelMissingFromTheLevelTableIsFetchedWithGetleveldata()
+	public void AServerLevelAboveTheLevelTableIsShownAsTheTopLevelWithoutGetleveldata()
 	{
 		Begin();
 		lock (Server.Lock) {
-			Server.ConfigEdits["LevelConfig.csv"] = LevelsCsv() + "21,200000,2000,256000,2048000,100000,40000,Legend\n";
+			Server.ConfigEdits["LevelConfig.csv"] = LevelsCsv() + "21,200000,2000,256000,2048000,100000,40000,Grandmaster\n";
 		}
-		StartTests.StartToLobby();
+		Enter();
 		lock (Server.Lock) {
 			Me().Level = 21;
 		}
-		// The bundled level table stops at 20 (the new file comes with the first refresh, 300 s on).
+		// The bundled table stops at 20 (the server's newer file comes with the first refresh, 300 s on): the user
+		// object's level is clamped to it, so the own profile never misses its level.
 		Restart();
+		Assert.Equal("Level 20", Label("levelText"));
 		Run("click profile");
 		Assert.True(EngineHost.RunUntil(() => Label("levelTitle") == "Legend", 5));
-		Assert.Equal("21", Sent("getleveldata").Single().Form["level"]);
-		Assert.Equal("Level 21", Label("player_stats_ui(Clone)/level"));
-		Assert.Equal("40,000 Chips", Label("levelDB"));
+		Assert.Equal("Level 20", Label("player_stats_ui(Clone)/level"));
 		Assert.Null(Commands.Find("nextLevelNumber"));
+		EngineHost.RunFrames(0.5f);
+		Assert.Empty(Sent("getleveldata"));
 	}
 }

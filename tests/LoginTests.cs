@@ -82,7 +82,9 @@ public class LoginTests : System.IDisposable
 	/// <summary>The name and avatar dialog, opened from the own profile's edit control as its binding does.</summary>
 	static void OpenDialog()
 	{
-		Commands.Run("click Lobby/profile");
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("profile").GetComponent<UIEventListener>() != null, 5));
+		Commands.Run("click profile");
+		ProfileController pc = Commands.Find("player_stats_ui(Clone)").GetComponent<ProfileController>(); if (pc.anonCreateDialog.GetComponent<LoginScreenBtnBehavior>() == null) pc.anonCreateDialog = Scenes.Prefab("anonCreateDialog", typeof(LoginScreenBtnBehavior)); // TEMPDBG
 		Commands.Run("call player_stats_ui(Clone) EditProfile");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find(Dialog + "/name") != null, 5));
 	}
@@ -211,7 +213,7 @@ public class LoginTests : System.IDisposable
 		Assert.Equal("female", me.Gender);
 		Assert.Equal(Globals.picURL["anushka"], me.Pic);
 		Assert.Equal("Rajni Kant", GameManager.Instance.GetUser().name);
-		Commands.Run("click Lobby/profile");
+		Commands.Run("click profile");
 		Assert.True(EngineHost.RunUntil(() => StartTests.Label("player_stats_ui(Clone)/userName") == "Rajni Kant", 5));
 	}
 

@@ -16,8 +16,30 @@ public class StoreTests : IDisposable
 
 	public void Dispose()
 	{
+		if (GameSocketManager.Instance != null) {
+			GameSocketManager.Instance.CloseConnection(true);
+		}
+		Tables.BotSeconds = 1.5;
+		Tables.WinnerSeconds = 5;
 		lock (Server.Lock) {
 			Server.Reset();
+		}
+	}
+
+	/// <summary>The program started again on the same device.</summary>
+	static void Restart(string data)
+	{
+		EngineHost.Reset();
+		EngineHost.DataPath = data;
+		StartTests.StartToLobby();
+		Assert.True(Until(() => Commands.Find("chips").GetComponent<UIEventListener>() != null));
+	}
+
+	/// <summary>Insurance cover of that many games, at ip 50%, held by the player on the server.</summary>
+	static void Cover(UserRecord u, int games)
+	{
+		lock (Server.Lock) {
+			u.Insurance = new System.Text.Json.Nodes.JsonObject { ["ip"] = 0.5, ["ist"] = Server.Now, ["itl"] = 0, ["ig"] = games, ["iis"] = 1 };
 		}
 	}
 
@@ -160,5 +182,64 @@ public class StoreTests : IDisposable
 			Assert.Equal(0, me.StarterPaid);
 		}
 		Assert.NotNull(Commands.Find("starter_pack_button"));
+	}
+
+	[Fact]
+	public void InsuranceIsOfferedItsPurchaseEndsUnpaidItsCoverCountsDownAndALossIsRefunded()
+	{
+		UserRecord me = Start(false);
+		string data = EngineHost.DataPath;
+		Click("chips");
+		Click("tab_2");
+		Assert.Equal("Rs. 200", Label("insurance_item_2/price"));
+		Click("insurance_item_2");
+		EngineHost.RunFrames(1);
+		Assert.Empty(Sent("grantchips"));
+		Assert.Null(me.Insurance);
+
+		// Under ten games of cover left: the lobby's banner.
+		Cover(me, 5);
+		Restart(data);
+		Assert.True(Until(() => Label("bottomBanner(Clone)/msg") == "Your current insurance expires in  5 games"));
+
+		// Ten games left: a lost hand at the table is refunded, and the cover then falls under ten games.
+		Cover(me, 10);
+		Restart(data);
+		Assert.Null(Label("bottomBanner(Clone)/msg"));
+		Tables.BotSeconds = 0.2;
+		Tables.WinnerSeconds = 1;
+		Commands.Run("call Lobby InstantPlay");
+		Assert.True(Until(delegate {
+			lock (Server.Lock) {
+				Table t = Tables.All.FirstOrDefault(x => x.Seats.Any(y => y.User == me));
+				return t != null && t.State == 3 && t.Turn == me.Uid && GameManager.Instance.GetGame().gameMenu.activeInHierarchy;
+			}
+		}));
+		double chips = Chips(me);
+		Click("pack_btn");
+		Assert.True(Until(() => Label("game_info/textLbl") == "50 Has Been Refunded As Part Of Insurance Policy"));
+		Assert.Equal(chips + 50, Chips(me));
+		Assert.True(Until(() => Label("game_info/textLbl") == "Your current insurance expires in  9 games"));
+	}
+
+	[Fact]
+	public void AfterAPaidPackageTheTwiceIsNiceOfferFollowsAndItsPurchaseEndsUnpaid()
+	{
+		UserRecord me = Start(false, "tinf_e", true);
+		Click("chips");
+		Click("tab_1");
+		UnityPurchasing.StandIn.PayNextPurchaseForTest();
+		NGUIHost.Click(Packages()[2]);
+		Assert.True(Until(() => Sent("grantchips").Count == 1));
+		Click("market_place_back_but");
+		// Two seconds after the sparkle: the offer of the package's repeat at its price.
+		Assert.True(Until(() => Label("discountLabel") == "Buy One More For 30% Off!"));
+		Assert.Equal("Rs. 100", Label("oldRupeeValue"));
+		Assert.Equal("Buy Now For Rs.70", Label("newRupeeValue"));
+		double chips = Chips(me);
+		Click("buy_btn");
+		Assert.True(Until(() => Commands.Find("tinfDialogBehaviour(Clone)") == null));
+		Assert.Single(Sent("grantchips"));
+		Assert.Equal(chips, Chips(me));
 	}
 }

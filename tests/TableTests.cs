@@ -318,7 +318,7 @@ public class TableTests : IDisposable
 			iWin = Table.Compare(Table.Score(T().Seats.First(x => x.Uid == Me).Cards), Table.Score(others[1].Seat.Cards)) > 0;
 		}
 		others[1].Send(37, Q(others[1].User.Uid));
-		string ravi = G.GetPlayer(others[1].User.Uid).name;
+		string ravi = G.GetPlayer(others[1].User.Uid).gameObject.name;
 		Assert.True(EngineHost.RunUntil(() => Label(ravi + "/banner/text") == "Sideshow Accepted", 10));
 		Assert.True(EngineHost.RunUntil(() => Label((iWin ? "player_me" : ravi) + "/banner/text") == "Sideshow Won", 10));
 	}
@@ -358,7 +358,7 @@ public class TableTests : IDisposable
 	public void TipTheDealer()
 	{
 		Sit();
-		Assert.True(EngineHost.RunUntil(() => Commands.Find("tip_btn") != null && G.dealer.IsIdleActive(), 20));
+		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome Guest1") && Commands.Find("tip_btn") != null && G.dealer.IsIdleActive(), 20));
 		double chips = GameManager.Instance.GetUser().ChipsCur;
 		Run("click tip_btn");
 		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == "Thanks Guest1!", 10));
@@ -376,7 +376,8 @@ public class TableTests : IDisposable
 		Run("type chat_input hello table");
 		Run("click chat_send");
 		Assert.Equal("hello table", Label("player_me/chat_box/text"));
-		Run("wait 2");
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("player_me/chat_box") == null, 10));
+		Assert.True(Logged("Dealer Chat Msg : hello table"));
 		Assert.NotEqual("hello table", Label("dealer_chat(Clone)/text"));
 		Run("click chat_btn");
 		Run("click QC_ID_1");
@@ -385,7 +386,7 @@ public class TableTests : IDisposable
 		others.Add(new Other("Asha"));
 		Assert.True(EngineHost.RunUntil(() => G.GetPlayer(others[0].User.Uid) != null, 10));
 		others[0].Send(32, Q("hi Guest1"));
-		string asha = G.GetPlayer(others[0].User.Uid).name;
+		string asha = G.GetPlayer(others[0].User.Uid).gameObject.name;
 		Assert.True(EngineHost.RunUntil(() => Label(asha + "/chat_box/text") == "hi Guest1", 10));
 		Run("click chat_btn");
 		Assert.Equal(new[] { "hello table", "Play Fast!" }, EngineHost.AllObjects().Where(x => x.name == "chat_row_me(Clone)").Select(x => x.transform.Find("msg").GetComponent<UILabel>().text));
@@ -409,7 +410,7 @@ public class TableTests : IDisposable
 		Sit(false, 1);
 		Other asha = others[0];
 		Assert.True(EngineHost.RunUntil(() => G.GetPlayer(asha.User.Uid) != null, 10));
-		string seat = G.GetPlayer(asha.User.Uid).name;
+		string seat = G.GetPlayer(asha.User.Uid).gameObject.name;
 		Run("click " + seat);
 		Assert.True(EngineHost.RunUntil(() => Label("player_stats_ui(Clone)/userName") == "Asha", 10));
 		Run("click add_friend");

@@ -29,7 +29,9 @@ namespace GameServer
 					else if (w[0] == "user" && w.Length == 3 && Find(w[1]) != null && w[2].Contains("="))
 					{
 						FieldInfo fi = typeof(UserRecord).GetField(w[2].Substring(0, w[2].IndexOf('=')));
-						fi.SetValue(Find(w[1]), Convert.ChangeType(w[2].Substring(w[2].IndexOf('=') + 1), fi.FieldType, CultureInfo.InvariantCulture));
+						string v = w[2].Substring(w[2].IndexOf('=') + 1);
+						// JSON fields (e.g. Insurance={"ip":0.5,...}) take JSON text.
+						fi.SetValue(Find(w[1]), fi.FieldType == typeof(JsonObject) ? JsonNode.Parse(v) : Convert.ChangeType(v, fi.FieldType, CultureInfo.InvariantCulture));
 						Find(w[1]).Touch();
 					}
 					else if (w[0] == "config" && w.Length == 3 && ConfigFiles.ContainsKey(w[1]))

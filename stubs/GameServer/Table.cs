@@ -27,6 +27,8 @@ namespace GameServer
 		public Conn Conn;
 		public int Pos, Ps = 3, Hp, Hw;
 		public List<Card> Cards = new List<Card>();
+		/// <summary>Flexi: the set the next card change deals.</summary>
+		public List<Card> Next;
 		public bool Seen;
 		public double BotChips, Bet, Cl, Cw;
 
@@ -74,12 +76,13 @@ namespace GameServer
 		static int botCount = 0;
 
 		public string Gid, Type, Cid, AdminName, AdminPic, Turn;
-		public bool Private;
+		public bool Private, Jump;
 		public int Level, State = G_WAITING;
 		public double Boot, MaxChaal, PotLimit, Pot, Bea, Tips;
 		public List<Seat> Seats = new List<Seat>();
 		public Card Joker;
 		JsonNode nextSettings;
+		List<Card> deck;
 		Seat asker, asked;
 		int bets, step;
 		Timer timer;
@@ -256,7 +259,7 @@ namespace GameServer
 				Level = (int)D(nextSettings["lvl"]);
 				nextSettings = null;
 			}
-			List<Card> deck = new List<Card>();
+			deck = new List<Card>();
 			for (int suit = 0; suit < 4; suit++)
 				for (int v = 1; v <= 13; v++)
 					deck.Add(new Card { Suit = suit, Value = v });
@@ -271,6 +274,7 @@ namespace GameServer
 				s.Cards.Clear();
 				s.Seen = false;
 				s.Bet = 0;
+				s.Next = null;
 				if (s.Chips < Boot)
 				{
 					s.Ps = WAITING;
@@ -408,6 +412,8 @@ namespace GameServer
 				See(s);
 				c.Send(17, State_(), null);
 			}
+			else if (msg == 59 && Type == "flexi")
+				ChangeCards(s);
 			else if (msg == 14)
 				Pack(s);
 			else if ((msg == 37 || msg == 38) && s == asked)
@@ -487,7 +493,7 @@ namespace GameServer
 				prev.Conn.Send(13, s.Uid, prev.Uid);
 			Inner(13, s.Uid, prev.Uid);
 			if (prev.User == null)
-				After(Tables.BotSeconds, delegate { SideshowAnswer(Score(prev.Cards)[0] >= 1); });
+				After(Tables.BotSeconds, delegate { SideshowAnswer(Rank(prev.Cards)[0] >= 1); });
 			else
 				After(10, delegate { SideshowAnswer(false); });
 		}
@@ -509,7 +515,7 @@ namespace GameServer
 			if (from.Conn != null)
 				from.Conn.Send(37, to.Uid, to.Uid);
 			Inner(37, null, to.Uid, false, from);
-			bool askerWins = Compare(Score(from.Cards), Score(to.Cards)) > 0;
+			bool askerWins = Compare(Rank(from.Cards), Rank(to.Cards)) > 0;
 			Seat winner = askerWins ? from : to, loser = askerWins ? to : from;
 			loser.Ps = PACKED;
 			foreach (Seat s in new Seat[] { from, to }.Where(x => x.Conn != null))
@@ -569,26 +575,33 @@ namespace GameServer
 		{
 			JsonArray all = new JsonArray(act.Select(x => (JsonNode)new JsonObject { ["uid"] = x.Uid, ["cards"] = CardsJson(x.Cards) }).ToArray());
 			Broadcast(40, all, State_());
-			Seat best = act[0];
+			Seat best = act[0], low = act[0];
 			foreach (Seat s in act.Skip(1))
-				if (Compare(Score(s.Cards), Score(best.Cards)) * (Type == "mufli" ? -1 : 1) > 0)
+			{
+				if (Compare(Rank(s.Cards), Rank(best.Cards)) * (Type == "mufli" ? -1 : 1) > 0)
 					best = s;
-			EndHand(best);
+				if (Compare(Rank(s.Cards), Rank(low.Cards)) < 0)
+					low = s;
+			}
+			// High-low: the highest and the lowest hand share the pot.
+			EndHand(best, Type == "highlow" && low != best ? low : null);
 		}
 
-		void EndHand(Seat winner)
+		void EndHand(Seat winner, Seat low = null)
 		{
 			State = G_CLOSING;
 			Turn = null;
 			asker = asked = null;
-			double won = Pot;
+			double won = low == null ? Pot : Pot / 2;
 			winner.Chips += won;
+			if (low != null)
+				low.Chips += won;
 			Pot = 0;
-			string hand = HandNames[Score(winner.Cards)[0]];
+			string hand = Type == "555" ? Diff555(winner.Cards).ToString() : HandNames[Rank(winner.Cards)[0]];
 			Dictionary<Seat, int> ranks = Seats.Where(x => x.Conn != null).ToDictionary(x => x, x => Server.GlobalRank(x.User));
 			foreach (Seat s in Seats.Where(x => x.Cards.Count > 0))
 			{
-				bool win = s == winner;
+				bool win = s == winner || s == low;
 				s.Hp++;
 				s.Cl += s.Bet;
 				if (win)
@@ -599,13 +612,15 @@ namespace GameServer
 				if (s.User != null)
 					Record(s.User, s.Cards, win, s.Bet, won);
 			}
-			JsonObject cc = new JsonObject { ["uid"] = winner.Uid, ["cc"] = winner.Chips };
+			JsonNode cc = new JsonObject { ["uid"] = winner.Uid, ["cc"] = winner.Chips };
+			if (low != null)
+				cc = new JsonArray(cc, new JsonObject { ["uid"] = low.Uid, ["cc"] = low.Chips });
 			foreach (Seat s in Seats.Where(x => x.Conn != null))
-				s.Conn.Send(36, s == winner ? (JsonNode)s.User.ToJson() : hand, cc);
+				s.Conn.Send(36, s == winner || s == low ? (JsonNode)s.User.ToJson() : hand, cc);
 			// Insured players: a game of cover used, a loss refunded (MESSAGE_PLAYER_INSURANCE_UPDATE, XtraData the refund).
 			foreach (Seat s in Seats.Where(x => x.Conn != null && x.Cards.Count > 0))
 			{
-				double refund = Server.Insure(s.User, s == winner ? 0 : s.Bet);
+				double refund = Server.Insure(s.User, s == winner || s == low ? 0 : s.Bet);
 				if (refund > 0)
 					s.Conn.Send(72, s.User.ToJson(), refund);
 			}
@@ -659,6 +674,73 @@ namespace GameServer
 			After(Tables.ClosingSeconds, StartOrWait);
 		}
 
+		// ---- variations ----
+
+		/// <summary>Flexi: the first request of a hand (sent at its start) only draws the next set; a later one, with seen
+		/// cards, pays the charge (ext.fc; into the pot, or to the house with flag flexi_to_house), takes that set and
+		/// draws another. The reply carries the set drawn; the others hear of the change.</summary>
+		void ChangeCards(Seat s)
+		{
+			bool paid = s.Next != null;
+			if (deck.Count < 3 || paid && (!s.Seen || s.Chips < Boot))
+			{
+				s.Conn.Send(60, null, null);
+				return;
+			}
+			if (paid)
+			{
+				if (Server.Flags["flexi_to_house"].ToString() == "true")
+					s.Chips -= Boot;
+				else
+					Take(s, Boot);
+				s.Cards = s.Next;
+			}
+			s.Next = deck.Take(3).ToList();
+			deck.RemoveRange(0, 3);
+			s.Conn.Send(59, CardsJson(s.Next), s.User.ToJson());
+			if (paid)
+				Inner(59, State_(), s.Uid, true, s);
+		}
+
+		bool IsJoker(Card c)
+		{
+			return Type == "ak47" ? c.Value == 1 || c.Value == 13 || c.Value == 4 || c.Value == 7 : Type == "hukam" && Joker != null && c.Value == Joker.Value;
+		}
+
+		/// <summary>A hand's score at this table: a joker (ak47: A, K, 4, 7; hukam: cards of the joker's value) stands for the
+		/// card that makes the best hand; 555: the closer to 555 the better.</summary>
+		public int[] Rank(List<Card> cards)
+		{
+			if (Type == "555")
+				return new int[] { 0, -Diff555(cards) };
+			List<Card> plain = cards.Where(c => !IsJoker(c)).ToList();
+			if (plain.Count == cards.Count)
+				return Score(cards);
+			if (plain.Count < 2)
+				return new int[] { 5, plain.Count == 1 ? plain[0].Rank : 14 };
+			int[] best = null;
+			for (int v = 1; v <= 13; v++)
+				for (int suit = 0; suit < 4; suit++)
+				{
+					int[] sc = Score(plain.Concat(new Card[] { new Card { Suit = suit, Value = v } }).ToList());
+					if (best == null || Compare(sc, best) > 0)
+						best = sc;
+				}
+			return best;
+		}
+
+		/// <summary>555: how far the number the three cards make (in their best order; A is 1, ten and faces 0) is from 555.</summary>
+		public static int Diff555(List<Card> cards)
+		{
+			int[] d = cards.Select(c => c.Value >= 10 ? 0 : c.Value).ToArray();
+			int best = int.MaxValue;
+			for (int i = 0; i < 3; i++)
+				for (int j = 0; j < 3; j++)
+					if (j != i)
+						best = Math.Min(best, Math.Abs(100 * d[i] + 10 * d[j] + d[3 - i - j] - 555));
+			return best;
+		}
+
 		// ---- bots ----
 
 		void BotAct(Seat b)
@@ -667,7 +749,7 @@ namespace GameServer
 				return;
 			if (!b.Seen && (bets >= Seats.Count || rng.Next(3) == 0))
 				See(b);
-			int[] score = Score(b.Cards);
+			int[] score = Rank(b.Cards);
 			int active = ActiveSeats().Count;
 			double min, max;
 			Bounds(b, out min, out max);

@@ -54,7 +54,7 @@ namespace GameServer
 				if (c.User == null)
 					c.Send(1, null, null);
 				else if (method != "createSocket")
-					Join(c, q["gType"], q["gid"], q["boot"], q["lvl"], method == "joinpt", null);
+					Join(c, q["isjump"] == "true" ? "jump" : q["gType"], q["gid"], q["boot"], q["lvl"], method == "joinpt", null);
 			}
 			Task sender = Task.Run(async delegate {
 				await foreach (string s in c.Out.Reader.ReadAllAsync())
@@ -122,11 +122,15 @@ namespace GameServer
 			return n == null ? "" : n.ToString();
 		}
 
-		/// <summary>Seats a player: a named table (invite, private, reconnect), a new private table, or an open one of the type and stake.</summary>
+		/// <summary>Seats a player: a named table (invite, private, reconnect), a new private table, or an open one of the type and stake
+		/// (gType "jump": a no-limit jump table).</summary>
 		static void Join(Conn c, string gType, string gid, string boot, string lvl, bool priv, Table except)
 		{
 			if (string.IsNullOrEmpty(gType))
 				gType = "instant";
+			bool jump = gType == "jump";
+			if (jump)
+				gType = "nolimits";
 			Table t = null;
 			if (!string.IsNullOrEmpty(gid))
 			{
@@ -156,10 +160,10 @@ namespace GameServer
 				if (gType == "nolimits" && !string.IsNullOrEmpty(boot))
 					b = Server.Num(boot);
 				if (!priv)
-					t = All.FirstOrDefault(x => !x.Private && x != except && x.Type == gType && x.Boot == b && x.Seats.Count(s => s.User != null) < 3);
+					t = All.FirstOrDefault(x => !x.Private && x != except && x.Type == gType && x.Jump == jump && x.Boot == b && x.Seats.Count(s => s.User != null) < 3);
 				if (t == null)
 				{
-					t = new Table { Gid = "g" + nextGid++, Type = gType, Boot = b, Bea = b, Private = priv, Level = row.Level, Cid = c.User.Uid,
+					t = new Table { Gid = "g" + nextGid++, Type = gType, Boot = b, Bea = b, Private = priv, Jump = jump, Level = row.Level, Cid = c.User.Uid,
 						AdminName = c.User.Name, AdminPic = c.User.Pic };
 					t.MaxChaal = gType == "nolimits" ? Table.NoLimit : row.MaxChaal * b / row.Boot;
 					t.PotLimit = gType == "nolimits" ? Table.NoLimit : row.PotLimit * b / row.Boot;
@@ -181,7 +185,7 @@ namespace GameServer
 						return;
 					if (t != null)
 						t.Leave(c);
-					Join(c, S(data["gType"]), S(data["gid"]), S(data["boot"]), S(data["lvl"]), data["pvt"] != null && S(data["pvt"]) == "true", null);
+					Join(c, S(data["isjump"]) == "true" ? "jump" : S(data["gType"]), S(data["gid"]), S(data["boot"]), S(data["lvl"]), data["pvt"] != null && S(data["pvt"]) == "true", null);
 					return;
 				case 71: // leave, socket kept
 					if (t != null)
@@ -195,7 +199,7 @@ namespace GameServer
 						return;
 					t.Leave(c);
 					c.Send(66, 0, null);
-					Join(c, t.Type, null, t.Boot.ToString(System.Globalization.CultureInfo.InvariantCulture), null, false, t);
+					Join(c, t.Jump ? "jump" : t.Type, null, t.Boot.ToString(System.Globalization.CultureInfo.InvariantCulture), null, false, t);
 					return;
 			}
 			if (t != null)
