@@ -62,10 +62,8 @@ public static partial class Scenes
 		Child(ui, "BottomBanner");
 		// The three-button layout shows only when CheckLobbyButtonsLimit picks it.
 		lobby.threeBtnContainer.SetActive(false);
-		ChipsButtonBehavior shop = lobby.chipsButton.GetComponent<ChipsButtonBehavior>();
-		if (shop != null) {
-			shop.freeChips.text = "FREE!";
-		}
+		// The shop label's own text (LobbyStore makes the label); ChipsButtonBehavior changes it only to SALE! or BUY!.
+		lobby.chipsButton.GetComponent<ChipsButtonBehavior>().freeChips.text = "FREE!";
 		lobby.mSettingsPanel = LobbySettings(ui);
 	}
 

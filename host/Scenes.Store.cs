@@ -43,13 +43,10 @@ public static partial class Scenes
 	}
 
 	/// <summary>The lobby's shop button (label "SALE!"/"FREE!"/"BUY!") and starter-pack button (blinking title); the
-	/// lobby hears user updates (balance, purchase sparkle); a camera for Camera.main.</summary>
+	/// lobby hears user updates (balance, purchase sparkle).</summary>
 	static void LobbyStore(LobbySceneBtnBehavior lobby)
 	{
 		lobby.gameObject.tag = "UserListener";
-		GameObject cam = Child(lobby.transform, "Lobby Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
 		UILabel free = StoreLabel(lobby.chipsButton.transform, "freeChips", "");
 		free.gameObject.AddComponent<Animation>();
 		lobby.chipsButton.gameObject.AddComponent<ChipsButtonBehavior>().freeChips = free;

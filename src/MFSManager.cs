@@ -187,7 +187,7 @@ public class MFSManager : MonoBehaviour
 				exitController.HideBlackBg ();
 			}
 
-			Dictionary<string, object> dict2 = Json.Deserialize (response.ToString()) as Dictionary<string, object>;
+			Dictionary<string, object> dict2 = Json.Deserialize (response.RawResult) as Dictionary<string, object>;
 
 
 			if (string.IsNullOrEmpty (response.Error) && !dict2.ContainsKey("error") && !dict2.ContainsKey("cancelled") && dict2.ContainsKey("to")) {

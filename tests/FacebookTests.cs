@@ -32,7 +32,6 @@ public class FacebookTests : IDisposable
 	{
 		Harness.Begin();
 		Harness.StartServer();
-		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/fbh/test.log", l + "\n");//DEBUG
 		EngineHost.ClockSpeed = 3;
 		if (facebook) {
 			FB.LogInWithReadPermissions();
@@ -164,7 +163,7 @@ public class FacebookTests : IDisposable
 			fb.Chips = 54321;
 		}
 		UserRecord guest = Start();
-		Click("FaceBook_LoginButton");
+		NGUIHost.Click(Commands.Find("FaceBook_LoginButton"));
 		Assert.Equal("Connecting to FB", Label("LoadingStatus/message"));
 		Assert.True(Until(() => Commands.Find(Choice) != null));
 		Assert.Equal(new string[] { "Ravi Kumar", "3", "₹54,321" },

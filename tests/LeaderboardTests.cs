@@ -339,11 +339,13 @@ public class LeaderboardTests : System.IDisposable
 			Click("previous_winners");
 			Assert.True(Until(() => Shown("WinnersPanel")));
 			Click("lottery_back");
+			Assert.True(Until(() => Shown("HomePanel")));
 			Click("lottery_leaders");
 			Assert.True(Until(() => Shown("LeadersPanel")));
 			Assert.Equal("(YOU)Ravi Kumar", StartTests.Label("Leader : 0/mName"));
 			Assert.Equal("1", StartTests.Label("Leader : 0/mRank"));
 			Click("lottery_back");
+			Assert.True(Until(() => Shown("HomePanel")));
 			Click("terms");
 			Assert.Contains("OpenURL http", log.ToString());
 			Click("lottery_close");

@@ -19,7 +19,6 @@ public class LobbyTests : IDisposable
 	public void Dispose()
 	{
 		EngineHost.LogSink = Console.WriteLine;
-		lock (log) File.WriteAllLines("/tmp/lobby/tl-" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".txt", log.Concat(new string[] { Commands.Show() }));//DEBUG
 		Server.Reset();
 	}
 
@@ -128,9 +127,9 @@ public class LobbyTests : IDisposable
 		Assert.Equal("Get 2,000 Chips!", Label("fbLoginChipAmount"));
 		Assert.Equal("FREE!", Label("chips/freeChips"));
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("Lobby").GetComponent<Lobby>().pic.mainTexture != null, 5));
-		// The variation of the day falls back to "555" (no game_<type> scene), then the forced four-button layout
-		// (limit_lobby_buttons, jump as third variation) shows the no-limit button's name on that button.
-		Assert.Equal("555", GameManager.Instance.GetVariationGameType());
+		// The variation of the day is flag votd when its table scene exists (else vod, else "555"); the forced
+		// four-button layout (limit_lobby_buttons, jump as third variation) then shows the no-limit name on that button.
+		Assert.Equal(Application.CanStreamedLevelBeLoaded("game_ak47") ? "ak47" : "555", GameManager.Instance.GetVariationGameType());
 		Assert.Equal("NO LIMIT", Label("vowText"));
 		Assert.Null(Commands.Find("threeBtnContainer"));
 		Assert.Null(Label("bottomBanner(Clone)/msg"));

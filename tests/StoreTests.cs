@@ -242,4 +242,88 @@ public class StoreTests : IDisposable
 		Assert.Single(Sent("grantchips"));
 		Assert.Equal(chips, Chips(me));
 	}
+
+	static Game G { get { return GameManager.Instance.GetGame(); } }
+
+	/// <summary>From the table back to the lobby: the HUD's back button, "exit to lobby", then yes.</summary>
+	static void LeaveTable()
+	{
+		Assert.True(Until(() => G != null && G.playerMe.seatPos > 0));
+		Click("back_btn");
+		Click("exit_to_lobby");
+		Click("yes_btn");
+	}
+
+	[Fact]
+	public void RatingTheAppPaysItsBonusWhichTheLobbyAnnouncesOnReturn()
+	{
+		UserRecord me = Start(false, "rate_us", true);
+		// The offer comes from the second session on, when the player leaves a table.
+		Restart(EngineHost.DataPath);
+		Commands.Run("call Lobby InstantPlay");
+		LeaveTable();
+		Assert.True(Until(() => Label("rateUsFlowDialog(Clone)/msg") == "Enjoying the game? Rate us and get 2,000 chips!"));
+		double chips = Chips(me);
+		Click("sure_btn");
+		Assert.True(Until(() => Commands.Find("rateUsFlowDialog(Clone)") == null));
+		Assert.Equal(chips + 2000, Chips(me));
+		// Back from the store page (the app was in the background): the bonus banner.
+		Commands.Run("pause");
+		Commands.Run("resume");
+		Assert.True(Until(() => Label("bottomBanner(Clone)/msg") == "Thanks for rating Real Teen Patti. We have added  2,000 chips to your balance"));
+	}
+
+	[Fact]
+	public void TheFirstTimeQuestionFollowsTheTutorialTable()
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		EngineHost.ClockSpeed = 3;
+		lock (Server.Lock) {
+			Server.Reset();
+			Server.Flags["show_ftue"] = true;
+		}
+		Scenes.Register();
+		Scenes.Start();
+		// A new player is taken to a table first; the question waits for the lobby.
+		LeaveTable();
+		Assert.True(Until(() => Label("ftueDialog(Clone)/question") == "Do you know how to play the game?"));
+		Click("no_btn");
+		EngineHost.Frame();
+		Assert.Null(Commands.Find("ftueDialog(Clone)"));
+		Assert.False(GameManager.Instance.displayFtueDialog);
+	}
+
+	[Fact]
+	public void FacebookFriendsInvitedFromTheFreeChipsTabEarnTheDailyInviteChips()
+	{
+		UserRecord me = Start(true, "earning_activity", "active_video");
+		Assert.True(Until(() => MFSManager.Instance.fbInviteFriendsListLoadComplete && MFSManager.Instance.invitableFriends.Count == 7));
+		double chips = Chips(me), daily = Server.LevelOf(me.Level).InviteChips;
+		Click("chips");
+		Click("tab_4");
+		// Five of the seven friends get the app request, then (two seconds after the banner) the other two.
+		Assert.True(Until(() => Label("chipsAddedLabel") == Util.GetAbbreviatedValueForAmount(5 * daily / 7, 5, false, true) + " chips has been added to your balance."));
+		Assert.Equal(5, Sent("setfbinvitescooldown")[0].Form["tokens"].Split(new string[] { "###" }, StringSplitOptions.None).Length);
+		Assert.True(Until(() => Sent("grantchips").Count == 2 && Chips(me) > chips + daily - 1));
+		Assert.Equal(7, MFSManager.Instance.invitableFriends.Count - MFSManager.Instance.GetValidInvitableFriendsCount());
+	}
+
+	[Fact]
+	public void TheServerRefusesAStoreGrantThatMatchesNoPackageAndAPaidStarterPackIsNoLongerOffered()
+	{
+		UserRecord me = Start(false);
+		lock (Server.Lock) {
+			Dictionary<string, string> form = new Dictionary<string, string> { { "uid", me.Uid }, { "chips", "12345" }, { "isPurchase", "true" } };
+			Assert.Equal(44, (int)Server.Call("grantchips", form)["Msg"]);
+			Assert.Equal(10000, me.Chips);
+			me.StarterPaid = Server.Now;
+		}
+		Restart(EngineHost.DataPath);
+		Click("chips");
+		Assert.True(Until(() => Commands.Find(Market) != null));
+		Assert.Null(Commands.Find("starter_pack_button"));
+		Assert.Equal("Insurance", Label("twoTabContainer/tab_2/tabName"));
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
+	}
 }

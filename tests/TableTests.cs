@@ -135,6 +135,7 @@ public class TableTests : IDisposable
 	/// <summary>Runs the table until `until` holds; the others act by `act` on their turns.</summary>
 	void Drive(Action<Other> act, Func<bool> until, float seconds = 30)
 	{
+		string acted = null;
 		Assert.True(EngineHost.RunUntil(delegate {
 			Table t = T();
 			string turn;
@@ -142,9 +143,12 @@ public class TableTests : IDisposable
 				turn = t != null && t.State == 3 ? t.Turn : null;
 			}
 			Other o = others.FirstOrDefault(x => x.User.Uid == turn);
-			if (o != null) {
+			if (o != null && turn != acted) {
 				act(o);
-				SpinWait.SpinUntil(delegate { lock (Server.Lock) { return t.Turn != turn; } }, 2000);
+				acted = turn;
+				SpinWait.SpinUntil(delegate { lock (Server.Lock) { return t.Turn != turn; } }, 1000);
+			} else if (turn != acted) {
+				acted = null;
 			}
 			return until();
 		}, seconds));
@@ -351,6 +355,8 @@ public class TableTests : IDisposable
 		Run("click chaal_btn");
 		Run("click same");
 		Drive(play, () => asked == 2 && Shown("Sideshow request from Asha?"));
+		EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15);
+		for (int i = 0; i < 20; i++) { Run("show"); Run("wait 0.3"); }
 		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15));
 	}
 

@@ -30,8 +30,9 @@ namespace GameServer
 					{
 						FieldInfo fi = typeof(UserRecord).GetField(w[2].Substring(0, w[2].IndexOf('=')));
 						string v = w[2].Substring(w[2].IndexOf('=') + 1);
-						// JSON fields (e.g. Insurance={"ip":0.5,...}) take JSON text.
-						fi.SetValue(Find(w[1]), fi.FieldType == typeof(JsonObject) ? JsonNode.Parse(v) : Convert.ChangeType(v, fi.FieldType, CultureInfo.InvariantCulture));
+						// JSON fields (e.g. Insurance={"ip":0.5,...}, Friends=["100002"], FbCooldowns={"tok":1900000000}) take JSON text.
+						fi.SetValue(Find(w[1]), fi.FieldType == typeof(JsonObject) ? JsonNode.Parse(v) : v.StartsWith("[") || v.StartsWith("{")
+							? JsonSerializer.Deserialize(v, fi.FieldType) : Convert.ChangeType(v, fi.FieldType, CultureInfo.InvariantCulture));
 						Find(w[1]).Touch();
 					}
 					else if (w[0] == "config" && w.Length == 3 && ConfigFiles.ContainsKey(w[1]))

@@ -771,8 +771,8 @@ namespace GameServer
 		/// <summary>Comparable score: category (0 high card … 5 trail) then ranks; four cards: the best three.</summary>
 		public static int[] Score(List<Card> cards)
 		{
-			if (cards.Count == 1)
-				return new int[] { 0, cards[0].Rank };
+			if (cards.Count == 1) // one card: a tie goes to the higher suit
+				return new int[] { 0, cards[0].Rank, cards[0].Suit };
 			if (cards.Count > 3)
 			{
 				int[] best = null;

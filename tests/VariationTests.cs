@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using SCard = GameServer.Card;
+
+// The variation tables from the program's start: a game_<type> scene opened as a scene (host `load`), and the no-limit
+// and jump tables from the lobby's boot dialog. The other player is a plain socket the test acts through, or bots.
+public class VariationTests : IDisposable
+{
+	/// <summary>Another player at the table: a plain socket; it keeps what it receives.</summary>
+	class Other
+	{
+		public UserRecord User;
+		readonly ClientWebSocket ws = new ClientWebSocket();
+		public readonly List<string> Got = new List<string>();
+
+		public Other(string type)
+		{
+			lock (Server.Lock) {
+				User = Server.CreateUser(0, "", "Asha", "", null);
+			}
+			ws.ConnectAsync(new Uri("ws://localhost:8080/join?gType=" + type + "&uid=" + User.Uid), CancellationToken.None).Wait();
+			Thread t = new Thread(delegate() {
+				byte[] b = new byte[1 << 16];
+				try {
+					while (true) {
+						WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(b), CancellationToken.None).Result;
+						lock (Got) {
+							Got.Add(Encoding.UTF8.GetString(b, 0, r.Count));
+						}
+					}
+				} catch (Exception) {
+				}
+			});
+			t.IsBackground = true;
+			t.Start();
+		}
+
+		/// <summary>A blind of the lowest stake the table allows now.</summary>
+		public void Blind()
+		{
+			double min, max;
+			lock (Server.Lock) {
+				T().Bounds(T().Seats.First(s => s.User == User), out min, out max);
+			}
+			string json = "{\"Msg\":16,\"Data\":" + min.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"XtraData\":\"" + User.Uid + "\"}";
+			ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(json)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+		}
+
+		public void Close()
+		{
+			ws.Abort();
+		}
+	}
+
+	Other other;
+	readonly List<string> log = new List<string>();
+
+	public void Dispose()
+	{
+		if (other != null) {
+			other.Close();
+		}
+		GameSocketManager.Instance.CloseConnection(true);
+		EngineHost.LogSink = Console.WriteLine;
+		Tables.BotSeats = 3;
+		Tables.BotSeconds = 1.5;
+	}
+
+	static string Me { get { return GameManager.Instance.GetUser().uid; } }
+
+	static Game G { get { return GameManager.Instance.GetGame(); } }
+
+	static Table T()
+	{
+		lock (Server.Lock) {
+			return Tables.All.FirstOrDefault(t => t.Seats.Any(s => s.Uid == Me));
+		}
+	}
+
+	static Seat MySeat()
+	{
+		lock (Server.Lock) {
+			return T().Seats.First(s => s.Uid == Me);
+		}
+	}
+
+	static string Label(string name)
+	{
+		return StartTests.Label(name);
+	}
+
+	static void Run(string command)
+	{
+		Commands.Run(command);
+	}
+
+	/// <summary>From the program's start to the lobby, the log kept; bots fill the tables up to `bots` + 1 seats.</summary>
+	void ToLobby(int bots)
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		EngineHost.LogSink = delegate(string line) {
+			lock (log) {
+				log.Add(line);
+			}
+		};
+		EngineHost.ClockSpeed = 3;
+		Tables.BotSeats = bots == 0 ? 0 : bots + 1;
+		Tables.BotSeconds = 0.5;
+		StartTests.StartToLobby();
+	}
+
+	/// <summary>The variation's scene opened from the lobby, the own seat taken; another player (a socket) joins.</summary>
+	void Sit(string type)
+	{
+		ToLobby(0);
+		Run("load game_" + type);
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Assert.Equal(type, T().Type);
+		other = new Other(type);
+	}
+
+	/// <summary>Until it is the player's turn with the action buttons up; the other plays the lowest blind on its turns.</summary>
+	void UntilMyTurn()
+	{
+		Assert.True(EngineHost.RunUntil(delegate {
+			Table t = T();
+			string turn;
+			lock (Server.Lock) {
+				turn = t.State == 3 ? t.Turn : null;
+			}
+			if (turn == other.User.Uid) {
+				other.Blind();
+				SpinWait.SpinUntil(delegate { lock (Server.Lock) { return t.Turn != turn; } }, 2000);
+			}
+			return turn == Me && G.gameMenu.activeInHierarchy;
+		}, 30));
+	}
+
+	int Logged(string line)
+	{
+		lock (log) {
+			return log.Count(l => l == line);
+		}
+	}
+
+	static Cards MyCards()
+	{
+		return G.playerMe.cards.GetComponent<Cards>();
+	}
+
+	static uint[] Values(List<SCard> cards)
+	{
+		return cards.Select(c => (uint)c.Value).ToArray();
+	}
+
+	static uint[] Shown(Cards c)
+	{
+		return new Card[] { c.card1, c.card2, c.card3, c.card4 }.Where(x => x != null).Select(x => x.cardValue).ToArray();
+	}
+
+	/// <summary>The last message of that number the server sent the player.</summary>
+	static JsonNode Sent(int msg)
+	{
+		lock (Server.Lock) {
+			string m = Tables.Conns.First(c => c.User != null && c.User.Uid == Me).Sent.LastOrDefault(x => x.StartsWith("{\"Msg\":" + msg + ","));
+			return m == null ? null : JsonNode.Parse(m);
+		}
+	}
+
+	[Theory]
+	[InlineData("ak47", "Ace, King, 4 and 7 are Jokers", 3)]
+	[InlineData("555", "The player with cards closest to 555 wins", 3)]
+	[InlineData("allblind", "No chaal only blind!", 3)]
+	[InlineData("flexi", "You can pay 100 chips to change your cards.", 3)]
+	[InlineData("fourcard", "The best of 3 cards is considered for winning hand!", 4)]
+	[InlineData("highlow", "Pot split equally between highest and lowest cards", 3)]
+	[InlineData("hukam", "Community card is joker for all.", 3)]
+	[InlineData("allopen", "You can see everyones cards, except yours!", 3)]
+	[InlineData("mufli", "Welcome to Mufli! Lowest Hand Wins", 3)]
+	[InlineData("onecard", "Highest Card Wins, In Case Of Tie Highest Suit Wins", 1)]
+	public void EveryVariationPlaysAHandToItsWinner(string type, string welcome, int cards)
+	{
+		Sit(type);
+		UntilMyTurn();
+		Assert.Equal(cards, MySeat().Cards.Count);
+		// The cards on screen: the own ones (flexi draws them at a change), on all-open the other's instead.
+		if (type == "allopen") {
+			lock (Server.Lock) {
+				Assert.Equal(Values(T().Seats.First(s => s.User == other.User).Cards), Shown(G.GetPlayer(other.User.Uid).cards.GetComponent<Cards>()));
+			}
+		} else if (type != "flexi") {
+			Assert.Equal(Values(MySeat().Cards), Shown(MyCards()));
+		}
+		// A blind is taken from the chips and added to the pot once.
+		double chips = GameManager.Instance.GetUser().ChipsCur, bet = MySeat().Bet;
+		Run("click blind_btn");
+		Run("click same");
+		Assert.True(EngineHost.RunUntil(() => MySeat().Bet > bet, 10));
+		EngineHost.RunFrames(1.5f);
+		Assert.Equal(MySeat().Chips, GameManager.Instance.GetUser().ChipsCur);
+		Assert.Equal("₹" + T().Pot.ToString("N0"), Label("PotAmountText"));
+		UntilMyTurn();
+		Run("click show_btn");
+		// The winner the server declared: two on high-low, else the player or the other with the hand.
+		Assert.True(EngineHost.RunUntil(() => Sent(36) != null, 10));
+		JsonNode won = Sent(36);
+		string asha = G.GetPlayer(other.User.Uid).Name;
+		if (type == "highlow") {
+			string[] names = won["XtraData"].AsArray().Select(w => G.GetPlayer(w["uid"].ToString()).Name).ToArray();
+			Assert.True(EngineHost.RunUntil(() => Label("info_box/text") == names[0] + " and " + names[1] + " have won the hand.", 15));
+		} else if (won["XtraData"]["uid"].ToString() == Me) {
+			Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "WINNER", 15));
+		} else {
+			string text = type == "555" ? asha + " won with a difference of " + won["Data"] : asha + " won with a ";
+			Assert.True(EngineHost.RunUntil(() => Label("info_box/text") != null && Label("info_box/text").StartsWith(text), 15));
+		}
+		Assert.Equal(1, Logged("Dealer Chat Msg : " + welcome));
+	}
+
+	[Theory]
+	[InlineData("ak47")]
+	[InlineData("hukam")]
+	public void JokersAreDrawnAsJokers(string type)
+	{
+		Sit(type);
+		UntilMyTurn();
+		Func<uint, bool> joker;
+		string pattern;
+		if (type == "hukam") {
+			uint value = (uint)T().Joker.Value;
+			joker = v => v == value;
+			Assert.Equal((long)value, (long)G.JokerCard.Value);
+			// The community joker slides onto the table.
+			Assert.True(EngineHost.RunUntil(() => Commands.Find("hukam_table") != null, 10));
+			Assert.Equal(Util.GetSpriteForSuitValueFromNguiAtlas(value), Commands.Find("hukam_table/value").GetComponent<UISprite>().spriteName);
+			pattern = ((GameHukam)G).CardValues;
+		} else {
+			joker = v => v == 1 || v == 13 || v == 4 || v == 7;
+			pattern = ((GameAk47)G).CardValues;
+		}
+		Cards c = MyCards();
+		uint[] mine = Values(MySeat().Cards);
+		Assert.Equal(string.Concat(mine.Select(v => joker(v) ? "J" : "X")), pattern);
+		Card[] shown = { c.card1, c.card2, c.card3 };
+		for (int i = 0; i < 3; i++) {
+			Assert.Equal(joker(mine[i]), shown[i].suitGo.spriteName == "suit_joker");
+		}
+	}
+
+	[Fact]
+	public void FlexiChangesTheCardsForTheCharge()
+	{
+		Sit("flexi");
+		UntilMyTurn();
+		Run("click player_me/cards");
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("change_btn") != null, 10));
+		double chips = GameManager.Instance.GetUser().ChipsCur, pot = T().Pot;
+		List<SCard> next;
+		lock (Server.Lock) {
+			next = MySeat().Next;
+		}
+		Run("click change_btn");
+		// The set drawn at the hand's start is dealt, for the charge (into the pot); the other hears of it.
+		Assert.True(EngineHost.RunUntil(() => Shown(MyCards()).SequenceEqual(Values(next)), 10));
+		Assert.Same(next, MySeat().Cards);
+		Assert.Equal(chips - 100, GameManager.Instance.GetUser().ChipsCur);
+		Assert.Equal(pot + 100, T().Pot);
+		lock (other.Got) {
+			Assert.Contains(other.Got, m => m.StartsWith("{\"Msg\":28,") && m.Contains("\"XtraData\":{\"Msg\":59,\"Data\":{") && m.Contains(Me));
+		}
+	}
+
+	[Fact]
+	public void FlexiChangeWithoutTheChipsOpensTheStore()
+	{
+		ToLobby(0);
+		lock (Server.Lock) {
+			Server.Users[Me].Chips = 150;
+		}
+		Run("load game_flexi");
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		other = new Other("flexi");
+		UntilMyTurn();
+		Run("click player_me/cards");
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("change_btn") != null, 10));
+		List<SCard> dealt = MySeat().Cards;
+		double chips = GameManager.Instance.GetUser().ChipsCur;
+		Run("click change_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("marketPlaceMessage") == "You dont have enough chips to change your cards!", 10));
+		Assert.Same(dealt, MySeat().Cards);
+		Assert.Equal(chips, GameManager.Instance.GetUser().ChipsCur);
+	}
+
+	[Fact]
+	public void LockedBootTierOpensTheStore()
+	{
+		ToLobby(0);
+		Run("call Lobby PlayJump");
+		Assert.Equal("Jump - Select Boot Amount", Label("noLimitBootDialog(Clone)/title"));
+		Assert.Equal(new[] { "₹500", "₹5,000", "₹50,000", "₹500K" }, Enumerable.Range(1, 4).Select(i => Label("choice_" + i + "/amount")));
+		// 10,000 chips: the tiers after the first need 25,000, 250,000 and 2,500,000.
+		Assert.Null(Commands.Find("choice_1/lock"));
+		Assert.NotNull(Commands.Find("choice_2/lock"));
+		Run("click choice_2");
+		Assert.True(EngineHost.RunUntil(() => Label("marketPlaceMessage") == "Not enough chips! You need atleast ₹25,000", 10));
+		Assert.Null(Commands.Find("noLimitBootDialog(Clone)"));
+		Assert.Null(T());
+		Assert.Null(GameSocketManager.Instance.Connection);
+	}
+
+	[Fact]
+	public void NoLimitTableAtTheChosenBoot()
+	{
+		ToLobby(2);
+		Run("call Lobby PlayNoLimit");
+		Run("click choice_1");
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Table t = T();
+		Assert.Equal("nolimits", t.Type);
+		Assert.False(t.Jump);
+		Assert.Equal(500, t.Boot);
+		Assert.Equal(Table.NoLimit, t.PotLimit);
+		Assert.Contains("boot=500", GameSocketManager.Instance.Connection.Url.ToString());
+		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome To No Limit Teen Patti ! No Pot Limit Here!") == 1, 20));
+	}
+
+	[Fact]
+	public void JumpTableFromTheTutorialButtonAndAJumpAfterAnOwnPack()
+	{
+		ToLobby(3);
+		Run("click PlayJumpTP");
+		Assert.Equal("Jump - Select Boot Amount", Label("noLimitBootDialog(Clone)/title"));
+		Run("click choice_1");
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Table first = T();
+		Assert.True(first.Jump);
+		Assert.Contains("isjump=true", GameSocketManager.Instance.Connection.Url.ToString());
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return first.Turn == Me && G.gameMenu.activeInHierarchy; } }, 30));
+		Run("click pack_btn");
+		// Two others still play: the player asks for another table and is moved there.
+		Assert.True(EngineHost.RunUntil(() => T() != null && T() != first && G.playerMe.seatPos > 0, 20));
+		Assert.True(T().Jump);
+		Assert.Equal(500, T().Boot);
+	}
+}
