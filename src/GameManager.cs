@@ -1666,7 +1666,7 @@ public class GameManager : MonoBehaviour {
 
 	public void UpdateMyTurn()
     {
-		if(playVibration)
+		if(PlayVibration)
 			Handheld.Vibrate();
 		
 		OORType = OORTrigger.NONE;

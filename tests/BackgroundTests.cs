@@ -331,8 +331,8 @@ public class BackgroundTests : IDisposable
 		Begin("enable_lottery=true", "enable_lottery_icon=true");
 		Facebook.Unity.FB.LogInWithReadPermissions();
 		ToLobby();
-		Assert.True(Until(() => Commands.Find("HomePanel") != null && Commands.Find("HomePanel").GetComponent<UICustomView>().IsPanelActive
-			&& Commands.Find("claim_ticket").GetComponent<UIButton>().isEnabled));
+		Assert.True(Until(() => PlayerPrefs.HasKey("LotteryWeekData") && Commands.Find("HomePanel") != null
+			&& Commands.Find("HomePanel").GetComponent<UICustomView>().IsPanelActive && Commands.Find("claim_ticket").GetComponent<UIButton>().isEnabled));
 		lock (Server.Lock) {
 			// Ten hands played: the server's level rule (one level per ten hands).
 			MyRecord().HandsPlayed = 10;

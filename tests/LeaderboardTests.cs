@@ -100,7 +100,7 @@ public class LeaderboardTests : System.IDisposable
 	public void TheLeaderboardShowsRowsPrizesAndTheCountdownThenCloses()
 	{
 		UserRecord me = Start(false, "lb_enable");
-		UserRecord rival = Rival("Asha", 3, 5000);
+		Rival("Asha", 3, 5000);
 		Open();
 		Assert.True(Until(() => Calls().Contains("leaderboardPics")));
 		List<string> calls = Calls();
@@ -122,7 +122,7 @@ public class LeaderboardTests : System.IDisposable
 	[Fact]
 	public void TheTabsRebuildTheirListAndAGuestGetsTheFacebookPanelOnBuddies()
 	{
-		UserRecord me = Start(false, "lb_enable");
+		Start(false, "lb_enable");
 		Rival("Asha", 0, 50000);
 		Open();
 		Click("chips_button");
@@ -328,7 +328,7 @@ public class LeaderboardTests : System.IDisposable
 	public void TicketsWinnersLeadersAndTermsOpenAndClose()
 	{
 		Start(true, "enable_lottery", "enable_lottery_icon");
-		string ticket = Collect();
+		Collect();
 		System.Text.StringBuilder log = new System.Text.StringBuilder();
 		EngineHost.LogSink = s => log.AppendLine(s);
 		try {

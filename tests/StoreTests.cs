@@ -288,6 +288,7 @@ public class StoreTests : IDisposable
 		// A new player is taken to a table first; the question waits for the lobby.
 		LeaveTable();
 		Assert.True(Until(() => Label("ftueDialog(Clone)/question") == "Do you know how to play the game?"));
+		EngineHost.Frame();
 		Click("no_btn");
 		EngineHost.Frame();
 		Assert.Null(Commands.Find("ftueDialog(Clone)"));
@@ -323,7 +324,7 @@ public class StoreTests : IDisposable
 		Click("chips");
 		Assert.True(Until(() => Commands.Find(Market) != null));
 		Assert.Null(Commands.Find("starter_pack_button"));
-		Assert.Equal("Insurance", Label("twoTabContainer/tab_2/tabName"));
+		Assert.True(Until(() => Label("twoTabContainer/tab_2/tabName") == "Insurance"));
 		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
 	}
 }

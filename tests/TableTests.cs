@@ -115,7 +115,7 @@ public class TableTests : IDisposable
 			lock (log) {
 				log.Add(line);
 			}
-			System.IO.File.AppendAllText("/tmp/table/test.log", line + "\n"); // DEBUG
+			if (Environment.GetEnvironmentVariable("TABLE_LOG") != null) System.IO.File.AppendAllText(Environment.GetEnvironmentVariable("TABLE_LOG"), line + "\n"); // DEBUG
 		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = otherPlayers >= 0 ? 0 : 3;

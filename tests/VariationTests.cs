@@ -111,6 +111,7 @@ public class VariationTests : IDisposable
 			lock (log) {
 				log.Add(line);
 			}
+			System.IO.File.AppendAllText("/tmp/var/test-debug.log", line + "\n"); // DEBUG
 		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = bots == 0 ? 0 : bots + 1;
@@ -205,9 +206,8 @@ public class VariationTests : IDisposable
 		Run("click blind_btn");
 		Run("click same");
 		Assert.True(EngineHost.RunUntil(() => MySeat().Bet > bet, 10));
-		EngineHost.RunFrames(1.5f);
+		Assert.True(EngineHost.RunUntil(() => Label("PotAmountText") == "₹" + T().Pot.ToString("N0"), 10));
 		Assert.Equal(MySeat().Chips, GameManager.Instance.GetUser().ChipsCur);
-		Assert.Equal("₹" + T().Pot.ToString("N0"), Label("PotAmountText"));
 		UntilMyTurn();
 		Run("click show_btn");
 		// The winner the server declared: two on high-low, else the player or the other with the hand.
