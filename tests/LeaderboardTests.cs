@@ -407,7 +407,7 @@ public class LeaderboardTests : System.IDisposable
 			Assert.True(win.Claimed);
 			Assert.Equal("ravi@example.com", win.Email);
 			Assert.Equal("", win.Phone);
-			Assert.Single(Server.Received.Where(p => p.Method == "lotteryClaim"));
+			Assert.Single(Server.Received, p => p.Method == "lotteryClaim");
 		}
 	}
 

@@ -109,9 +109,9 @@ public class StoreTests : IDisposable
 	}
 
 	[Fact]
-	public void TheStoreOpensFromTheLobbyAndTheOutOfChipsFlowShowsItsTabsAndCloses()
+	public void TheStoreOpensFromTheLobbyTheTableAndTheOutOfChipsFlowWithItsTabs()
 	{
-		Start(false);
+		UserRecord me = Start(false);
 		Click("chips");
 		// A starter pack on offer takes the first view: its tab, "LIMITED TIME OFFER!" and the pack's texts.
 		Assert.True(Until(() => Label("marketTabStatement") == "LIMITED TIME OFFER!"));
@@ -133,11 +133,20 @@ public class StoreTests : IDisposable
 		EngineHost.Frame();
 		Assert.Null(Commands.Find(Market));
 
-		// Out of chips (as the table's and the gift's flows call it): the buy-chips tab with the reason.
-		Commands.Run("call Scripts HandleOORFlow You dont have enough chips for a Rose!");
-		Assert.True(Until(() => Label("marketTabStatement") == "MORE CHIPS,MORE FUN!"));
-		Assert.Equal("You dont have enough chips for a Rose!", Label("marketPlaceMessage"));
+		// At a table short of the boot: the out-of-chips flow with its reason; then the HUD's shop button.
+		lock (Server.Lock) {
+			me.Chips = 50;
+		}
+		Restart(EngineHost.DataPath);
+		Commands.Run("call Lobby InstantPlay");
+		Assert.True(Until(() => Label("marketPlaceMessage") != null));
+		Assert.StartsWith("You dont have enough chips to make ", Label("marketPlaceMessage"));
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
 		Assert.Equal(6, Packages().Count);
+		Click("market_place_back_but");
+		EngineHost.Frame();
+		Click("hud/chips");
+		Assert.True(Until(() => Commands.Find(Market) != null));
 	}
 
 	[Fact]

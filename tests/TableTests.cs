@@ -355,8 +355,6 @@ public class TableTests : IDisposable
 		Run("click chaal_btn");
 		Run("click same");
 		Drive(play, () => asked == 2 && Shown("Sideshow request from Asha?"));
-		EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15);
-		for (int i = 0; i < 20; i++) { Run("show"); Run("wait 0.3"); }
 		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15));
 	}
 
