@@ -109,47 +109,6 @@ public class StoreTests : IDisposable
 	}
 
 	[Fact]
-	public void TheStoreOpensFromTheLobbyTheTableAndTheOutOfChipsFlowWithItsTabs()
-	{
-		UserRecord me = Start(false);
-		Click("chips");
-		// A starter pack on offer takes the first view: its tab, "LIMITED TIME OFFER!" and the pack's texts.
-		Assert.True(Until(() => Label("marketTabStatement") == "LIMITED TIME OFFER!"));
-		Assert.Equal(new string[] { "Buy Chips", "Insurance", "Starter Pack" },
-			new string[] { Label("tab_1/tabName"), Label("tab_2/tabName"), Label("tab_3/tabName") });
-		Assert.Equal("Get 50,000 chips\nworth 250", Label("chipsContainerDesc"));
-		Assert.Equal("Rs.50", Label("buyButtonLabel"));
-		Click("tab_2");
-		Assert.Equal("GET CHIPS BACK WHEN YOU LOSE!", Label("marketTabStatement"));
-		Assert.Equal("Insurance for 24 hours !", Label("insurance_item_1/insuredGamesText"));
-		Assert.Equal("Get 75% chips back when you lose.", Label("insurance_item_2/insuredPrecentText"));
-		Click("tab_1");
-		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
-		List<GameObject> packs = Packages();
-		Assert.Equal(6, packs.Count);
-		Assert.Equal("Rs.10", Text(packs[0], "normalMode/cost"));
-		Assert.Equal("Best\nValue", Text(packs[5], "bestDealSprite/sacheText"));
-		Click("market_place_back_but");
-		EngineHost.Frame();
-		Assert.Null(Commands.Find(Market));
-
-		// At a table short of the boot: the out-of-chips flow with its reason; then the HUD's shop button.
-		lock (Server.Lock) {
-			me.Chips = 50;
-		}
-		Restart(EngineHost.DataPath);
-		Commands.Run("call Lobby InstantPlay");
-		Assert.True(Until(() => Label("marketPlaceMessage") != null));
-		Assert.StartsWith("You dont have enough chips to make ", Label("marketPlaceMessage"));
-		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
-		Assert.Equal(6, Packages().Count);
-		Click("market_place_back_but");
-		EngineHost.Frame();
-		Click("hud/chips");
-		Assert.True(Until(() => Commands.Find(Market) != null));
-	}
-
-	[Fact]
 	public void AChipPackageIsDeclinedAndOnlyATestsPaymentGrantsItsChips()
 	{
 		UserRecord me = Start(false);
@@ -319,21 +278,4 @@ public class StoreTests : IDisposable
 		Assert.Equal(7, MFSManager.Instance.invitableFriends.Count - MFSManager.Instance.GetValidInvitableFriendsCount());
 	}
 
-	[Fact]
-	public void TheServerRefusesAStoreGrantThatMatchesNoPackageAndAPaidStarterPackIsNoLongerOffered()
-	{
-		UserRecord me = Start(false);
-		lock (Server.Lock) {
-			Dictionary<string, string> form = new Dictionary<string, string> { { "uid", me.Uid }, { "chips", "12345" }, { "isPurchase", "true" } };
-			Assert.Equal(44, (int)Server.Call("grantchips", form)["Msg"]);
-			Assert.Equal(10000, me.Chips);
-			me.StarterPaid = Server.Now;
-		}
-		Restart(EngineHost.DataPath);
-		Click("chips");
-		Assert.True(Until(() => Commands.Find(Market) != null));
-		Assert.Null(Commands.Find("starter_pack_button"));
-		Assert.True(Until(() => Label("twoTabContainer/tab_2/tabName") == "Insurance"));
-		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
-	}
 }

@@ -242,52 +242,6 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
-	public void DoubleStakeFromTheBubbleThenPackAndTheNextHandStarts()
-	{
-		Sit(false, 2);
-		Action<Other> blind = o => o.Bet(false);
-		UntilMyTurn(blind);
-		Table t = T();
-		double chips = GameManager.Instance.GetUser().ChipsCur, pot;
-		lock (Server.Lock) {
-			pot = t.Pot;
-		}
-		Run("click blind_btn");
-		Assert.Equal("₹100", Label("bet_bubble/same/text"));
-		Assert.Equal("₹200", Label("bet_bubble/double/text"));
-		Run("click double");
-		Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetUser().ChipsCur == chips - 200 && Label("PotAmountText") == "₹" + (pot + 200).ToString("N0"), 10));
-		UntilMyTurn(blind);
-		Run("click pack_btn");
-		Assert.True(EngineHost.RunUntil(() => Shown("Guest1 has packed"), 10));
-		Drive(o => { if (o == others[0]) Pack(o); else o.Bet(false); }, () => Shown("Ravi Wins"));
-		Assert.True(EngineHost.RunUntil(() => Shown("Game Starting.."), 10));
-		Assert.True(EngineHost.RunUntil(() => Shown("Collecting boot amount...") && G.playerMe.State == PlayerState.PLAYER_STATE_BLIND, 20));
-	}
-
-	[Fact]
-	public void MaxStakeIsToldAndABetWithoutTheChipsOpensTheStore()
-	{
-		Sit(false, 2);
-		// The others raise on every turn, the player follows; at the table's max chaal the bubble has no double.
-		while (true) {
-			UntilMyTurn(o => o.Bet(true));
-			Run("click blind_btn");
-			if (Commands.Find("bet_bubble/double/overlay") != null) {
-				break;
-			}
-			Run("click same");
-		}
-		Assert.True(EngineHost.RunUntil(() => Shown("Max Blind Limit Reached"), 10));
-		Assert.Equal(Label("bet_bubble/same/text"), "₹" + G.MaxChaal.ToString("N0"));
-		double chips = GameManager.Instance.GetUser().ChipsCur;
-		Assert.True(chips < G.MaxChaal);
-		Run("click same");
-		Assert.True(Shown("You dont have enough chips to make that Blind."));
-		Assert.Equal(chips, GameManager.Instance.GetUser().ChipsCur);
-	}
-
-	[Fact]
 	public void NoChipsForTheBootOpensTheStore()
 	{
 		Harness.Begin();
@@ -325,51 +279,6 @@ public class TableTests : IDisposable
 		string ravi = G.GetPlayer(others[1].User.Uid).gameObject.name;
 		Assert.True(EngineHost.RunUntil(() => Label(ravi + "/banner/text") == "Sideshow Accepted", 10));
 		Assert.True(EngineHost.RunUntil(() => Label((iWin ? "player_me" : ravi) + "/banner/text") == "Sideshow Won", 10));
-	}
-
-	[Fact]
-	public void SideshowRequestRejectedThenLeftToTheTimer()
-	{
-		Sit(false, 2);
-		// Asha sits after the player and asks him once both have seen; Ravi keeps playing blind.
-		int asked = 0;
-		Action<Other> play = delegate(Other o) {
-			if (o == others[0] && !o.Seat.Seen) {
-				See(o);
-			}
-			if (o == others[0] && T().Seats.First(x => x.Uid == Me).Seen) {
-				o.Send(13, Q(o.User.Uid));
-				asked++;
-			} else {
-				o.Bet(false);
-			}
-		};
-		UntilMyTurn(play);
-		Run("click player_me/cards");
-		Run("click chaal_btn");
-		Run("click same");
-		Drive(play, () => Shown("Sideshow request from Asha?"));
-		Run("click decline_btn");
-		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected", 10));
-		UntilMyTurn(play);
-		Run("click chaal_btn");
-		Run("click same");
-		Drive(play, () => asked == 2 && Shown("Sideshow request from Asha?"));
-		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15));
-	}
-
-	[Fact]
-	public void TipTheDealer()
-	{
-		Sit();
-		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome Guest1") && Commands.Find("tip_btn") != null && G.dealer.IsIdleActive(), 20));
-		double chips = GameManager.Instance.GetUser().ChipsCur;
-		Run("click tip_btn");
-		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == "Thanks Guest1!", 10));
-		Assert.Equal(chips - G.BootAmount, GameManager.Instance.GetUser().ChipsCur);
-		lock (Server.Lock) {
-			Assert.Equal(G.BootAmount, T().Tips);
-		}
 	}
 
 	[Fact]

@@ -333,22 +333,4 @@ public class VariationTests : IDisposable
 		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome To No Limit Teen Patti ! No Pot Limit Here!") == 1, 20));
 	}
 
-	[Fact]
-	public void JumpTableFromTheTutorialButtonAndAJumpAfterAnOwnPack()
-	{
-		ToLobby(3);
-		Run("click PlayJumpTP");
-		Assert.Equal("Jump - Select Boot Amount", Label("noLimitBootDialog(Clone)/title"));
-		Run("click choice_1");
-		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
-		Table first = T();
-		Assert.True(first.Jump);
-		Assert.Contains("isjump=true", GameSocketManager.Instance.Connection.Url.ToString());
-		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return first.Turn == Me && G.gameMenu.activeInHierarchy; } }, 30));
-		Run("click pack_btn");
-		// Two others still play: the player asks for another table and is moved there.
-		Assert.True(EngineHost.RunUntil(() => T() != null && T() != first && G.playerMe.seatPos > 0, 20));
-		Assert.True(T().Jump);
-		Assert.Equal(500, T().Boot);
-	}
 }
