@@ -97,11 +97,10 @@ public static partial class Scenes
 		c.rankProgressContainer.gameObject.SetActive(false);
 	}
 
-	/// <summary>The lobby's leaderboard icon (claim ribbon, blinking icon, rank badge; tagged for the rank broadcast),
-	/// the lottery screen and the lottery icon that opens it.</summary>
-	static void LobbyLeaderboard(LobbySceneBtnBehavior lobby)
+	/// <summary>A leaderboard button's icon (lobby and table HUD): claim ribbon, blinking icon, rank badge; tagged for the
+	/// rank broadcast.</summary>
+	public static void LbIcon(GameObject lb)
 	{
-		GameObject lb = lobby.leaderboardButton.gameObject;
 		lb.tag = "LbMovement";
 		LeaderboardIconController icon = lb.AddComponent<LeaderboardIconController>();
 		icon.icon = Child(lb.transform, "icon").AddComponent<UISprite>();
@@ -110,6 +109,12 @@ public static partial class Scenes
 		icon.lbMovement = Child(lb.transform, "lb_movement").AddComponent<UIWidget>();
 		icon.number = LbLabel(icon.lbMovement.transform, "lb_movement_number", "");
 		icon.lbMovement.gameObject.SetActive(false);
+	}
+
+	/// <summary>The lobby's leaderboard icon, the lottery screen and the lottery icon that opens it.</summary>
+	static void LobbyLeaderboard(LobbySceneBtnBehavior lobby)
+	{
+		LbIcon(lobby.leaderboardButton.gameObject);
 
 		Transform ui = lobby.transform;
 		LotteryScreenUI s = LbView<LotteryScreenUI>(ui, "LotteryScreen");

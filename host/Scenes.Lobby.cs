@@ -150,6 +150,7 @@ public static partial class Scenes
 		p.pic = Child(c, "pic").AddComponent<UIRemoteImage>();
 		p.editProfileBtn = Button(c, "edit_profile");
 		p.profilePicBtn = Button(c, "profile_pic");
+		p.anonCreateDialog = Prefab("anonCreateDialog", typeof(LoginScreenBtnBehavior));
 		p.closeBtn = Button(go.transform, "close_btn");
 	}
 

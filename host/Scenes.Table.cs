@@ -161,11 +161,15 @@ public static partial class Scenes
 		h.chips_btn.GetComponent<ChipsButtonBehavior>().freeChips.gameObject.AddComponent<Animation>();
 		h.infoButton = game.infoButton = Button(hud.transform, "info_button");
 		h.leaderboardButton = game.leaderboard_btn = Button(hud.transform, "leaderboard_button", typeof(UIAnchor));
+		LbIcon(h.leaderboardButton.gameObject);
 		h.giftButton = Button(hud.transform, "gift_button", typeof(UIAnchor), typeof(GiftHudIconController));
 		h.giftButton.tag = "GiftButton";
 		GiftHudIconController gift = h.giftButton.GetComponent<GiftHudIconController>();
 		gift.danceIcon = Child(h.giftButton.transform, "dance_icon");
 		gift.danceIcon.AddComponent<UISprite>();
+		gift.danceIcon.SetActive(false);
+		gift.freeIcon = Child(h.giftButton.transform, "free_icon");
+		gift.freeLabel = TableLabel(gift.freeIcon.transform, "free", "");
 		gift.giftIcon = Child(h.giftButton.transform, "gift_icon");
 		gift.giftIcon.AddComponent<UISprite>();
 		h.starterPackButton = Button(hud.transform, "starter_pack_button");
@@ -248,7 +252,7 @@ public static partial class Scenes
 		d.dealerWhiskey = DealerFace(go.transform, "dealer_whiskey");
 		d.dealerSmoke.gameObject.SetActive(false);
 		d.dealerWhiskey.gameObject.SetActive(false);
-		d.dealerDanceAnimation = Child(go.transform, "dealer_dance");
+		d.dealerDanceAnimation = Child(go.transform, "dance");
 		d.dealerDanceAnimation.AddComponent<DealerDanceController>();
 		return d;
 	}

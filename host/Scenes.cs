@@ -53,6 +53,8 @@ public static partial class Scenes
 		RegisterLobby();
 		RegisterBackground();
 		RegisterFacebook();
+		RegisterGifts();
+		RegisterPrivate();
 		EngineHost.RegisterScene("lobby", delegate {
 			Common();
 			new GameObject("NativeKeys").AddComponent<HandleBGToFGKeysLobby>();

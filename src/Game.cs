@@ -732,7 +732,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	// Process message read from socket in background
 	protected virtual void ProcessMessageBackground() {
 		JsonData message = null;
-		message = GameSocketManager.Instance.Dequeue ();
+		message = GameSocketManager.Instance.Dequeue (false);
 		
 		if (message == null) {
 			return;
@@ -1374,6 +1374,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		GameSocketManager.MESSAGE_SWITCH_STATE				+= processMessageSwitchState;
 		GameSocketManager.MESSAGE_SWITCH_TABLE				+= processMessageSwitchTable;
 		GameSocketManager.MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE				+= processMessageGameAvailable;
+		GameSocketManager.MESSAGE_LEADERBOARD_UPDATED				+= processMessageLeaderboardUpdated;
 	}
 	
 	private void RemoveCallbacks()
@@ -1417,6 +1418,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		GameSocketManager.MESSAGE_SWITCH_STATE				-= processMessageSwitchState;
 		GameSocketManager.MESSAGE_SWITCH_TABLE				-= processMessageSwitchTable;
 		GameSocketManager.MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE				-= processMessageGameAvailable;
+		GameSocketManager.MESSAGE_LEADERBOARD_UPDATED				-= processMessageLeaderboardUpdated;
 		
 	}
 
@@ -1818,6 +1820,10 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		HandleBroadcast (message);
 	}
 	
+	private void processMessageLeaderboardUpdated (JsonData message) {
+		LeaderboardManager.Instance.ShowLeaderboardMovement(Util.GetULongFromJsonData (message ["Data"]), Util.GetULongFromJsonData (message ["XtraData"]));
+	}
+
 	/// <summary>
 	/// An event that is sent to inform a player that pot limit has been reached no further chaal can be carried out.
 	/// </summary>
@@ -2974,7 +2980,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 			Dictionary<string, object> msg = new Dictionary<string, object>();
 			msg ["name"] = plr.Name;
 			msg ["position"] = DefaultPlayerToPos [plr];
-			playerMe.RemoveBetAmount(Util.GetDoubleFromJsonData(xtraMsg["XtraData"]));
+			plr.RemoveBetAmount(Util.GetDoubleFromJsonData(xtraMsg["XtraData"]));
 			plr.DoAction(Message.MESSAGE_GAMEACTION_TIPDEALER, Util.GetDoubleFromJsonData(xtraMsg["XtraData"]));
 			dealer.DoDealerAnimation("dealer_kiss", msg, null);
 			if((long)GetNumberOfActivePlayers() < (minimumPlayersOnTable + 1))

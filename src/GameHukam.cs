@@ -59,7 +59,7 @@ public class GameHukam : Game
     {
         JsonData _message = null;
 
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
         if (_message == null)
         {
             return;
@@ -116,6 +116,7 @@ public class GameHukam : Game
 
     protected override void DealCards()
     {
+        overRideDealCard = false;
         jokerRevealed = true;
         // jokerRevealed is set before the deal, so the progress handler does not place the table
         // joker a second time.

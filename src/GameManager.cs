@@ -1253,6 +1253,7 @@ public class GameManager : MonoBehaviour {
 		Util.Log("in back to lobby");
 		Instance.IsBackToLobby = true;
 		instance.EnteredGameFromLobby = true;
+		isNewTable = false;
 		Instance.isGameReloadForReconnect = false;
 		
 		if(!error.Equals(string.Empty)){

@@ -163,8 +163,8 @@ public class GameSocketManager
 	}
 
 	/// <summary>
-	/// Pops one message under the lock, then dispatches it outside the lock so a handler can
-	/// enqueue or clear without deadlocking. Returns null when the queue is empty.
+	/// Pops one message under the lock, then (unless dispatch is false) dispatches it outside the
+	/// lock so a handler can enqueue or clear without deadlocking. Returns null when the queue is empty.
 	/// </summary>
 	public JsonData Dequeue (bool dispatch = true)
 	{
@@ -713,6 +713,7 @@ public class GameSocketManager
 	public static Action<JsonData> MESSAGE_GAMEACTION_CHANGE_CARDS_ERROR = null;
 	public static Action<JsonData> MESSAGE_GAMEACTION_CHANGE_CARDS = null;
 	public static Action<JsonData> MESSAGE_GAMEACTION_CHECK_FOR_NEW_TABLE = null;
+	public static Action<JsonData> MESSAGE_LEADERBOARD_UPDATED = null;
 	#endregion
 	#endregion
 }

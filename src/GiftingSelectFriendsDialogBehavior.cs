@@ -68,8 +68,8 @@ public class GiftingSelectFriendsDialogBehavior : MonoBehaviour {
 		{
 			if(pl != null && pl.uid != string.Empty)
 			{
-				selectFriends[index].gameObject.SetActive(true);
 				selectFriends[index].UpdatePlayerDetail(pl);
+				selectFriends[index].gameObject.SetActive(true);
 				index++;
 			}
 		}

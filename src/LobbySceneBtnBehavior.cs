@@ -189,6 +189,7 @@ public class LobbySceneBtnBehavior : MonoBehaviour, IDisposable, IReceiver {
             nolimitsVarName.SetActive(false);
             normalVarName.SetActive(true);
             rtplabel.SetActive(true);
+            GameManager.Instance.ResetInviteAndPrivateSettings();
             StartCoroutine(GameManager.Instance.PlayInstant());
             StatsManager.Instance.StartLogSample("flow", StatsManager.sampleRate,
                                                     GameManager.Instance.GetLoadedLevelName(),
@@ -197,7 +198,6 @@ public class LobbySceneBtnBehavior : MonoBehaviour, IDisposable, IReceiver {
             // The lobby is hidden after the game coroutine starts so this component keeps running
             // until then.
             LobbySceneObject.SetActive(false);
-            GameManager.Instance.ResetInviteAndPrivateSettings();
         }
     }
 

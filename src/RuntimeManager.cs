@@ -179,6 +179,7 @@ public class RuntimeManager : MonoBehaviour
             {
 				Debug.LogError("fetched and loaded" + flags.ToJson());
                 UpdateRuntimeFlags (flags);
+                NotificationManager.Instance.Notify (GameEvent.MRT_UPDATE, null);
             }
 
             GameManager.Instance.initActions[2] = InitActionState.FIN;

@@ -21,7 +21,6 @@ public class BackgroundTests : IDisposable
 		LogRemoteManager.Instance.LogRemote = false;
 		LogRemoteManager.Instance.Inited = false;
 		Server.Reset();
-		File.AppendAllText("/tmp/bg/tlog.txt", "==== END\n" + Commands.Show() + "\n");//DEBUG
 	}
 
 	/// <summary>A new install (fresh process state) against the server stand-in, with these runtime flags ("name=json").</summary>
@@ -30,7 +29,6 @@ public class BackgroundTests : IDisposable
 		Harness.Begin();
 		Harness.StartServer();
 		data = EngineHost.DataPath;
-		EngineHost.LogSink = l => File.AppendAllText("/tmp/bg/tlog.txt", l + "\n");//DEBUG
 		typeof(Globals).TypeInitializer.Invoke(null, null);
 		CommonBehavior.textureCache.Clear();
 		// The remote log's queue starts empty, as in a new process.

@@ -16,6 +16,15 @@ public class FacebookTests : IDisposable
 	const string Choice = "migrateCreateDialog(Clone)", Invite = "invite_friend_ui(Clone)";
 	int mark;
 
+	/// <summary>Each test starts on an empty server: the Facebook profile must not be known from another test.</summary>
+	public FacebookTests()
+	{
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Reset();
+		}
+	}
+
 	public void Dispose()
 	{
 		if (GameSocketManager.Instance != null) {
@@ -218,9 +227,9 @@ public class FacebookTests : IDisposable
 	public void TheHardGateAfterTheFirstTableLeadsToFacebook()
 	{
 		Harness.Begin();
-		Harness.StartServer();
 		EngineHost.ClockSpeed = 3;
 		lock (Server.Lock) {
+			mark = Server.Received.Count;
 			Server.Flags["show_ftue"] = true;
 			Server.Flags["toggle_ftue_andriod"] = true;
 		}

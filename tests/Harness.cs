@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Test set-up: a fresh engine and player folder, and the server stand-in in-process.
@@ -14,6 +15,13 @@ public static class Harness
 		Facebook.Unity.FB.StandIn.Reset();
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "cardgame-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(EngineHost.DataPath);
+		// the process-wide flags as a new process starts them (Globals' static constructor)
+		foreach (GameFlags f in Enum.GetValues(typeof(GameFlags)))
+			Globals.Flags[f] = f == GameFlags.GAME_FLAG_SET_SESSION_START_CHIPS;
+		foreach (StarterPackTriggerFlags f in Enum.GetValues(typeof(StarterPackTriggerFlags)))
+			Globals.StarerFlags[f] = false;
+		// and the invitations of a new process (its migration timer runs on the wall clock)
+		typeof(InvitationManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public static void StartServer()

@@ -11,6 +11,11 @@ public class LeaderboardTests : System.IDisposable
 
 	public void Dispose()
 	{
+		if (GameSocketManager.Instance != null) {
+			GameSocketManager.Instance.CloseConnection(true);
+		}
+		Tables.BotSeats = 3;
+		Tables.BotSeconds = 1.5;
 		lock (Server.Lock) {
 			Server.Reset();
 		}
@@ -146,7 +151,7 @@ public class LeaderboardTests : System.IDisposable
 	}
 
 	[Fact]
-	public void RankMovementShowsOnTheRowAndOnTheIconBadge()
+	public void RankMovementShowsOnTheRows()
 	{
 		Start(false, "lb_enable");
 		UserRecord me = Me();
@@ -168,12 +173,44 @@ public class LeaderboardTests : System.IDisposable
 		Assert.Equal("2", MyRow().rank.text);
 		Assert.Equal("Moved down 1 place", MyRow().progressedLabel.text);
 		Close();
+	}
 
-		// MESSAGE_LEADERBOARD_UPDATED from 5th to 3rd: a green plus 2 on the icon, after its 7 s wait.
+	[Fact]
+	public void AHandWonAtTheTableRaisesTheRankAndTheHudIconShowsTheBadge()
+	{
+		UserRecord me = Start(false, "lb_enable");
+		Rival("Asha", 1, 5000);
 		EngineHost.ClockSpeed = 10;
-		LeaderboardManager.Instance.ShowLeaderboardMovement(5, 3);
-		Assert.True(Until(() => StartTests.Label("lb_movement_number") == "2"));
-		Assert.Equal("icon_plus", Commands.Find("leaderboard").GetComponent<LeaderboardIconController>().innerSign.spriteName);
+		Tables.BotSeats = 2;
+		Tables.BotSeconds = 0.2;
+		Commands.Run("call Lobby InstantPlay");
+		// The bot has nothing left to bet once the hand runs, so it packs at its turn; the player plays blind at theirs.
+		Table t = null;
+		Assert.True(Until(delegate {
+			lock (Server.Lock) {
+				t = Tables.All.FirstOrDefault(x => x.Seats.Any(y => y.User == me));
+				if (t == null || t.State != 3) {
+					return false;
+				}
+				t.Seats.First(x => x.User == null).BotChips = 0;
+				return true;
+			}
+		}));
+		Assert.True(Until(delegate { lock (Server.Lock) { return me.HandsWon == 1 || t.Turn == me.Uid && GameManager.Instance.GetGame().gameMenu.activeInHierarchy; } }));
+		bool won;
+		lock (Server.Lock) {
+			won = me.HandsWon == 1;
+		}
+		if (!won) {
+			Click("blind_btn");
+			Click("same");
+		}
+		// Rank 2 to 1 (MESSAGE_LEADERBOARD_UPDATED): a green plus 1 on the HUD's icon, after its 7 s wait.
+		Assert.True(Until(() => StartTests.Label("leaderboard_button/lb_movement/lb_movement_number") == "1"));
+		Assert.Equal("icon_plus", Commands.Find("leaderboard_button").GetComponent<LeaderboardIconController>().innerSign.spriteName);
+		lock (Server.Lock) {
+			Assert.Equal(1, Server.GlobalRank(me));
+		}
 	}
 
 	[Fact]

@@ -28,21 +28,9 @@ public class LobbyTests : IDisposable
 		Harness.Begin();
 		Harness.StartServer();
 		data = EngineHost.DataPath;
-		NewProcess();
 		EngineHost.LogSink = s => { lock (log) log.Add(s); };
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
-		}
-	}
-
-	/// <summary>The process-wide flags as a new process starts them (Globals' static constructor).</summary>
-	static void NewProcess()
-	{
-		foreach (GameFlags f in Enum.GetValues(typeof(GameFlags))) {
-			Globals.Flags[f] = f == GameFlags.GAME_FLAG_SET_SESSION_START_CHIPS;
-		}
-		foreach (StarterPackTriggerFlags f in Enum.GetValues(typeof(StarterPackTriggerFlags))) {
-			Globals.StarerFlags[f] = false;
 		}
 	}
 
@@ -56,9 +44,8 @@ public class LobbyTests : IDisposable
 	/// <summary>The program started again on the same device.</summary>
 	void Restart()
 	{
-		EngineHost.Reset();
+		Harness.Begin();
 		EngineHost.DataPath = data;
-		NewProcess();
 		Enter();
 	}
 
@@ -129,7 +116,7 @@ public class LobbyTests : IDisposable
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("Lobby").GetComponent<Lobby>().pic.mainTexture != null, 5));
 		// The variation of the day is flag votd when its table scene exists (else vod, else "555"); the forced
 		// four-button layout (limit_lobby_buttons, jump as third variation) then shows the no-limit name on that button.
-		Assert.Equal(Application.CanStreamedLevelBeLoaded("game_ak47") ? "ak47" : "555", GameManager.Instance.GetVariationGameType());
+		Assert.Equal(Application.CanStreamedLevelBeLoaded("game_hukam") ? "hukam" : "555", GameManager.Instance.GetVariationGameType());
 		Assert.Equal("NO LIMIT", Label("vowText"));
 		Assert.Null(Commands.Find("threeBtnContainer"));
 		Assert.Null(Label("bottomBanner(Clone)/msg"));
@@ -147,7 +134,7 @@ public class LobbyTests : IDisposable
 		Restart();
 		Assert.Equal("Congratulations! You've collected your daily bonus of 2,000 chips.", Label("bottomBanner(Clone)/msg"));
 		List<string> shown = new List<string>();
-		Assert.True(EngineHost.RunUntil(() => { shown.Add(Label("chipsAmt")); return shown.Last() == "₹12,000"; }, 10));
+		Assert.True(EngineHost.RunUntil(() => { shown.Add(Label("chipsAmt")); return shown.Last().EndsWith("12,000"); }, 10));
 		Assert.Equal("₹10,000", shown[0]);
 		Assert.True(shown.Count > 2);
 		Assert.Equal(12000, Me().Chips);

@@ -84,7 +84,6 @@ public class LoginTests : System.IDisposable
 	{
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("profile").GetComponent<UIEventListener>() != null, 5));
 		Commands.Run("click profile");
-		ProfileController pc = Commands.Find("player_stats_ui(Clone)").GetComponent<ProfileController>(); if (pc.anonCreateDialog.GetComponent<LoginScreenBtnBehavior>() == null) pc.anonCreateDialog = Scenes.Prefab("anonCreateDialog", typeof(LoginScreenBtnBehavior)); // TEMPDBG
 		Commands.Run("call player_stats_ui(Clone) EditProfile");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find(Dialog + "/name") != null, 5));
 	}

@@ -47,8 +47,6 @@ public class StoreTests : IDisposable
 	UserRecord Start(bool facebook, params object[] flags)
 	{
 		Harness.Begin();
-		System.IO.File.WriteAllText("/tmp/store/tlog.txt", "");//DEBUG
-		EngineHost.LogSink = l => System.IO.File.AppendAllText("/tmp/store/tlog.txt", l + "\n");//DEBUG
 		Harness.StartServer();
 		EngineHost.ClockSpeed = 3;
 		lock (Server.Lock) {
@@ -109,6 +107,47 @@ public class StoreTests : IDisposable
 	}
 
 	[Fact]
+	public void TheStoreOpensFromTheLobbyTheTableAndTheOutOfChipsFlowWithItsTabs()
+	{
+		UserRecord me = Start(false);
+		Click("chips");
+		// A starter pack on offer takes the first view: its tab, "LIMITED TIME OFFER!" and the pack's texts.
+		Assert.True(Until(() => Label("marketTabStatement") == "LIMITED TIME OFFER!"));
+		Assert.Equal(new string[] { "Buy Chips", "Insurance", "Starter Pack" },
+			new string[] { Label("tab_1/tabName"), Label("tab_2/tabName"), Label("tab_3/tabName") });
+		Assert.Equal("Get 50,000 chips\nworth 250", Label("chipsContainerDesc"));
+		Assert.Equal("Rs.50", Label("buyButtonLabel"));
+		Click("tab_2");
+		Assert.Equal("GET CHIPS BACK WHEN YOU LOSE!", Label("marketTabStatement"));
+		Assert.Equal("Insurance for 24 hours !", Label("insurance_item_1/insuredGamesText"));
+		Assert.Equal("Get 75% chips back when you lose.", Label("insurance_item_2/insuredPrecentText"));
+		Click("tab_1");
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
+		List<GameObject> packs = Packages();
+		Assert.Equal(6, packs.Count);
+		Assert.Equal("Rs.10", Text(packs[0], "normalMode/cost"));
+		Assert.Equal("Best\nValue", Text(packs[5], "bestDealSprite/sacheText"));
+		Click("market_place_back_but");
+		EngineHost.Frame();
+		Assert.Null(Commands.Find(Market));
+
+		// At a table short of the boot: the out-of-chips flow with its reason; then the HUD's shop button.
+		lock (Server.Lock) {
+			me.Chips = 50;
+		}
+		Restart(EngineHost.DataPath);
+		Commands.Run("call Lobby InstantPlay");
+		Assert.True(Until(() => Label("marketPlaceMessage") != null));
+		Assert.StartsWith("You dont have enough chips to make ", Label("marketPlaceMessage"));
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
+		Assert.Equal(6, Packages().Count);
+		Click("market_place_back_but");
+		EngineHost.Frame();
+		Click("hud/chips");
+		Assert.True(Until(() => Commands.Find(Market) != null));
+	}
+
+	[Fact]
 	public void AChipPackageIsDeclinedAndOnlyATestsPaymentGrantsItsChips()
 	{
 		UserRecord me = Start(false);
@@ -163,7 +202,9 @@ public class StoreTests : IDisposable
 		Click("insurance_item_2");
 		EngineHost.RunFrames(1);
 		Assert.Empty(Sent("grantchips"));
-		Assert.Null(me.Insurance);
+		lock (Server.Lock) {
+			Assert.Null(me.Insurance);
+		}
 
 		// Under ten games of cover left: the lobby's banner.
 		Cover(me, 5);
@@ -274,8 +315,25 @@ public class StoreTests : IDisposable
 		// Five of the seven friends get the app request, then (two seconds after the banner) the other two.
 		Assert.True(Until(() => Label("chipsAddedLabel") == Util.GetAbbreviatedValueForAmount(5 * daily / 7, 5, false, true) + " chips has been added to your balance."));
 		Assert.Equal(5, Sent("setfbinvitescooldown")[0].Form["tokens"].Split(new string[] { "###" }, StringSplitOptions.None).Length);
-		Assert.True(Until(() => Sent("grantchips").Count == 2 && Chips(me) > chips + daily - 1));
+		Assert.True(Until(() => Sent("grantchips").Count == 2 && Chips(me) >= chips + daily - 2));
 		Assert.Equal(7, MFSManager.Instance.invitableFriends.Count - MFSManager.Instance.GetValidInvitableFriendsCount());
 	}
 
+	[Fact]
+	public void TheServerRefusesAStoreGrantThatMatchesNoPackageAndAPaidStarterPackIsNoLongerOffered()
+	{
+		UserRecord me = Start(false);
+		lock (Server.Lock) {
+			Dictionary<string, string> form = new Dictionary<string, string> { { "uid", me.Uid }, { "chips", "12345" }, { "isPurchase", "true" } };
+			Assert.Equal(44, (int)Server.Call("grantchips", form)["Msg"]);
+			Assert.Equal(10000, me.Chips);
+			me.StarterPaid = Server.Now;
+		}
+		Restart(EngineHost.DataPath);
+		Click("chips");
+		Assert.True(Until(() => Commands.Find(Market) != null));
+		Assert.Null(Commands.Find("starter_pack_button"));
+		Assert.True(Until(() => Label("twoTabContainer/tab_2/tabName") == "Insurance"));
+		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
+	}
 }

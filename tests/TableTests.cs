@@ -12,26 +12,34 @@ using Xunit;
 // through host commands. The other players are the server's bots, or players the test drives through plain sockets.
 public class TableTests : IDisposable
 {
-	/// <summary>Another player at the table: a plain socket the test acts through; it keeps what it receives.</summary>
-	class Other
+	/// <summary>Another player at the table: a plain socket the test acts through; it keeps what it receives. `join`: the
+	/// join query (VariationTests uses it too).</summary>
+	internal class Other
 	{
 		public UserRecord User;
 		readonly ClientWebSocket ws = new ClientWebSocket();
 		public readonly List<string> Got = new List<string>();
 
-		public Other(string name)
+		public Other(string name, string join = "gType=instant")
 		{
 			lock (Server.Lock) {
 				User = Server.CreateUser(0, "", name, "", null);
+				User.Chips = 1000000;
 			}
-			ws.ConnectAsync(new Uri("ws://localhost:8080/join?gType=instant&uid=" + User.Uid), CancellationToken.None).Wait();
+			Connect(ws, "join?" + join + "&uid=" + User.Uid, Got);
+		}
+
+		/// <summary>Opens the socket at that path of the server stand-in and keeps every text it receives in got.</summary>
+		internal static void Connect(ClientWebSocket ws, string path, List<string> got)
+		{
+			ws.ConnectAsync(new Uri("ws://localhost:8080/" + path), CancellationToken.None).Wait();
 			Thread t = new Thread(delegate() {
 				byte[] b = new byte[1 << 16];
 				try {
 					while (true) {
 						WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(b), CancellationToken.None).Result;
-						lock (Got) {
-							Got.Add(Encoding.UTF8.GetString(b, 0, r.Count));
+						lock (got) {
+							got.Add(Encoding.UTF8.GetString(b, 0, r.Count));
 						}
 					}
 				} catch (Exception) {
@@ -54,7 +62,7 @@ public class TableTests : IDisposable
 		{
 			double min, max;
 			lock (Server.Lock) {
-				T().Bounds(Seat, out min, out max);
+				Tables.All.First(t => t.Seats.Contains(Seat)).Bounds(Seat, out min, out max);
 			}
 			Send(Seat.Seen ? 15 : 16, (high ? max : min).ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
@@ -76,12 +84,12 @@ public class TableTests : IDisposable
 		GameSocketManager.Instance.CloseConnection(true);
 		Globals.AppBackground = false;
 		EngineHost.LogSink = Console.WriteLine;
-		lock (Server.Lock) {
-			Server.Flags["single_socket"] = false;
-		}
 		Tables.BotSeats = 3;
 		Tables.BotSeconds = 1.5;
 		Tables.TurnSeconds = 20;
+		Tables.WinnerSeconds = 5;
+		Tables.ClosingSeconds = 3.5;
+		Server.Reset();
 	}
 
 	static string Me { get { return GameManager.Instance.GetUser().uid; } }
@@ -106,8 +114,8 @@ public class TableTests : IDisposable
 		Commands.Run(command);
 	}
 
-	/// <summary>From the program's start to the own seat at an instant table; others (driven by the test) join after.</summary>
-	Game Sit(bool singleSocket = false, int otherPlayers = -1)
+	/// <summary>From the program's start to the lobby, the log kept; public tables get this many bot seats.</summary>
+	void ToLobby(int botSeats, bool singleSocket = false)
 	{
 		Harness.Begin();
 		Harness.StartServer();
@@ -115,15 +123,20 @@ public class TableTests : IDisposable
 			lock (log) {
 				log.Add(line);
 			}
-			if (Environment.GetEnvironmentVariable("TABLE_LOG") != null) System.IO.File.AppendAllText(Environment.GetEnvironmentVariable("TABLE_LOG"), line + "\n"); // DEBUG
 		};
 		EngineHost.ClockSpeed = 3;
-		Tables.BotSeats = otherPlayers >= 0 ? 0 : 3;
+		Tables.BotSeats = botSeats;
 		Tables.BotSeconds = 0.5;
 		lock (Server.Lock) {
 			Server.Flags["single_socket"] = singleSocket;
 		}
 		StartTests.StartToLobby();
+	}
+
+	/// <summary>From the program's start to the own seat at an instant table; others (driven by the test) join after.</summary>
+	Game Sit(bool singleSocket = false, int otherPlayers = -1)
+	{
+		ToLobby(otherPlayers >= 0 ? 0 : 3, singleSocket);
 		Run("call Lobby InstantPlay");
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
 		for (int i = 0; i < otherPlayers; i++) {
@@ -154,10 +167,20 @@ public class TableTests : IDisposable
 		}, seconds));
 	}
 
-	/// <summary>Until it is the player's turn with the action buttons up.</summary>
+	/// <summary>Until it is the player's turn with the action buttons up (the menu stays up, overlaid, after a bet until
+	/// the client has read the next turn).</summary>
 	void UntilMyTurn(Action<Other> act)
 	{
-		Drive(act, delegate { lock (Server.Lock) { return T().Turn == Me && G.gameMenu.activeInHierarchy; } });
+		Drive(act, delegate { lock (Server.Lock) { return T().Turn == Me && G.gameMenu.activeInHierarchy
+			&& !G.gameMenu.GetComponentsInChildren<ButtonLoadingController>().Any(l => l.overlay.gameObject.activeInHierarchy); } });
+	}
+
+	/// <summary>The player's bet through the bubble (button, then "same" or "double"), until the server has taken it.</summary>
+	void MyBet(string button, string choice)
+	{
+		Run("click " + button);
+		Run("click " + choice);
+		Assert.True(EngineHost.RunUntil(delegate { lock (Server.Lock) { return T().Turn != Me; } }, 10));
 	}
 
 	bool Logged(string line)
@@ -230,6 +253,17 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void TheBackKeyAsksToAbandonThenTheLobby()
+	{
+		Sit();
+		Run("back");
+		Assert.Equal("Do you really want to abandon this game?", Label("exitDialog(Clone)/lbl"));
+		Run("click yes_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("chipsAmt") != null && GameManager.Instance.GetGame() == null && T() == null, 10));
+		Assert.Null(GameSocketManager.Instance.Connection);
+	}
+
+	[Fact]
 	public void OthersComeAndGo()
 	{
 		Sit();
@@ -239,6 +273,53 @@ public class TableTests : IDisposable
 		others[0].Close();
 		Assert.True(EngineHost.RunUntil(() => Shown("Asha has left the table"), 10));
 		Assert.Null(G.GetPlayer(others[0].User.Uid));
+	}
+
+	[Fact]
+	public void DoubleStakeFromTheBubbleThenPackAndTheNextHandStarts()
+	{
+		Sit(false, 2);
+		Action<Other> blind = o => o.Bet(false);
+		UntilMyTurn(blind);
+		Table t = T();
+		double chips = GameManager.Instance.GetUser().ChipsCur, pot;
+		lock (Server.Lock) {
+			pot = t.Pot;
+		}
+		Run("click blind_btn");
+		Assert.Equal("₹100", Label("bet_bubble/same/text"));
+		Assert.Equal("₹200", Label("bet_bubble/double/text"));
+		Run("click double");
+		Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetUser().ChipsCur == chips - 200 && Label("PotAmountText") == "₹" + (pot + 200).ToString("N0"), 10));
+		UntilMyTurn(blind);
+		Run("click pack_btn");
+		Assert.True(EngineHost.RunUntil(() => Shown("Guest1 has packed"), 10));
+		Drive(o => { if (o == others[0]) Pack(o); else o.Bet(false); }, () => Shown("Ravi Wins"));
+		Assert.True(EngineHost.RunUntil(() => Shown("Game Starting.."), 10));
+		Assert.True(EngineHost.RunUntil(() => Shown("Collecting boot amount...") && G.playerMe.State == PlayerState.PLAYER_STATE_BLIND, 20));
+	}
+
+	[Fact]
+	public void MaxStakeIsToldAndABetWithoutTheChipsOpensTheStore()
+	{
+		Sit(false, 2);
+		// The others raise on every turn, the player follows; at the table's max chaal the bubble has no double.
+		while (true) {
+			UntilMyTurn(o => o.Bet(true));
+			Run("click blind_btn");
+			if (Commands.Find("bet_bubble/double/overlay") != null) {
+				break;
+			}
+			Run("click same");
+			Assert.True(EngineHost.RunUntil(delegate { lock (Server.Lock) { return T().Turn != Me; } }, 10));
+		}
+		Assert.True(EngineHost.RunUntil(() => Shown("Max Blind Limit Reached"), 10));
+		Assert.Equal(Util.GetAbbreviatedValueForAmount(G.MaxChaal, 3, true, true), Label("bet_bubble/same/text"));
+		double chips = GameManager.Instance.GetUser().ChipsCur;
+		Assert.True(chips < G.MaxChaal);
+		Run("click same");
+		Assert.True(Shown("You dont have enough chips to make that Blind."));
+		Assert.Equal(chips, GameManager.Instance.GetUser().ChipsCur);
 	}
 
 	[Fact]
@@ -265,8 +346,7 @@ public class TableTests : IDisposable
 		Action<Other> play = o => { if (o == others[1] && !o.Seat.Seen) See(o); o.Bet(false); };
 		UntilMyTurn(play);
 		Run("click player_me/cards");
-		Run("click chaal_btn");
-		Run("click same");
+		MyBet("chaal_btn", "same");
 		UntilMyTurn(play);
 		Assert.NotNull(Commands.Find("sideshow_btn"));
 		Run("click sideshow_btn");
@@ -279,6 +359,55 @@ public class TableTests : IDisposable
 		string ravi = G.GetPlayer(others[1].User.Uid).gameObject.name;
 		Assert.True(EngineHost.RunUntil(() => Label(ravi + "/banner/text") == "Sideshow Accepted", 10));
 		Assert.True(EngineHost.RunUntil(() => Label((iWin ? "player_me" : ravi) + "/banner/text") == "Sideshow Won", 10));
+	}
+
+	[Fact]
+	public void SideshowRequestRejectedThenLeftToTheTimer()
+	{
+		Sit(false, 2);
+		// Asha sits after the player and asks him once both have seen; Ravi keeps playing blind.
+		int asked = 0;
+		Action<Other> play = delegate(Other o) {
+			if (o == others[0] && !o.Seat.Seen) {
+				See(o);
+			}
+			if (o == others[0] && T().Seats.First(x => x.Uid == Me).Seen) {
+				o.Send(13, Q(o.User.Uid));
+				asked++;
+			} else {
+				o.Bet(false);
+			}
+		};
+		UntilMyTurn(play);
+		Run("click player_me/cards");
+		MyBet("chaal_btn", "same");
+		Drive(play, () => Shown("Sideshow request from Asha?"));
+		Run("click decline_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected", 10));
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("player_me/banner") == null, 10));
+		UntilMyTurn(play);
+		MyBet("chaal_btn", "same");
+		Drive(play, () => asked == 2 && Shown("Sideshow request from Asha?"));
+		Assert.True(EngineHost.RunUntil(() => Label("player_me/banner/text") == "Sideshow Rejected" && Commands.Find("sideshow_ui(Clone)") == null, 15));
+	}
+
+	[Fact]
+	public void TipTheDealer()
+	{
+		Sit(false, 1);
+		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome Guest1") && Commands.Find("tip_btn") != null && G.dealer.IsIdleActive(), 20));
+		double chips = GameManager.Instance.GetUser().ChipsCur;
+		// Asha's tip is thanked and leaves the player's balance alone.
+		others[0].Send(20, "100");
+		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == "Thanks Asha!", 10));
+		Assert.Equal(chips, GameManager.Instance.GetUser().ChipsCur);
+		Assert.True(EngineHost.RunUntil(() => G.dealer.IsIdleActive() && Commands.Find("dealer_chat(Clone)") == null, 10));
+		Run("click tip_btn");
+		Assert.True(EngineHost.RunUntil(() => Label("dealer_chat(Clone)/text") == "Thanks Guest1!", 10));
+		Assert.Equal(chips - G.BootAmount, GameManager.Instance.GetUser().ChipsCur);
+		lock (Server.Lock) {
+			Assert.Equal(100 + G.BootAmount, T().Tips);
+		}
 	}
 
 	[Fact]
@@ -337,6 +466,100 @@ public class TableTests : IDisposable
 		Run("click report_user");
 		Run("click yes_btn");
 		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return !Server.Users[Me].Muted.Contains(asha.User.Uid); } }, 10));
+	}
+
+	[Fact]
+	public void NewTableFromTheExitOptionsSwitchesTables()
+	{
+		Sit();
+		string gid = T().Gid;
+		Run("click back_btn");
+		Run("click new_table");
+		Assert.True(EngineHost.RunUntil(() => Shown("Loading new table..."), 10));
+		Assert.True(EngineHost.RunUntil(() => T() != null && T().Gid != gid && GameManager.Instance.GameId == T().Gid && !Shown("Loading new table..."), 10));
+		Assert.True(Logged("<color=green>GSM - On Message data - {\"Msg\":75,\"Data\":0,\"XtraData\":\"" + Me + "\"}</color>"));
+	}
+
+	[Fact]
+	public void ALostConnectionShowsTheOverlayThenANewTable()
+	{
+		Sit();
+		// The watchdog's 20 s without a ping, made short; the connection goes silent (nothing more arrives, no ping).
+		EngineHost.SetField(G, "maxPingWaitTime", 3000L);
+		string gid = T().Gid;
+		lock (Server.Lock) {
+			Tables.Conns.First(c => c.User.Uid == Me).Out.Writer.TryComplete();
+		}
+		Assert.True(EngineHost.RunUntil(() => Shown("Connecting..."), 15));
+		// Then a new table. ("Bad connectivity. Joining a new table" is not shown: the lobby's OnDestroy clears
+		// isGameReloadForReconnect when ReloadGameNewTable reloads the lobby, before the new join.)
+		Assert.True(EngineHost.RunUntil(() => T() != null && T().Gid != gid && GameManager.Instance.GameId == T().Gid && !Shown("Connecting..."), 20));
+	}
+
+	/// <summary>An invitation accepted in the lobby whose table the server refuses: full (five players), gone, or a bad id.</summary>
+	[Fact]
+	public void AnInvitationToAFullGoneOrInvalidTableEndsWithTheLobbyBanner()
+	{
+		ToLobby(0);
+		others.Add(new Other("Asha"));
+		string gid = null;
+		Assert.True(SpinWait.SpinUntil(() => others[0].Seat != null, 5000));
+		lock (Server.Lock) {
+			gid = Tables.All.First(t => t.Seats.Contains(others[0].Seat)).Gid;
+		}
+		for (int i = 0; i < 4; i++) {
+			others.Add(new Other("P" + i, "gid=" + gid));
+		}
+		Assert.True(SpinWait.SpinUntil(() => others.All(o => o.Seat != null), 5000));
+		Invite(gid, "Asha's Table Already Has 5 Players!");
+		Invite("g999", "Asha Has Left The Table He Invited You To");
+		Invite("x", "Could not connect to server, Please check your network connection!");
+	}
+
+	void Invite(string gid, string banner)
+	{
+		lock (Server.Lock) {
+			Server.Users[Me].Invites.Add("{\"gid\":\"" + gid + "\",\"pgame\":false,\"gType\":\"instant\",\"fname\":\"asha\",\"lname\":\"\",\"cid\":\""
+				+ others[0].User.Uid + "\",\"invitedPic\":\"\",\"inviterId\":\"" + others[0].User.Uid + "\",\"jtp\":false}");
+		}
+		GameManager.Instance.ResetPollTimer = DateTime.Today;
+		Assert.True(EngineHost.RunUntil(() => Shown("Asha has invited you to a table"), 10));
+		Run("wait 0.1"); // the dialog's Start (which wires its buttons) runs on the frame after it opens
+		Run("click accept_btn");
+		Assert.True(EngineHost.RunUntil(() => Shown(banner) && Label("chipsAmt") != null && GameManager.Instance.GetGame() == null, 15));
+		lock (Server.Lock) {
+			Assert.Null(T());
+		}
+	}
+
+	[Fact]
+	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
+	{
+		Sit(false, 2);
+		Tables.TurnSeconds = 1;
+		Tables.WinnerSeconds = Tables.ClosingSeconds = 1;
+		Run("pause");
+		Run("resume");
+		Assert.True(Logged("In On ReloadGame"));
+		Assert.Same(G, GameManager.Instance.GetGame());
+		// While paused no frame runs; the socket's messages are handled in the background.
+		Run("pause");
+		string acted = null;
+		Assert.True(SpinWait.SpinUntil(delegate {
+			string turn;
+			lock (Server.Lock) {
+				turn = T() == null || T().State != 3 ? null : T().Turn;
+			}
+			Other o = others.FirstOrDefault(x => x.User.Uid == turn);
+			if (o != null && turn != acted) {
+				o.Bet(false);
+			}
+			acted = turn;
+			return GameSocketManager.Instance.Connection == null;
+		}, 40000));
+		Assert.True(SpinWait.SpinUntil(() => T() == null, 5000));
+		Run("resume");
+		Assert.True(EngineHost.RunUntil(() => Label("chipsAmt") != null && GameManager.Instance.GetGame() == null, 10));
 	}
 
 	static string Q(string s)

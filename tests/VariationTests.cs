@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.WebSockets;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
@@ -14,64 +12,20 @@ using SCard = GameServer.Card;
 // and jump tables from the lobby's boot dialog. The other player is a plain socket the test acts through, or bots.
 public class VariationTests : IDisposable
 {
-	/// <summary>Another player at the table: a plain socket; it keeps what it receives.</summary>
-	class Other
-	{
-		public UserRecord User;
-		readonly ClientWebSocket ws = new ClientWebSocket();
-		public readonly List<string> Got = new List<string>();
-
-		public Other(string type)
-		{
-			lock (Server.Lock) {
-				User = Server.CreateUser(0, "", "Asha", "", null);
-			}
-			ws.ConnectAsync(new Uri("ws://localhost:8080/join?gType=" + type + "&uid=" + User.Uid), CancellationToken.None).Wait();
-			Thread t = new Thread(delegate() {
-				byte[] b = new byte[1 << 16];
-				try {
-					while (true) {
-						WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(b), CancellationToken.None).Result;
-						lock (Got) {
-							Got.Add(Encoding.UTF8.GetString(b, 0, r.Count));
-						}
-					}
-				} catch (Exception) {
-				}
-			});
-			t.IsBackground = true;
-			t.Start();
-		}
-
-		/// <summary>A blind of the lowest stake the table allows now.</summary>
-		public void Blind()
-		{
-			double min, max;
-			lock (Server.Lock) {
-				T().Bounds(T().Seats.First(s => s.User == User), out min, out max);
-			}
-			string json = "{\"Msg\":16,\"Data\":" + min.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"XtraData\":\"" + User.Uid + "\"}";
-			ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(json)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
-		}
-
-		public void Close()
-		{
-			ws.Abort();
-		}
-	}
-
-	Other other;
+	TableTests.Other other, second;
 	readonly List<string> log = new List<string>();
 
 	public void Dispose()
 	{
-		if (other != null) {
-			other.Close();
+		foreach (TableTests.Other o in new[] { other, second }.Where(o => o != null)) {
+			o.Close();
 		}
 		GameSocketManager.Instance.CloseConnection(true);
 		EngineHost.LogSink = Console.WriteLine;
 		Tables.BotSeats = 3;
 		Tables.BotSeconds = 1.5;
+		Tables.WinnerSeconds = 5;
+		Tables.ClosingSeconds = 3.5;
 	}
 
 	static string Me { get { return GameManager.Instance.GetUser().uid; } }
@@ -111,7 +65,6 @@ public class VariationTests : IDisposable
 			lock (log) {
 				log.Add(line);
 			}
-			System.IO.File.AppendAllText("/tmp/var/test-debug.log", line + "\n"); // DEBUG
 		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = bots == 0 ? 0 : bots + 1;
@@ -126,20 +79,24 @@ public class VariationTests : IDisposable
 		Run("load game_" + type);
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
 		Assert.Equal(type, T().Type);
-		other = new Other(type);
+		other = new TableTests.Other("Asha", "gType=" + type);
 	}
 
-	/// <summary>Until it is the player's turn with the action buttons up; the other plays the lowest blind on its turns.</summary>
-	void UntilMyTurn()
+	/// <summary>Until it is the player's turn with the action buttons up; the others play the lowest stake on their turns.</summary>
+	void UntilMyTurn(params TableTests.Other[] others)
 	{
+		if (others.Length == 0) {
+			others = new TableTests.Other[] { other };
+		}
 		Assert.True(EngineHost.RunUntil(delegate {
 			Table t = T();
 			string turn;
 			lock (Server.Lock) {
 				turn = t.State == 3 ? t.Turn : null;
 			}
-			if (turn == other.User.Uid) {
-				other.Blind();
+			TableTests.Other o = others.FirstOrDefault(x => x.User.Uid == turn);
+			if (o != null) {
+				o.Bet(false);
 				SpinWait.SpinUntil(delegate { lock (Server.Lock) { return t.Turn != turn; } }, 2000);
 			}
 			return turn == Me && G.gameMenu.activeInHierarchy;
@@ -257,6 +214,29 @@ public class VariationTests : IDisposable
 	}
 
 	[Fact]
+	public void HukamDealFollowsTheDealerAfterAResume()
+	{
+		Sit("hukam");
+		Tables.WinnerSeconds = Tables.ClosingSeconds = 1;
+		UntilMyTurn();
+		// A resume makes the dealer drop what it does (overRideDealCard); the next hand's cards still go out seat after
+		// seat, as the dealer deals them, not all in the frame the boot is collected.
+		Run("pause");
+		Run("resume");
+		List<int> frames = new List<int>();
+		Action<string> sink = EngineHost.LogSink;
+		EngineHost.LogSink = delegate(string line) {
+			sink(line);
+			if (line == "collected boot amount" || line == "deal card done") {
+				frames.Add(Time.frameCount);
+			}
+		};
+		Run("click pack_btn");
+		Assert.True(EngineHost.RunUntil(() => frames.Count == 2, 30));
+		Assert.True(frames[1] > frames[0]);
+	}
+
+	[Fact]
 	public void FlexiChangesTheCardsForTheCharge()
 	{
 		Sit("flexi");
@@ -288,7 +268,7 @@ public class VariationTests : IDisposable
 		}
 		Run("load game_flexi");
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
-		other = new Other("flexi");
+		other = new TableTests.Other("Asha", "gType=flexi");
 		UntilMyTurn();
 		Run("click player_me/cards");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("change_btn") != null, 10));
@@ -333,4 +313,55 @@ public class VariationTests : IDisposable
 		Assert.True(EngineHost.RunUntil(() => Logged("Dealer Chat Msg : Welcome To No Limit Teen Patti ! No Pot Limit Here!") == 1, 20));
 	}
 
+	[Fact]
+	public void JumpTableFromTheTutorialButtonAndAJumpAfterAnOwnPack()
+	{
+		ToLobby(4);
+		Run("wait 1");
+		Run("click PlayJumpTP");
+		Assert.Equal("Jump - Select Boot Amount", Label("noLimitBootDialog(Clone)/title"));
+		Run("click choice_1");
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Table first = T();
+		Assert.True(first.Jump);
+		Assert.Contains("isjump=true", GameSocketManager.Instance.Connection.Url.ToString());
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return first.Turn == Me && G.gameMenu.activeInHierarchy; } }, 30));
+		Run("click pack_btn");
+		// Two others still play: the player asks for another table and is moved there.
+		Assert.True(EngineHost.RunUntil(() => T() != null && T() != first && G.playerMe.seatPos > 0, 20));
+		Assert.True(T().Jump);
+		Assert.Equal(500, T().Boot);
+	}
+
+	[Fact]
+	public void JumpAfterALostSideshow()
+	{
+		ToLobby(0);
+		Run("call Lobby PlayJump");
+		Run("click choice_1");
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Table first = T();
+		string join = "gType=nolimits&isjump=true&boot=500";
+		TableTests.Other asha = other = new TableTests.Other("Asha", join), ravi = second = new TableTests.Other("Ravi", join);
+		// Ravi, before the player, sees his cards; the player sees, chaals, then asks Ravi, who holds the better hand.
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return first.State == 3; } }, 20));
+		ravi.Send(17, "\"" + ravi.User.Uid + "\"");
+		UntilMyTurn(asha, ravi);
+		Run("click player_me/cards");
+		Run("click chaal_btn");
+		Run("click same");
+		Assert.True(EngineHost.RunUntil(() => { lock (Server.Lock) { return first.Turn != Me; } }, 10));
+		UntilMyTurn(asha, ravi);
+		lock (Server.Lock) {
+			MySeat().Cards = new List<SCard> { new SCard { Suit = 0, Value = 2 }, new SCard { Suit = 1, Value = 3 }, new SCard { Suit = 2, Value = 5 } };
+			ravi.Seat.Cards = Enumerable.Range(0, 3).Select(i => new SCard { Suit = i, Value = 1 }).ToList();
+		}
+		string seat = G.GetPlayer(ravi.User.Uid).gameObject.name;
+		Run("click sideshow_btn");
+		Assert.True(EngineHost.RunUntil(() => { lock (ravi.Got) { return ravi.Got.Any(m => m.StartsWith("{\"Msg\":13,")); } }, 10));
+		ravi.Send(37, "\"" + ravi.User.Uid + "\"");
+		Assert.True(EngineHost.RunUntil(() => Label(seat + "/banner/text") == "Sideshow Won", 10));
+		Assert.True(EngineHost.RunUntil(() => T() != null && T() != first && G.playerMe.seatPos > 0, 20));
+		Assert.True(T().Jump);
+	}
 }

@@ -302,6 +302,7 @@ namespace GameServer
 				return Reply(ERROR_ADDCHIPS, u.ToJson());
 			if (F(f, "isPurchase") != "true")
 			{
+				chips = Math.Floor(chips); // whole chips (the client sends its share of the daily invite chips)
 				long day = Now / 86400;
 				if (u.InviteDay != day)
 				{

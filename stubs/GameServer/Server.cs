@@ -296,7 +296,7 @@ namespace GameServer
 				{ "lb_cl_txt", "Claim {0} Chips!" }, { "gift_enable", true }, { "lb_enable", false }, { "limit_lobby_buttons", true },
 				{ "new_nl_boot_amt", "500000,50000,5000,500" }, { "new_nl_min_balances", "2500000,250000,25000,2500" },
 				{ "wait_after_game", 3000 }, { "enable_lottery", false }, { "enable_lottery_icon", false }, { "show_ftue", false },
-				{ "ftue_flow", 1 }, { "votd", "ak47" }, { "vod", "ak47" }, { "private_table_all", true }, { "earning_activity", "fb" },
+				{ "ftue_flow", 1 }, { "votd", "hukam" }, { "vod", "hukam" }, { "private_table_all", true }, { "earning_activity", "fb" },
 				{ "log_remote", false }, { "combined_metric", false }, { "stats_sample_rate", 100 }, { "stats_batched", false },
 				{ "ga_metric_enable", false }, { "more_variations", "ak47,nolimits,jump" }, { "instant_hb", false },
 				{ "show_db_amount", true }, { "toggle_ftue_andriod", false }, { "starter_pack_android", true },

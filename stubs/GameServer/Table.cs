@@ -552,21 +552,17 @@ namespace GameServer
 		void Gift(Seat s, JsonNode g)
 		{
 			int count = g["to"] is JsonArray ? ((JsonArray)g["to"]).Count : 1;
-			string id = g["id"] == null ? "" : g["id"].ToString();
+			JsonNode gift = Server.GiftOf(g["id"] == null ? "" : g["id"].ToString());
 			UserRecord u = s.User;
-			int free;
-			if (g["tryit"] != null && g["tryit"].ToString() == "true")
-				u.Gifts["TRY_IT_" + id] = 1;
-			else if (D(g["free"]) > 0 && u.FreeGifts.TryGetValue(id, out free) && free > 0)
-				u.FreeGifts[id] = free - 1;
-			else if (u.Chips < D(g["price"]) * count)
+			double price;
+			if (gift == null)
+				return;
+			if (!Server.TakeGift(u, g, gift, count, out price))
 			{
 				s.Conn.Send(58, s.Uid, u.ToJson());
 				return;
 			}
-			else
-				u.Chips -= D(g["price"]) * count;
-			u.Touch();
+			g["price"] = price;
 			s.Conn.Send(57, u.ToJson(), g);
 			Inner(57, s.Uid, g, false, s);
 		}

@@ -54,7 +54,7 @@ namespace GameServer
 				if (c.User == null)
 					c.Send(1, null, null);
 				else if (method != "createSocket")
-					Join(c, q["isjump"] == "true" ? "jump" : q["gType"], q["gid"], q["boot"], q["lvl"], method == "joinpt", null);
+					Join(c, q["isjump"] == "true" ? "jump" : q["gType"], q["gid"], q["boot"], q["lvl"], method == "joinpt", null, q["putBack"] == "true");
 			}
 			Task sender = Task.Run(async delegate {
 				await foreach (string s in c.Out.Reader.ReadAllAsync())
@@ -124,7 +124,7 @@ namespace GameServer
 
 		/// <summary>Seats a player: a named table (invite, private, reconnect), a new private table, or an open one of the type and stake
 		/// (gType "jump": a no-limit jump table).</summary>
-		static void Join(Conn c, string gType, string gid, string boot, string lvl, bool priv, Table except)
+		static void Join(Conn c, string gType, string gid, string boot, string lvl, bool priv, Table except, bool putBack = false)
 		{
 			if (string.IsNullOrEmpty(gType))
 				gType = "instant";
@@ -140,18 +140,19 @@ namespace GameServer
 					return;
 				}
 				t = All.FirstOrDefault(x => x.Gid == gid);
-				if (t == null)
+				if (t == null && !putBack)
 				{
 					c.Send(51, "", null);
 					return;
 				}
-				if (t.Seats.Count(s => s.User != null) >= 5)
+				if (t != null && t.Seats.Count(s => s.User != null) >= 5)
 				{
 					c.Send(55, "", null);
 					return;
 				}
 			}
-			else
+			// A reconnect (putBack) to a table that has closed meanwhile sits the player at another one.
+			if (t == null)
 			{
 				int level = c.User.Level;
 				int.TryParse(lvl, out level);
@@ -185,7 +186,7 @@ namespace GameServer
 						return;
 					if (t != null)
 						t.Leave(c);
-					Join(c, S(data["isjump"]) == "true" ? "jump" : S(data["gType"]), S(data["gid"]), S(data["boot"]), S(data["lvl"]), data["pvt"] != null && S(data["pvt"]) == "true", null);
+					Join(c, S(data["isjump"]) == "true" ? "jump" : S(data["gType"]), S(data["gid"]), S(data["boot"]), S(data["lvl"]), data["pvt"] != null && S(data["pvt"]) == "true", null, S(data["putback"]) == "true");
 					return;
 				case 71: // leave, socket kept
 					if (t != null)
@@ -200,6 +201,7 @@ namespace GameServer
 					t.Leave(c);
 					c.Send(66, 0, null);
 					Join(c, t.Jump ? "jump" : t.Type, null, t.Boot.ToString(System.Globalization.CultureInfo.InvariantCulture), null, false, t);
+					c.Send(75, 0, c.User.Uid);
 					return;
 			}
 			if (t != null)
