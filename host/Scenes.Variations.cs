@@ -10,7 +10,8 @@ public static partial class Scenes
 	static readonly Dictionary<string, Type> VariationTables = new Dictionary<string, Type> {
 		{ "ak47", typeof(GameAk47) }, { "555", typeof(Game555) }, { "allblind", typeof(GameAllBlind) },
 		{ "flexi", typeof(GameFlexi) }, { "fourcard", typeof(GameFourCard) }, { "highlow", typeof(GameHighLow) },
-		{ "hukam", typeof(GameHukam) }, { "allopen", typeof(Game) }, { "mufli", typeof(Game) }, { "onecard", typeof(Game) }
+		{ "hukam", typeof(GameHukam) }, { "allopen", typeof(Game) }, { "mufli", typeof(Game) }, { "onecard", typeof(Game) },
+		{ "nolimits", typeof(Game) }
 	};
 
 	static void RegisterVariations()

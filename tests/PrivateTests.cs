@@ -343,4 +343,64 @@ public class PrivateTests : IDisposable
 		Assert.Equal("lobby", GameManager.Instance.GetLoadedLevelName());
 		Assert.Null(MyTable());
 	}
+
+	[Fact]
+	public void TheAdminChangesTheGameTypeAndBothTablesPlayTheNewTypeFromTheNextHand()
+	{
+		Tables.TurnSeconds = 4;
+		Tables.WinnerSeconds = 1;
+		Tables.ClosingSeconds = 1;
+		Start(true);
+		CreatePrivateTable();
+		Peer other = new Peer("Priya", 10000).Join("joinpt?gid=" + MyTable().Gid);
+		peers.Add(other);
+		Assert.True(Until(() => GameManager.Instance.GetGame().GetActivePlayerCount() > 1));
+		Click("settings_btn");
+		Assert.True(Until(() => Label("vod_row/name") == "Hukam"));
+		Click("vod_btn");
+		Click("update_btn");
+		Assert.True(Until(() => other.Received("\"XtraData\":{\"Msg\":54,\"Data\":{\"gid\":\"g1\"")));
+		Assert.True(other.Received("has changed \\n[00FE00]Teen Patti Type[-] to [00FE00]Hukam[-]\\n next game onwards."));
+		Assert.True(Until(() => other.Received("{\"Msg\":10,\"Data\":{\"gid\":\"g1\",\"cid\":\"100001\",\"gt\":\"hukam\""), 60));
+		// At that closing the table reloads into the hukam table, which gets its join and plays on.
+		Assert.True(Until(() => GameManager.Instance.GetGame() is GameHukam && Seated(), 60));
+		Assert.True(Logged("Dealer Chat Msg : Ravi has changed game to Hukam Teen Patti"));
+		Assert.Equal("game_hukam", GameManager.Instance.GetLoadedLevelName());
+	}
+
+	[Fact]
+	public void AnInvitationPutOffAtATableIsTakenUpWhenTheHandEnds()
+	{
+		UserRecord me = Start(false);
+		Commands.Run("call Lobby InstantPlay");
+		Assert.True(Until(Seated));
+		string table = MyTable().Gid;
+		Peer priya = new Peer("Priya", 10000).Join("joinpt?gid=&lvl=1");
+		peers.Add(priya);
+		Assert.True(Until(() => GidOf(priya) != null && GameManager.Instance.GetGame().GetNumberOfActivePlayers() > 2));
+		priya.Invite(me.Uid, GidOf(priya), true);
+		GameManager.Instance.ResetPollTimer = DateTime.Today;
+		Assert.True(Until(() => Label("inviteLbl") == "Priya has invited you to a Private Table"));
+		Click("three_buttons/later_btn");
+		Assert.Equal(InviteState.INVITE_LATER, GameManager.Instance.HasPendingInvite);
+		// The bots run out of chips and pack; the player blinds at its turn and stays at its table until the hand ends.
+		lock (Server.Lock) {
+			foreach (Seat s in MyTable().Seats.Where(x => x.User == null))
+				s.BotChips = 0;
+		}
+		Assert.True(Until(delegate {
+			Table t = MyTable();
+			bool mine;
+			lock (Server.Lock) {
+				mine = t != null && t.Gid == table && t.State == 3 && t.Turn == me.Uid;
+			}
+			if (mine && GameManager.Instance.GetGame().gameMenu.activeInHierarchy) {
+				Commands.Run("click blind_btn");
+				Commands.Run("click same");
+			}
+			return t != null && t.Gid == GidOf(priya);
+		}, 120));
+		Assert.True(Logged("converting pending invite to go now"));
+		Assert.True(Until(() => priya.Received("\"XtraData\":\"" + me.Uid + "\"")));
+	}
 }

@@ -82,6 +82,7 @@ namespace GameServer
 		public List<Seat> Seats = new List<Seat>();
 		public Card Joker;
 		JsonNode nextSettings;
+		bool settingsDue;
 		List<Card> deck;
 		Seat asker, asked;
 		int bets, step;
@@ -249,8 +250,11 @@ namespace GameServer
 
 		void StartHand()
 		{
-			if (nextSettings != null)
+			// Admin settings apply after a closing (where the tables reload into a new type); after a type change each
+			// player first gets its join at the reloaded table.
+			if (nextSettings != null && settingsDue)
 			{
+				string type = Type;
 				Boot = D(nextSettings["ba"]);
 				MaxChaal = D(nextSettings["mc"]);
 				PotLimit = D(nextSettings["tp"]);
@@ -258,6 +262,15 @@ namespace GameServer
 					Type = nextSettings["gt"].ToString();
 				Level = (int)D(nextSettings["lvl"]);
 				nextSettings = null;
+				if (Type != type)
+				{
+					After(6, delegate {
+						foreach (Seat s in Seats.Where(x => x.Conn != null))
+							s.Conn.Send(8, State_(), s.Uid);
+						After(2, StartOrWait);
+					});
+					return;
+				}
 			}
 			deck = new List<Card>();
 			for (int suit = 0; suit < 4; suit++)
@@ -658,6 +671,7 @@ namespace GameServer
 		void Closing()
 		{
 			Broadcast(18, null, null);
+			settingsDue = nextSettings != null;
 			foreach (Seat s in Seats)
 			{
 				s.Ps = WAITING;
