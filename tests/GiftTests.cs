@@ -63,9 +63,8 @@ public class GiftTests : IDisposable
 	/// <summary>From the program's start to the own seat at an instant table (with bots, or alone).</summary>
 	void Sit(bool bots = true, Action beforePlay = null)
 	{
-		Harness.Begin();
+		Harness.Begin(log);
 		Harness.StartServer();
-		EngineHost.LogSink = delegate(string line) { lock (log) { log.Add(line); } };
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = bots ? 3 : 0;
 		Tables.BotSeconds = 3;

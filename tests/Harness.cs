@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -8,7 +9,8 @@ public static class Harness
 {
 	static bool serverStarted;
 
-	public static void Begin()
+	/// <summary>A new program start; with log given, every line the program logs is kept there.</summary>
+	public static void Begin(List<string> log = null)
 	{
 		EngineHost.Reset();
 		EngineHost.ClockSpeed = 1;
@@ -22,6 +24,8 @@ public static class Harness
 			Globals.StarerFlags[f] = false;
 		// and the invitations of a new process (its migration timer runs on the wall clock)
 		typeof(InvitationManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		if (log != null)
+			EngineHost.LogSink = delegate(string line) { lock (log) { log.Add(line); } };
 	}
 
 	public static void StartServer()

@@ -25,10 +25,9 @@ public class LobbyTests : IDisposable
 	/// <summary>A new install (fresh process state) with the server stand-in, its log kept.</summary>
 	void Begin()
 	{
-		Harness.Begin();
+		Harness.Begin(log);
 		Harness.StartServer();
 		data = EngineHost.DataPath;
-		EngineHost.LogSink = s => { lock (log) log.Add(s); };
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
 		}

@@ -93,14 +93,9 @@ public class PrivateTests : IDisposable
 	/// <summary>A new device run to the lobby (with facebook: holding a Facebook session).</summary>
 	UserRecord Start(bool facebook)
 	{
-		Harness.Begin();
+		Harness.Begin(log);
 		Harness.StartServer();
 		EngineHost.ClockSpeed = 3;
-		EngineHost.LogSink = delegate(string line) {
-			lock (log) {
-				log.Add(line);
-			}
-		};
 		if (facebook) {
 			FB.LogInWithReadPermissions();
 		}
@@ -208,17 +203,24 @@ public class PrivateTests : IDisposable
 		Assert.True(Until(() => Logged("Dealer Chat Msg : Press Invite To Bring Your Friends!")));
 	}
 
-	[Fact]
-	public void TheAdminRaisesTheStakesWithAWarningAndTheOtherPlayerGetsThemFromTheNextHand()
+	/// <summary>A Facebook player's new private table, short turns, and Priya with those chips seated at it.</summary>
+	Peer AdminTableWith(double chips)
 	{
 		Tables.TurnSeconds = 4;
 		Tables.WinnerSeconds = 1;
 		Tables.ClosingSeconds = 1;
 		Start(true);
 		CreatePrivateTable();
-		Peer other = new Peer("Priya", 150).Join("joinpt?gid=" + MyTable().Gid);
+		Peer other = new Peer("Priya", chips).Join("joinpt?gid=" + MyTable().Gid);
 		peers.Add(other);
 		Assert.True(Until(() => GameManager.Instance.GetGame().GetActivePlayerCount() > 1));
+		return other;
+	}
+
+	[Fact]
+	public void TheAdminRaisesTheStakesWithAWarningAndTheOtherPlayerGetsThemFromTheNextHand()
+	{
+		Peer other = AdminTableWith(150);
 		Click("settings_btn");
 		Assert.True(Until(() => Label("bootAmt") == "₹100 Chips"));
 		Click("plus_btn");
@@ -347,14 +349,7 @@ public class PrivateTests : IDisposable
 	[Fact]
 	public void TheAdminChangesTheGameTypeAndBothTablesPlayTheNewTypeFromTheNextHand()
 	{
-		Tables.TurnSeconds = 4;
-		Tables.WinnerSeconds = 1;
-		Tables.ClosingSeconds = 1;
-		Start(true);
-		CreatePrivateTable();
-		Peer other = new Peer("Priya", 10000).Join("joinpt?gid=" + MyTable().Gid);
-		peers.Add(other);
-		Assert.True(Until(() => GameManager.Instance.GetGame().GetActivePlayerCount() > 1));
+		Peer other = AdminTableWith(10000);
 		Click("settings_btn");
 		Assert.True(Until(() => Label("vod_row/name") == "Hukam"));
 		Click("vod_btn");

@@ -117,13 +117,8 @@ public class TableTests : IDisposable
 	/// <summary>From the program's start to the lobby, the log kept; public tables get this many bot seats.</summary>
 	void ToLobby(int botSeats, bool singleSocket = false)
 	{
-		Harness.Begin();
+		Harness.Begin(log);
 		Harness.StartServer();
-		EngineHost.LogSink = delegate(string line) {
-			lock (log) {
-				log.Add(line);
-			}
-		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = botSeats;
 		Tables.BotSeconds = 0.5;

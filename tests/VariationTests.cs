@@ -59,13 +59,8 @@ public class VariationTests : IDisposable
 	/// <summary>From the program's start to the lobby, the log kept; bots fill the tables up to `bots` + 1 seats.</summary>
 	void ToLobby(int bots)
 	{
-		Harness.Begin();
+		Harness.Begin(log);
 		Harness.StartServer();
-		EngineHost.LogSink = delegate(string line) {
-			lock (log) {
-				log.Add(line);
-			}
-		};
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = bots == 0 ? 0 : bots + 1;
 		Tables.BotSeconds = 0.5;
