@@ -189,7 +189,11 @@ public class LobbySceneBtnBehavior : MonoBehaviour, IDisposable, IReceiver {
             nolimitsVarName.SetActive(false);
             normalVarName.SetActive(true);
             rtplabel.SetActive(true);
-            GameManager.Instance.ResetInviteAndPrivateSettings();
+            // A private invitation being joined is used up, but its table stays private:
+            // PlayInstant loads the private table's scene, which reads that.
+            GameManager.Instance.ResetInviteSettings();
+            if (!PrivateGameManager.Instance.PrivateGame)
+                GameManager.Instance.ResetGamePrivateSettings();
             StartCoroutine(GameManager.Instance.PlayInstant());
             StatsManager.Instance.StartLogSample("flow", StatsManager.sampleRate,
                                                     GameManager.Instance.GetLoadedLevelName(),

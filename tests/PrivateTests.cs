@@ -56,6 +56,13 @@ public class PrivateTests : IDisposable
 			}
 		}
 
+		/// <summary>Sends a table message as the client does (Data: the sender, XtraData: the JSON text).</summary>
+		public void Send(int msg, string xtra)
+		{
+			string json = "{\"Msg\":" + msg + ",\"Data\":\"" + User.Uid + "\",\"XtraData\":" + JsonValue.Create(xtra).ToJsonString() + "}";
+			ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(json)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+		}
+
 		public void Close()
 		{
 			ws.Abort();
@@ -289,6 +296,19 @@ public class PrivateTests : IDisposable
 		Assert.Contains("/joinpt?", GameSocketManager.Instance.Connection.Url.ToString());
 		Assert.Contains("cid=" + inviter.User.Uid, GameSocketManager.Instance.Connection.Url.ToString());
 		Assert.True(Until(() => inviter.Received("\"XtraData\":\"" + me.Uid + "\"")));
+		// The invitee's table is the private one, and follows the admin's change of the game type from the next hand.
+		Assert.True(Until(() => Application.loadedLevelName == "game" && Seated()));
+		inviter.Send(54, "{\"gid\":\"g1\",\"ba\":100,\"mc\":12800,\"tp\":102400,\"gt\":\"hukam\",\"lvl\":1,\"an\":\"Priya\",\"ap\":\"\",\"am\":\"\"}");
+		Assert.True(Until(() => GameManager.Instance.GetGame() is GameHukam && Seated(), 60));
+		Assert.Equal("game_hukam", GameManager.Instance.GetLoadedLevelName());
+		// Back in the lobby, a plain instant play is no private join.
+		Click("back_btn");
+		Click("yes_btn");
+		Assert.True(Until(() => Commands.Find("chips") != null && Commands.Find("chips").GetComponent<UIEventListener>() != null));
+		Commands.Run("call Lobby InstantPlay");
+		Assert.True(Until(Seated));
+		Assert.Contains("/join?", GameSocketManager.Instance.Connection.Url.ToString());
+		Assert.Equal("lobby", Application.loadedLevelName);
 	}
 
 	[Fact]
