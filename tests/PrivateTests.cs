@@ -107,7 +107,7 @@ public class PrivateTests : IDisposable
 			FB.LogInWithReadPermissions();
 		}
 		StartTests.StartToLobby();
-		Assert.True(Until(() => Commands.Find("chips") != null && Commands.Find("chips").GetComponent<UIEventListener>() != null));
+		Assert.True(Until(InLobby));
 		lock (Server.Lock) {
 			return Server.Users[GameManager.Instance.GetUser().uid];
 		}
@@ -139,6 +139,13 @@ public class PrivateTests : IDisposable
 		lock (log) {
 			return log.Contains(line);
 		}
+	}
+
+	/// <summary>The lobby is up and takes taps.</summary>
+	static bool InLobby()
+	{
+		GameObject chips = Commands.Find("chips");
+		return chips != null && chips.GetComponent<UIEventListener>() != null;
 	}
 
 	static bool Seated()
@@ -304,7 +311,7 @@ public class PrivateTests : IDisposable
 		// Back in the lobby, a plain instant play is no private join.
 		Click("back_btn");
 		Click("yes_btn");
-		Assert.True(Until(() => Commands.Find("chips") != null && Commands.Find("chips").GetComponent<UIEventListener>() != null));
+		Assert.True(Until(InLobby));
 		Commands.Run("call Lobby InstantPlay");
 		Assert.True(Until(Seated));
 		Assert.Contains("/join?", GameSocketManager.Instance.Connection.Url.ToString());
