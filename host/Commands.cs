@@ -101,7 +101,7 @@ public static class Commands
 			if (mb.gameObject != go) {
 				continue;
 			}
-			foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+			foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)) {
 				ParameterInfo[] ps = m.GetParameters();
 				if (m.Name != p[0] || ps.Length > 1) {
 					continue;

@@ -1,6 +1,5 @@
 // The variation tables: one "game_<type>" scene per variation, holding the table (Table()) with that variation's
-// class, cards and extras (hukam joker, flexi change button), and its gType set as the lobby's PlayVariation sets it;
-// the no-limit / jump boot dialog prefab.
+// class, cards and extras (hukam joker, flexi change button); the no-limit / jump boot dialog prefab.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,7 +20,6 @@ public static partial class Scenes
 			Type cls = v.Value;
 			EngineHost.RegisterScene("game_" + type, delegate {
 				Common();
-				GameManager.Instance.StartCoroutine(GameManager.Instance.PlayVariation(type));
 				VariationTable(type, Table(cls, null));
 			});
 		}

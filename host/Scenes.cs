@@ -95,6 +95,9 @@ public static partial class Scenes
 		lobby.leaderboardButton = Button(ui.transform, "leaderboard");
 		lobby.starterPackButton = Button(ui.transform, "starter_pack_button");
 		lobby.JumpTPPlayBtn = Button(ui.transform, "PlayJumpTP");
+		// The scene file binds the play buttons to InstantPlay (their HandleLobbyClick case is empty).
+		lobby.threeBtn_playButton.onClick.Add(new EventDelegate(lobby, "InstantPlay"));
+		lobby.playButton.onClick.Add(new EventDelegate(lobby, "InstantPlay"));
 		return lobby;
 	}
 

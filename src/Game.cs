@@ -895,8 +895,6 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 			}
 			else{
 				StartCoroutine(GameManager.Instance.PlayVariation(gType));
-				if (IsPrivateGame())
-					Application.LoadLevelAsync("game_" + GameManager.Instance.GType);
 			}
 		}
 	}

@@ -1041,6 +1041,12 @@ public class GameManager : MonoBehaviour {
 				}
 			}	
 		}
+
+		if (IsPrivateGame())
+		{
+			AsyncOperation ao = Application.LoadLevelAsync("game_" + gType);
+			ao.allowSceneActivation = true;
+		}
 		
 		yield return null;
 		

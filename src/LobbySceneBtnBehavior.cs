@@ -478,6 +478,10 @@ public class LobbySceneBtnBehavior : MonoBehaviour, IDisposable, IReceiver {
             jumpVarName.SetActive(true);
         }
         StartCoroutine(GameManager.Instance.PlayVariation(gameName));
+        // The lobby's own table is the base one: another type's table is its own scene.
+        if (gameName != "nolimits" && gameName != "jump") {
+            Application.LoadLevelAsync("game_" + GameManager.Instance.GType);
+        }
         // kingdom, phylum and family are never assigned here, so this sample is logged with empty
         // strings.
         StatsManager.Instance.StartLogSample("flow", StatsManager.sampleRate,
@@ -549,10 +553,13 @@ public class LobbySceneBtnBehavior : MonoBehaviour, IDisposable, IReceiver {
         case "variation_button":
             break;
         case "variation_1":
+            LoadVariation(variation1reference);
             break;
         case "variation_2":
+            LoadVariation(variation2reference);
             break;
         case "variation_3":
+            LoadVariation(variation3reference);
             break;
         case "starter_pack_button":
             // Uses the instance field here but the static accessor in the other cases; both point

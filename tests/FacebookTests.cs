@@ -140,7 +140,7 @@ public class FacebookTests : IDisposable
 	/// <summary>From the lobby to the own seat at an instant table; then a tap on an empty seat opens the invite dialog.</summary>
 	static void OpenInviteDialog()
 	{
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(Until(Seated));
 		Assert.True(Until(delegate {
 			GameObject empty = new int[] { 1, 2, 3, 4 }.Select(i => Commands.Find("player_other" + i))

@@ -71,7 +71,7 @@ public class GiftTests : IDisposable
 		StartTests.StartToLobby();
 		if (beforePlay != null)
 			beforePlay();
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0 && (!bots || G.GetPlayersOnTable().Count(p => p != null && p.uid != "") >= 3), 20));
 	}
 

@@ -183,7 +183,7 @@ public class LeaderboardTests : System.IDisposable
 		EngineHost.ClockSpeed = 10;
 		Tables.BotSeats = 2;
 		Tables.BotSeconds = 0.2;
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		// The bot has nothing left to bet once the hand runs, so it packs at its turn; the player plays blind at theirs.
 		Table t = null;
 		Assert.True(Until(delegate {

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The login scene (issue 4): first-launch routing, guest and Facebook sign-in, sign-in errors, no network, and the
-// guest name and avatar dialog.
+// name and avatar dialog.
 public class LoginTests : System.IDisposable
 {
 	const string Dialog = "anonCreateDialog(Clone)";
@@ -41,10 +41,17 @@ public class LoginTests : System.IDisposable
 		EngineHost.Frame();
 	}
 
-	void Begin()
+	/// <summary>A new program start (with facebook: holding a Facebook session).</summary>
+	void Begin(bool facebook = false)
 	{
 		Harness.Begin();
 		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Reset();
+		}
+		if (facebook) {
+			FB.LogInWithReadPermissions();
+		}
 		lock (Server.Lock) {
 			mark = Server.Received.Count;
 		}
@@ -79,12 +86,13 @@ public class LoginTests : System.IDisposable
 		}
 	}
 
-	/// <summary>The name and avatar dialog, opened from the own profile's edit control as its binding does.</summary>
+	/// <summary>The name and avatar dialog, opened from the own profile's edit control (a Facebook player's).</summary>
 	static void OpenDialog()
 	{
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("profile").GetComponent<UIEventListener>() != null, 5));
 		Commands.Run("click profile");
-		Commands.Run("call player_stats_ui(Clone) EditProfile");
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("edit_profile") != null, 5));
+		Commands.Run("click edit_profile");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find(Dialog + "/name") != null, 5));
 	}
 
@@ -197,10 +205,10 @@ public class LoginTests : System.IDisposable
 	[Fact]
 	public void TheNameDialogSavesTheChosenNameAndAvatarAndTheProfileShowsIt()
 	{
-		Begin();
+		Begin(true);
 		StartTests.StartToLobby();
 		OpenDialog();
-		Assert.Equal(GameManager.Instance.GetUser().name + " ", StartTests.Label(Dialog + "/name"));
+		Assert.Equal(GameManager.Instance.GetUser().name + " " + GameManager.Instance.GetUser().lastName, StartTests.Label(Dialog + "/name"));
 		Commands.Run("click anushka");
 		Commands.Run("type " + Dialog + "/name Raj");
 		Assert.Equal("Name should contain atleast 5 characters", StartTests.Label(Dialog + "/error"));
@@ -227,7 +235,7 @@ public class LoginTests : System.IDisposable
 	[Fact]
 	public void DefaultNamesFollowTheAvatarsGenderReachTheLastNameAndPassTheLengthCheck()
 	{
-		Begin();
+		Begin(true);
 		StartTests.StartToLobby();
 		OpenDialog();
 		FieldInfo rng = typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);

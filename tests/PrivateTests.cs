@@ -119,7 +119,7 @@ public class PrivateTests : IDisposable
 	}
 
 	/// <summary>A tap on that object once it shows and listens.</summary>
-	static void Click(string name)
+	internal static void Click(string name)
 	{
 		Assert.True(Until(delegate {
 			GameObject go = Commands.Find(name);
@@ -312,7 +312,7 @@ public class PrivateTests : IDisposable
 		Click("back_btn");
 		Click("yes_btn");
 		Assert.True(Until(InLobby));
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		Assert.True(Until(Seated));
 		Assert.Contains("/join?", GameSocketManager.Instance.Connection.Url.ToString());
 		Assert.Equal("lobby", Application.loadedLevelName);
@@ -354,7 +354,7 @@ public class PrivateTests : IDisposable
 	public void AnInvitationAtATableWhoseInviterHasLeftEndsBackInTheLobbyWithTheReason()
 	{
 		UserRecord me = Start(false);
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		Assert.True(Until(Seated));
 		Peer priya = new Peer("Priya", 10000).Join("joinpt?gid=&lvl=1");
 		peers.Add(priya);
@@ -394,7 +394,7 @@ public class PrivateTests : IDisposable
 	public void AnInvitationPutOffAtATableIsTakenUpWhenTheHandEnds()
 	{
 		UserRecord me = Start(false);
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		Assert.True(Until(Seated));
 		string table = MyTable().Gid;
 		Peer priya = new Peer("Priya", 10000).Join("joinpt?gid=&lvl=1");

@@ -136,7 +136,7 @@ public class StoreTests : IDisposable
 			me.Chips = 50;
 		}
 		Restart(EngineHost.DataPath);
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		Assert.True(Until(() => Label("marketPlaceMessage") != null));
 		Assert.StartsWith("You dont have enough chips to make ", Label("marketPlaceMessage"));
 		Assert.Equal("MORE CHIPS,MORE FUN!", Label("marketTabStatement"));
@@ -217,7 +217,7 @@ public class StoreTests : IDisposable
 		Assert.Null(Label("bottomBanner(Clone)/msg"));
 		Tables.BotSeconds = 0.2;
 		Tables.WinnerSeconds = 1;
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		Assert.True(Until(delegate {
 			lock (Server.Lock) {
 				Table t = Tables.All.FirstOrDefault(x => x.Seats.Any(y => y.User == me));
@@ -269,7 +269,7 @@ public class StoreTests : IDisposable
 		UserRecord me = Start(false, "rate_us", true);
 		// The offer comes from the second session on, when the player leaves a table.
 		Restart(EngineHost.DataPath);
-		Commands.Run("call Lobby InstantPlay");
+		Commands.Run("click instant_play");
 		LeaveTable();
 		Assert.True(Until(() => Label("rateUsFlowDialog(Clone)/msg") == "Enjoying the game? Rate us and get 2,000 chips!"));
 		double chips = Chips(me);

@@ -132,7 +132,7 @@ public class TableTests : IDisposable
 	Game Sit(bool singleSocket = false, int otherPlayers = -1)
 	{
 		ToLobby(otherPlayers >= 0 ? 0 : 3, singleSocket);
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
 		for (int i = 0; i < otherPlayers; i++) {
 			others.Add(new Other(i == 0 ? "Asha" : "Ravi"));
@@ -326,7 +326,7 @@ public class TableTests : IDisposable
 		lock (Server.Lock) {
 			Server.Users[Me].Chips = 50;
 		}
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(EngineHost.RunUntil(() => Shown("You dont have enough chips to make a play."), 20));
 		lock (Server.Lock) {
 			Assert.Equal(3, T().Seats.First(x => x.Uid == Me).Ps);

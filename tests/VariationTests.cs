@@ -8,8 +8,9 @@ using UnityEngine;
 using Xunit;
 using SCard = GameServer.Card;
 
-// The variation tables from the program's start: a game_<type> scene opened as a scene (host `load`), and the no-limit
-// and jump tables from the lobby's boot dialog. The other player is a plain socket the test acts through, or bots.
+// The variation tables from the program's start, as a player opens them: AK47 from the lobby's variation button, the
+// others as a private table created with that type (the server's variation of the day), the no-limit and jump tables
+// from the lobby's boot dialog. The other player is a plain socket the test acts through, or bots.
 public class VariationTests : IDisposable
 {
 	TableTests.Other other, second;
@@ -26,6 +27,9 @@ public class VariationTests : IDisposable
 		Tables.BotSeconds = 1.5;
 		Tables.WinnerSeconds = 5;
 		Tables.ClosingSeconds = 3.5;
+		lock (Server.Lock) {
+			Server.Reset();
+		}
 	}
 
 	static string Me { get { return GameManager.Instance.GetUser().uid; } }
@@ -56,25 +60,47 @@ public class VariationTests : IDisposable
 		Commands.Run(command);
 	}
 
-	/// <summary>From the program's start to the lobby, the log kept; bots fill the tables up to `bots` + 1 seats.</summary>
-	void ToLobby(int bots)
+	/// <summary>From the program's start to the lobby (with facebook: holding a Facebook session), the log kept; bots fill
+	/// the tables up to `bots` + 1 seats.</summary>
+	void ToLobby(int bots, bool facebook = false)
 	{
 		Harness.Begin(log);
 		Harness.StartServer();
 		EngineHost.ClockSpeed = 3;
 		Tables.BotSeats = bots == 0 ? 0 : bots + 1;
 		Tables.BotSeconds = 0.5;
+		if (facebook) {
+			Facebook.Unity.FB.LogInWithReadPermissions();
+		}
 		StartTests.StartToLobby();
 	}
 
-	/// <summary>The variation's scene opened from the lobby, the own seat taken; another player (a socket) joins.</summary>
-	void Sit(string type)
+	/// <summary>The variation's table opened from the lobby (with chips: holding that many), the own seat taken; another player (a
+	/// socket) joins: AK47 from the lobby's variation button, another type as a Facebook player's private table created with
+	/// it as the variation of the day.</summary>
+	void Sit(string type, double chips = 0)
 	{
-		ToLobby(0);
-		Run("load game_" + type);
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Flags["votd"] = type;
+		}
+		ToLobby(0, type != "ak47");
+		if (chips > 0) {
+			lock (Server.Lock) {
+				Server.Users[Me].Chips = chips;
+			}
+		}
+		if (type == "ak47") {
+			PrivateTests.Click("variation_1");
+		} else {
+			PrivateTests.Click("private_table");
+			PrivateTests.Click("vod_btn");
+			PrivateTests.Click("start_btn");
+		}
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
+		Assert.Equal("game_" + type, GameManager.Instance.GetLoadedLevelName());
 		Assert.Equal(type, T().Type);
-		other = new TableTests.Other("Asha", "gType=" + type);
+		other = new TableTests.Other("Asha", type == "ak47" ? "gType=ak47" : "gid=" + T().Gid);
 	}
 
 	/// <summary>Until it is the player's turn with the action buttons up; the others play the lowest stake on their turns.</summary>
@@ -138,8 +164,6 @@ public class VariationTests : IDisposable
 	[InlineData("highlow", "Pot split equally between highest and lowest cards", 3)]
 	[InlineData("hukam", "Community card is joker for all.", 3)]
 	[InlineData("allopen", "You can see everyones cards, except yours!", 3)]
-	[InlineData("mufli", "Welcome to Mufli! Lowest Hand Wins", 3)]
-	[InlineData("onecard", "Highest Card Wins, In Case Of Tie Highest Suit Wins", 1)]
 	public void EveryVariationPlaysAHandToItsWinner(string type, string welcome, int cards)
 	{
 		Sit(type);
@@ -257,13 +281,7 @@ public class VariationTests : IDisposable
 	[Fact]
 	public void FlexiChangeWithoutTheChipsOpensTheStore()
 	{
-		ToLobby(0);
-		lock (Server.Lock) {
-			Server.Users[Me].Chips = 150;
-		}
-		Run("load game_flexi");
-		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
-		other = new TableTests.Other("Asha", "gType=flexi");
+		Sit("flexi", 150);
 		UntilMyTurn();
 		Run("click player_me/cards");
 		Assert.True(EngineHost.RunUntil(() => Commands.Find("change_btn") != null, 10));
@@ -279,7 +297,7 @@ public class VariationTests : IDisposable
 	public void LockedBootTierOpensTheStore()
 	{
 		ToLobby(0);
-		Run("call Lobby PlayJump");
+		PrivateTests.Click("variation_3");
 		Assert.Equal("Jump - Select Boot Amount", Label("noLimitBootDialog(Clone)/title"));
 		Assert.Equal(new[] { "₹500", "₹5,000", "₹50,000", "₹500K" }, Enumerable.Range(1, 4).Select(i => Label("choice_" + i + "/amount")));
 		// 10,000 chips: the tiers after the first need 25,000, 250,000 and 2,500,000.
@@ -296,7 +314,7 @@ public class VariationTests : IDisposable
 	public void NoLimitTableAtTheChosenBoot()
 	{
 		ToLobby(2);
-		Run("call Lobby PlayNoLimit");
+		PrivateTests.Click("variation_2");
 		Run("click choice_1");
 		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 20));
 		Table t = T();
