@@ -1446,6 +1446,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	private void processMessageError(JsonData message)
 	{
 		GameSocketManager.Instance.TerminateConnection = true;
+		GameManager.Instance.playerInGame = false;
 		GameSocketManager.Instance.TerminateReason = "Could not connect to server, Please check your network connection!";			
 	}
 

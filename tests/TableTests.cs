@@ -528,6 +528,16 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void AJoinTheServerRefusesWithAnErrorEndsWithTheLobbyBanner()
+	{
+		ToLobby(3);
+		// The server restarts, so the guest is unknown to it: the join is answered with MESSAGE_ERROR.
+		Server.Reset();
+		Run("call Lobby InstantPlay");
+		Assert.True(EngineHost.RunUntil(() => Shown("Could not connect to server, Please check your network connection!") && Label("chipsAmt") != null && G == null, 20));
+	}
+
+	[Fact]
 	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
 	{
 		Sit(false, 2);
