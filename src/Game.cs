@@ -2689,12 +2689,12 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	}
 
 	/// <summary>
-	/// Foreground processing of one queued message per frame. This base version only records stats;
-	/// subclasses dispatch it.
+	/// Foreground processing of one queued message per frame: the sequence check, then the static
+	/// handlers, then stats.
 	/// </summary>
 	protected virtual void ProcessMessage() {
 		JsonData message = null;
-		message = GameSocketManager.Instance.Dequeue ();      
+		message = GameSocketManager.Instance.Dequeue (false);      
 		
 		
 		if (message == null) {
@@ -2704,6 +2704,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		if (!IsPrivateGame() && CheckForCorrectSequence(message)) {
 			return;
 		}
+		GameSocketManager.Instance.Dispatch (message);
 		UpdateStatDetails (message);
 	}
 	

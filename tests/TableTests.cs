@@ -538,6 +538,23 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void SpectatingPastTheLimitEndsInTheLobby()
+	{
+		ToLobby(3);
+		Tables.WinnerSeconds = Tables.ClosingSeconds = 1;
+		lock (Server.Lock) {
+			Server.Users[Me].Chips = 50;
+		}
+		Run("call Lobby InstantPlay");
+		Assert.True(EngineHost.RunUntil(() => Logged("in back to lobby"), 60));
+		// The lobby's start has run (its input comes on a second time) and has joined no new table.
+		Assert.True(EngineHost.RunUntil(delegate { lock (log) { return log.Count(l => l == "Input enabled") == 2; } }, 10));
+		Assert.True(Shown("You dont have enough chips to make a play"));
+		Assert.Null(G);
+		Assert.Null(T());
+	}
+
+	[Fact]
 	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
 	{
 		Sit(false, 2);
