@@ -50,9 +50,9 @@ public class InfoBoxController : MonoBehaviour
 		InfoData info = new InfoData();
 		info.text = text;
 		info.duration = duration;
-		// A message starting with "Max pot" clears every queued message and hides the current box,
+		// A message starting with "Max Pot" clears every queued message and hides the current box,
 		// so it appears next.
-		if (text.StartsWith("Max pot"))
+		if (text.StartsWith("Max Pot"))
 		{
 			infoMessage.Clear();
 			infoBox.gameObject.SetActive(false);

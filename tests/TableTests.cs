@@ -555,6 +555,18 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void TheMaxPotNoticeGoesBeforeTheQueuedOnes()
+	{
+		Sit(false, 2);
+		UntilMyTurn(o => o.Bet(true));
+		Run("click pack_btn");
+		// The others raise until the pot limit; each raise queues a notice.
+		Drive(o => o.Bet(true), () => Logged("Pot limit has been reached"));
+		EngineHost.Frame();
+		Assert.Equal("Max Pot Limited Reached", Label("info_box/text"));
+	}
+
+	[Fact]
 	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
 	{
 		Sit(false, 2);
