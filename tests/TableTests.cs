@@ -567,6 +567,39 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void ANewPlayersFirstGameIsScripted()
+	{
+		Harness.Begin(log);
+		Harness.StartServer();
+		EngineHost.ClockSpeed = 3;
+		Tables.BotSeats = 0;
+		lock (Server.Lock) {
+			Server.Flags["show_ftue"] = true;
+		}
+		// The tutorial routing takes the new guest from the start straight to a table: the tutorial table.
+		Scenes.Register();
+		Scenes.Start();
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 30));
+		others.Add(new Other("Asha", "gid=" + T().Gid));
+		System.Text.Json.Nodes.JsonNode steps = System.Text.Json.Nodes.JsonNode.Parse(Table.FtueSteps);
+		Func<int, string, bool> spoken = (i, text) => Logged("Dealer Chat Msg : " + (string)steps[i][text]);
+		UntilMyTurn(o => o.Bet(false));
+		Assert.True(spoken(0, "pre_text"));
+		Run("click pack_btn");
+		Assert.True(spoken(0, "error_text"));
+		Assert.Equal(PlayerState.PLAYER_STATE_BLIND, G.playerMe.State);
+		MyBet("blind_btn", "same");
+		Assert.True(spoken(0, "post_text"));
+		Assert.True(EngineHost.RunUntil(() => spoken(1, "pre_text"), 10));
+		Run("click player_me/cards");
+		Assert.True(spoken(1, "post_text"));
+		UntilMyTurn(o => o.Bet(false));
+		Assert.True(spoken(2, "pre_text"));
+		MyBet("chaal_btn", "same");
+		Assert.True(spoken(2, "post_text"));
+	}
+
+	[Fact]
 	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
 	{
 		Sit(false, 2);

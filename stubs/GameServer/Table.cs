@@ -77,6 +77,8 @@ namespace GameServer
 
 		public string Gid, Type, Cid, AdminName, AdminPic, Turn;
 		public bool Private, Jump;
+		/// <summary>A new player's first table: its state carries the scripted steps.</summary>
+		public bool Ftue;
 		public int Level, State = G_WAITING;
 		public double Boot, MaxChaal, PotLimit, Pot, Bea, Tips;
 		public List<Seat> Seats = new List<Seat>();
@@ -151,9 +153,21 @@ namespace GameServer
 			JsonObject ext = new JsonObject { ["fsp"] = 0.5, ["fc"] = Boot, ["jcard"] = Joker == null ? null : Joker.ToJson(), ["xpot"] = 0 };
 			return new JsonObject { ["gid"] = Gid, ["cid"] = Cid, ["gt"] = Type, ["ba"] = Boot, ["bea"] = Bea, ["mc"] = MaxChaal, ["tp"] = PotLimit,
 				["pot"] = Pot, ["state"] = State, ["tbp"] = Seats.Count(s => s.User == null), ["trp"] = Seats.Count(s => s.User != null), ["ext"] = ext,
-				["ftue"] = false, ["ua"] = "", ["FtueState"] = 0, ["uidJTP"] = new JsonArray(),
+				["ftue"] = Ftue, ["ua"] = Ftue ? FtueSteps : "", ["FtueState"] = 0, ["uidJTP"] = new JsonArray(),
 				["players"] = new JsonObject { ["Plrs"] = new JsonArray(Seats.OrderBy(s => s.Pos).Select(s => (JsonNode)s.ToJson()).ToArray()) },
 				["dd"] = new JsonObject { ["chips"] = Tips, ["id"] = 1, ["name"] = "Tina" }, ["lvl"] = Level, ["an"] = AdminName, ["ap"] = AdminPic };
+		}
+
+		/// <summary>The tutorial's scripted steps (table state "ua", JSON text): the action the client compares (blind_btn, a tap
+		/// on the cards, chaal_btn) and the dealer's lines before it, after it and on a wrong action.</summary>
+		public static readonly string FtueSteps = new JsonArray(
+			FtueStep("blind", "Your turn! Tap Blind to play without seeing your cards.", "Blind players stake half of what seen players do.", "Play Blind first: tap Blind."),
+			FtueStep("see", "Now tap your cards to see them.", "Seen! From now on you play Chaal.", "Tap your cards first to see them."),
+			FtueStep("chaal", "Your turn! Tap Chaal to stay in the game.", "Well played! The best hand wins the pot.", "Tap Chaal to stay in the game.")).ToJsonString();
+
+		static JsonObject FtueStep(string action, string pre, string post, string error)
+		{
+			return new JsonObject { ["action"] = action, ["pre_text"] = pre, ["post_text"] = post, ["error_text"] = error, ["post_action"] = "" };
 		}
 
 		// ---- seats ----
@@ -312,7 +326,10 @@ namespace GameServer
 				s.Conn.Send(48, s.User.ToJson(), cards);
 			}
 			List<Seat> act = ActiveSeats();
-			Turn = act[rng.Next(act.Count)].Uid;
+			// On a tutorial table another player opens, so the new player's turns come as turn changes (where the client
+			// speaks a step's text).
+			List<Seat> first = Ftue ? act.Where(x => x.Uid != Cid).ToList() : act;
+			Turn = first[rng.Next(first.Count)].Uid;
 			Broadcast(11, State_(), Turn);
 			BeginTurn();
 		}

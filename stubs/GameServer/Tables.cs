@@ -160,12 +160,16 @@ namespace GameServer
 				double b = row.Boot;
 				if (gType == "nolimits" && !string.IsNullOrEmpty(boot))
 					b = Server.Num(boot);
-				if (!priv)
-					t = All.FirstOrDefault(x => !x.Private && x != except && x.Type == gType && x.Jump == jump && x.Boot == b && x.Seats.Count(s => s.User != null) < 3);
+				// A new player's first table, with flag show_ftue on (absent counts as on, as the client's tutorial routing
+				// reads it), is a tutorial table of their own.
+				JsonNode f;
+				bool ftue = !priv && c.User.HandsPlayed == 0 && (!Server.Flags.TryGetValue("show_ftue", out f) || f == null || f.ToString() == "true");
+				if (!priv && !ftue)
+					t = All.FirstOrDefault(x => !x.Private && !x.Ftue && x != except && x.Type == gType && x.Jump == jump && x.Boot == b && x.Seats.Count(s => s.User != null) < 3);
 				if (t == null)
 				{
 					t = new Table { Gid = "g" + nextGid++, Type = gType, Boot = b, Bea = b, Private = priv, Jump = jump, Level = row.Level, Cid = c.User.Uid,
-						AdminName = c.User.Name, AdminPic = c.User.Pic };
+						AdminName = c.User.Name, AdminPic = c.User.Pic, Ftue = ftue };
 					t.MaxChaal = gType == "nolimits" ? Table.NoLimit : row.MaxChaal * b / row.Boot;
 					t.PotLimit = gType == "nolimits" ? Table.NoLimit : row.PotLimit * b / row.Boot;
 					All.Add(t);
