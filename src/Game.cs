@@ -1444,6 +1444,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	private void processMessageError(JsonData message)
 	{
 		GameSocketManager.Instance.TerminateConnection = true;
+		GameManager.Instance.playerInGame = false;
 		GameSocketManager.Instance.TerminateReason = "Could not connect to server, Please check your network connection!";			
 	}
 
@@ -2686,12 +2687,12 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 	}
 
 	/// <summary>
-	/// Foreground processing of one queued message per frame. This base version only records stats;
-	/// subclasses dispatch it.
+	/// Foreground processing of one queued message per frame: the sequence check, then the static
+	/// handlers, then stats.
 	/// </summary>
 	protected virtual void ProcessMessage() {
 		JsonData message = null;
-		message = GameSocketManager.Instance.Dequeue ();      
+		message = GameSocketManager.Instance.Dequeue (false);      
 		
 		
 		if (message == null) {
@@ -2701,6 +2702,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		if (!IsPrivateGame() && CheckForCorrectSequence(message)) {
 			return;
 		}
+		GameSocketManager.Instance.Dispatch (message);
 		UpdateStatDetails (message);
 	}
 	

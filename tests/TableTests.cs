@@ -528,6 +528,78 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void AJoinTheServerRefusesWithAnErrorEndsWithTheLobbyBanner()
+	{
+		ToLobby(3);
+		// The server restarts, so the guest is unknown to it: the join is answered with MESSAGE_ERROR.
+		Server.Reset();
+		Run("call Lobby InstantPlay");
+		Assert.True(EngineHost.RunUntil(() => Shown("Could not connect to server, Please check your network connection!") && Label("chipsAmt") != null && G == null, 20));
+	}
+
+	[Fact]
+	public void SpectatingPastTheLimitEndsInTheLobby()
+	{
+		ToLobby(3);
+		Tables.WinnerSeconds = Tables.ClosingSeconds = 1;
+		lock (Server.Lock) {
+			Server.Users[Me].Chips = 50;
+		}
+		Run("call Lobby InstantPlay");
+		Assert.True(EngineHost.RunUntil(() => Logged("in back to lobby"), 60));
+		// The lobby's start has run (its input comes on a second time) and has joined no new table.
+		Assert.True(EngineHost.RunUntil(delegate { lock (log) { return log.Count(l => l == "Input enabled") == 2; } }, 10));
+		Assert.True(Shown("You dont have enough chips to make a play"));
+		Assert.Null(G);
+		Assert.Null(T());
+	}
+
+	[Fact]
+	public void TheMaxPotNoticeGoesBeforeTheQueuedOnes()
+	{
+		Sit(false, 2);
+		UntilMyTurn(o => o.Bet(true));
+		Run("click pack_btn");
+		// The others raise until the pot limit; each raise queues a notice.
+		Drive(o => o.Bet(true), () => Logged("Pot limit has been reached"));
+		EngineHost.Frame();
+		Assert.Equal("Max Pot Limited Reached", Label("info_box/text"));
+	}
+
+	[Fact]
+	public void ANewPlayersFirstGameIsScripted()
+	{
+		Harness.Begin(log);
+		Harness.StartServer();
+		EngineHost.ClockSpeed = 3;
+		Tables.BotSeats = 0;
+		lock (Server.Lock) {
+			Server.Flags["show_ftue"] = true;
+		}
+		// The tutorial routing takes the new guest from the start straight to a table: the tutorial table.
+		Scenes.Register();
+		Scenes.Start();
+		Assert.True(EngineHost.RunUntil(() => G != null && G.playerMe.seatPos > 0, 30));
+		others.Add(new Other("Asha", "gid=" + T().Gid));
+		System.Text.Json.Nodes.JsonNode steps = System.Text.Json.Nodes.JsonNode.Parse(Table.FtueSteps);
+		Func<int, string, bool> spoken = (i, text) => Logged("Dealer Chat Msg : " + (string)steps[i][text]);
+		UntilMyTurn(o => o.Bet(false));
+		Assert.True(spoken(0, "pre_text"));
+		Run("click pack_btn");
+		Assert.True(spoken(0, "error_text"));
+		Assert.Equal(PlayerState.PLAYER_STATE_BLIND, G.playerMe.State);
+		MyBet("blind_btn", "same");
+		Assert.True(spoken(0, "post_text"));
+		Assert.True(EngineHost.RunUntil(() => spoken(1, "pre_text"), 10));
+		Run("click player_me/cards");
+		Assert.True(spoken(1, "post_text"));
+		UntilMyTurn(o => o.Bet(false));
+		Assert.True(spoken(2, "pre_text"));
+		MyBet("chaal_btn", "same");
+		Assert.True(spoken(2, "post_text"));
+	}
+
+	[Fact]
 	public void PausedThroughTwoUnattendedPacksTheTableIsLeft()
 	{
 		Sit(false, 2);
