@@ -533,7 +533,7 @@ public class TableTests : IDisposable
 		ToLobby(3);
 		// The server restarts, so the guest is unknown to it: the join is answered with MESSAGE_ERROR.
 		Server.Reset();
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(EngineHost.RunUntil(() => Shown("Could not connect to server, Please check your network connection!") && Label("chipsAmt") != null && G == null, 20));
 	}
 
@@ -545,7 +545,7 @@ public class TableTests : IDisposable
 		lock (Server.Lock) {
 			Server.Users[Me].Chips = 50;
 		}
-		Run("call Lobby InstantPlay");
+		Run("click instant_play");
 		Assert.True(EngineHost.RunUntil(() => Logged("in back to lobby"), 60));
 		// The lobby's start has run (its input comes on a second time) and has joined no new table.
 		Assert.True(EngineHost.RunUntil(delegate { lock (log) { return log.Count(l => l == "Input enabled") == 2; } }, 10));
