@@ -31,7 +31,7 @@ public class Game555 : Game
 
     protected override void ProcessMessage()
     {
-        JsonData _message = GameSocketManager.Instance.Dequeue();
+        JsonData _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {
@@ -42,6 +42,7 @@ public class Game555 : Game
         {
             return;
         }
+        GameSocketManager.Instance.Dispatch(_message);
 
         UpdateStatDetails(_message);
     }

@@ -77,7 +77,7 @@ public class GameAk47 : Game
     {
         JsonData _message = null;
 
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {
@@ -88,6 +88,7 @@ public class GameAk47 : Game
         {
             return;
         }
+        GameSocketManager.Instance.Dispatch(_message);
 
         UpdateStatDetails(_message);
     }

@@ -196,7 +196,7 @@ public class GameFlexi : Game
     protected override void ProcessMessage()
     {
         JsonData _message = null;
-        _message = GameSocketManager.Instance.Dequeue();
+        _message = GameSocketManager.Instance.Dequeue(false);
 
         if (_message == null)
         {
@@ -207,6 +207,7 @@ public class GameFlexi : Game
         {
             return;
         }
+        GameSocketManager.Instance.Dispatch(_message);
 
         UpdateStatDetails(_message);
     }
