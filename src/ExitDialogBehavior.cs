@@ -46,6 +46,7 @@ public class ExitDialogBehavior : MonoBehaviour {
 
             case "new_table":
                 GameManager.Instance.SendCheckForTableRequest();                
+                OnTableSwitch.SafeInvoke();
                 ClosePopup();
                 break;
         }

@@ -1537,6 +1537,7 @@ public class Game : MonoBehaviour, IDisposable, IReceiver {
 		}
 		potHandler.Reset();
 		curPlayer = null;
+		OnGameStart.SafeInvoke();
 		// GameStartAnimation sets shouldStopProcessing itself, which holds the queue until the
 		// boot and deal animations finish.
 		StartCoroutine (GameStartAnimation (message ["Data"]));

@@ -248,6 +248,22 @@ public class FacebookTests : IDisposable
 	}
 
 	[Fact]
+	public void ATutorialHandIsCountedWhenThePlayerMovesToANewTable()
+	{
+		Harness.Begin();
+		EngineHost.ClockSpeed = 3;
+		lock (Server.Lock) {
+			Server.Flags["show_ftue"] = true;
+		}
+		Scenes.Register();
+		Scenes.Start();
+		Assert.True(Until(() => Seated() && GameManager.Instance.GetGame().playerMe.IsInGame(), 30));
+		Click("back_btn");
+		Click("new_table");
+		Assert.True(Until(() => FB.StandIn.Events.Contains("app event games_played_ftue 1 null")));
+	}
+
+	[Fact]
 	public void RejectingTheHardGateDropsTheWaitingInvitationAndAFacebookPlayerIsNotAsked()
 	{
 		Start();

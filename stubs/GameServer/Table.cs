@@ -77,6 +77,8 @@ namespace GameServer
 
 		public string Gid, Type, Cid, AdminName, AdminPic, Turn;
 		public bool Private, Jump;
+		// A tutorial table: its script is empty, the stand-in has no scripted first game.
+		public bool Ftue;
 		public int Level, State = G_WAITING;
 		public double Boot, MaxChaal, PotLimit, Pot, Bea, Tips;
 		public List<Seat> Seats = new List<Seat>();
@@ -151,7 +153,7 @@ namespace GameServer
 			JsonObject ext = new JsonObject { ["fsp"] = 0.5, ["fc"] = Boot, ["jcard"] = Joker == null ? null : Joker.ToJson(), ["xpot"] = 0 };
 			return new JsonObject { ["gid"] = Gid, ["cid"] = Cid, ["gt"] = Type, ["ba"] = Boot, ["bea"] = Bea, ["mc"] = MaxChaal, ["tp"] = PotLimit,
 				["pot"] = Pot, ["state"] = State, ["tbp"] = Seats.Count(s => s.User == null), ["trp"] = Seats.Count(s => s.User != null), ["ext"] = ext,
-				["ftue"] = false, ["ua"] = "", ["FtueState"] = 0, ["uidJTP"] = new JsonArray(),
+				["ftue"] = Ftue, ["ua"] = "[]", ["FtueState"] = 0, ["uidJTP"] = new JsonArray(),
 				["players"] = new JsonObject { ["Plrs"] = new JsonArray(Seats.OrderBy(s => s.Pos).Select(s => (JsonNode)s.ToJson()).ToArray()) },
 				["dd"] = new JsonObject { ["chips"] = Tips, ["id"] = 1, ["name"] = "Tina" }, ["lvl"] = Level, ["an"] = AdminName, ["ap"] = AdminPic };
 		}

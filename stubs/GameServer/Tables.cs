@@ -169,6 +169,8 @@ namespace GameServer
 					t.MaxChaal = gType == "nolimits" ? Table.NoLimit : row.MaxChaal * b / row.Boot;
 					t.PotLimit = gType == "nolimits" ? Table.NoLimit : row.PotLimit * b / row.Boot;
 					All.Add(t);
+					// With the tutorial on, a player who has not played a hand gets a tutorial table.
+					t.Ftue = !priv && c.User.HandsPlayed == 0 && Server.Flags["show_ftue"].ToString() == "true";
 				}
 			}
 			t.Join(c);
