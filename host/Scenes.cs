@@ -137,6 +137,7 @@ public static partial class Scenes
 		scripts.GetComponent<AndroidPaymentsManager>().enabled = false;
 		// The managers' prefab fields hold prefabs (assets), not children of the managers.
 		foreach (MonoBehaviour c in scripts.GetComponentsInChildren<MonoBehaviour>(true)) {
+			EngineHost.ReferencesSet(c);
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
 				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 				bool prefabType = f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract);

@@ -123,6 +123,21 @@ public class LobbyTests : IDisposable
 	}
 
 	[Fact]
+	public void AGuestsBuddyListLoadsInTheLobbyWithoutAnException()
+	{
+		Begin();
+		Enter();
+		lock (Server.Lock) {
+			Me().Friends.Add(Server.CreateUser(0, "Priya", "Priya", "", null).Uid);
+		}
+		Restart();
+		Assert.True(EngineHost.RunUntil(() => FriendsManager.Instance.BuddyEntries.Count == 1, 5));
+		lock (log) {
+			Assert.DoesNotContain(log, l => l.Contains("Exception:"));
+		}
+	}
+
+	[Fact]
 	public void ANewDayPaysTheDailyBonusOnceWithABannerAndTheChipsCountingUp()
 	{
 		Begin();

@@ -165,6 +165,7 @@ namespace UnityEngine
 	{
 		internal GameObject m_go;
 		internal int m_wireDepth;
+		internal bool m_referencesSet;
 		protected Component() { m_go = EngineHost.constructing; }
 
 		public GameObject gameObject { get { return m_go; } }
