@@ -116,7 +116,9 @@ public class LoginScreenBtnBehavior : MonoBehaviour
             return name;
         }
 
-        int index = UnityEngine.Random.Range(0, defaultNames.Length);
+        // The integer Random.Range excludes its upper bound, so with 12 male names the index is
+        // 0..10. The last name is reached only through the bump below.
+        int index = UnityEngine.Random.Range(0, defaultNames.Length - 1);
 
         // If the pick equals the current name, the next entry is used so the name visibly changes.
         if(name.Equals(defaultNames[index]))

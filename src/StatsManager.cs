@@ -510,9 +510,9 @@ public class StatsManager : MonoBehaviour, IDisposable, IReceiver
 		seed += System.DateTime.UtcNow.Millisecond;
 		System.Random r = new System.Random(seed);
 		int randNum = r.Next(100);
-		// Next(100) returns 0–99, so rate 10 passes for 10 of 100 values, and rate 100 or more
-		// always passes.
-		if (randNum < rate)
+		// Next(100) returns 0–99 and the test is inclusive, so rate 10 passes for 11 of 100
+		// values, and rate 100 or more always passes.
+		if (randNum <= rate)
 		{
 			Util.Log("logging for " + counter);
 			LogCountStats(counter, kingdom, phylum, className, family, genus, value, value2, value3, value4);

@@ -237,12 +237,12 @@ public class LoginTests : System.IDisposable
 			Commands.Run("type " + Dialog + "/name Name");
 			Assert.Equal("Name should contain atleast 5 characters", StartTests.Label(Dialog + "/error"));
 			Commands.Run("click virat");
-			Assert.Equal("Dawood", StartTests.Label(Dialog + "/name"));
+			Assert.Equal("Dancer", StartTests.Label(Dialog + "/name"));
 			Commands.Run("click anushka");
-			Assert.Equal("Beauty Queen", StartTests.Label(Dialog + "/name"));
+			Assert.Equal("Adorable", StartTests.Label(Dialog + "/name"));
 			Commands.Run("click salman");
 			Commands.Run("click obama");
-			Assert.Equal("CrimeMaster", StartTests.Label(Dialog + "/name"));
+			Assert.Equal("Dawood", StartTests.Label(Dialog + "/name"));
 		} finally {
 			rng.SetValue(null, real);
 		}
