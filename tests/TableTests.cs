@@ -408,6 +408,12 @@ public class TableTests : IDisposable
 	[Fact]
 	public void ChatQuickChatHistoryAndTheDealersReply()
 	{
+		// The dealer answers a quick chat only when idle; with gifting on it asks for a gift at random times
+		// (DealerAnimatorController.Update) and drops the answer meanwhile.
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Flags["gift_enable"] = false;
+		}
 		Sit(false, 0);
 		Run("click chat_btn");
 		Run("type chat_input hello table");
