@@ -314,6 +314,7 @@ public class StoreTests : IDisposable
 		Click("tab_4");
 		// Five of the seven friends get the app request, then (two seconds after the banner) the other two.
 		Assert.True(Until(() => Label("chipsAddedLabel") == Util.GetAbbreviatedValueForAmount(5 * daily / 7, 5, false, true) + " chips has been added to your balance."));
+		Assert.True(Until(() => Sent("setfbinvitescooldown").Count > 0));
 		Assert.Equal(5, Sent("setfbinvitescooldown")[0].Form["tokens"].Split(new string[] { "###" }, StringSplitOptions.None).Length);
 		Assert.True(Until(() => Sent("grantchips").Count == 2 && Chips(me) >= chips + daily - 2));
 		Assert.Equal(7, MFSManager.Instance.invitableFriends.Count - MFSManager.Instance.GetValidInvitableFriendsCount());
