@@ -337,7 +337,8 @@ public class FacebookTests : IDisposable
 		Assert.Equal(new string[] { "Neha Gupta", "Vikram Singh", "Anjali Nair", "Rahul Verma", "Sneha Iyer", "Karan Malhotra", "Pooja Reddy" }, Rows());
 		Click("invite_btn");
 		Assert.True(Until(() => Sent("setfbinvitescooldown").Count == 2));
-		Assert.Equal(new int[] { 5, 2 }, Sent("setfbinvitescooldown").Select(p => p.Form["tokens"].Split("###").Length));
+		// Both batches are posted in the same frame; the server may take them in either order.
+		Assert.Equal(new int[] { 5, 2 }, Sent("setfbinvitescooldown").Select(p => p.Form["tokens"].Split("###").Length).OrderByDescending(n => n));
 		lock (Server.Lock) {
 			Assert.Equal(7, me.FbCooldowns.Count);
 			Assert.Contains(NameKey("PoojaReddy"), me.FbCooldowns.Keys);
