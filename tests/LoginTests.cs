@@ -48,12 +48,10 @@ public class LoginTests : System.IDisposable
 		Harness.StartServer();
 		lock (Server.Lock) {
 			Server.Reset();
+			mark = Server.Received.Count;
 		}
 		if (facebook) {
 			FB.LogInWithReadPermissions();
-		}
-		lock (Server.Lock) {
-			mark = Server.Received.Count;
 		}
 	}
 
