@@ -15,6 +15,9 @@ public class ChatBox : MonoBehaviour
 		GetComponent<UIWidget>().alpha = 0.9f;
 		msg.text = text;
 
+		StopAllCoroutines();
+		TweenAlpha tween = GetComponent<TweenAlpha>();
+		if (tween != null) tween.enabled = false;
 		StartCoroutine( StartFading( duration) );
     }
 
