@@ -18,6 +18,8 @@ public class CommonBehavior : MonoBehaviour
 
 	public static Dictionary<string, Texture2D> textureCache = new Dictionary<string, Texture2D>();
 
+	private Dictionary<string, int> downloadRetries = new Dictionary<string, int>();
+
 	public static CommonBehavior Instance
 	{
 		get
@@ -284,14 +286,15 @@ public class CommonBehavior : MonoBehaviour
                 if(loader != null) {
                     loader.DisableLoader();
                 }
-                if (www.texture != null)
+                Texture2D loadedTex = www.texture;
+                if (loadedTex != null)
                 {
-                    texture.mainTexture = www.texture;
+                    texture.mainTexture = loadedTex;
                 }
                 if (textureCache.Count >= TEXTURE_CACHE_LIMIT){
                     textureCache.Clear();
                 }
-                textureCache[url] = www.texture;
+                textureCache[url] = loadedTex;
                 
             }
             
@@ -312,10 +315,20 @@ public class CommonBehavior : MonoBehaviour
             }
 
             if(!string.IsNullOrEmpty(www.error)) {
-                // Retries have no limit, so a URL that keeps failing is requested again and again.
-                StartCoroutine(DownloadImage(url));
+                // Retries are limited to TEXTURE_RETRY_COUNT per URL.
+                www.Dispose();
+                int tries;
+                downloadRetries.TryGetValue(url, out tries);
+                if (tries < TEXTURE_RETRY_COUNT) {
+                    downloadRetries[url] = tries + 1;
+                    StartCoroutine(DownloadImage(url));
+                }
+                else {
+                    downloadRetries.Remove(url);
+                }
             }
             else {
+                downloadRetries.Remove(url);
                 // The file name comes from GiftDownloadManager.GetImageName, so readers must look
                 // up the same name.
                 File.WriteAllBytes(Application.persistentDataPath +"/"+ GiftDownloadManager.GetImageName(url), www.bytes);
@@ -327,13 +340,9 @@ public class CommonBehavior : MonoBehaviour
     private bool HasLoadedRightPic(WWW www)
     {
         // first check size of the texture
-        if (www.texture.width == 8 && www.texture.height == 8)
-        {
-            return false;
-        }
-        else
-        {
-            return true;
-        }
+        Texture2D tex = www.texture;
+        bool isRight = !(tex.width == 8 && tex.height == 8);
+        Destroy(tex);
+        return isRight;
     }
 }

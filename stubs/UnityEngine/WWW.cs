@@ -32,7 +32,6 @@ namespace UnityEngine
 		string m_error;
 		byte[] m_bytes = new byte[0];
 		CancellationTokenSource cts = new CancellationTokenSource();
-		Texture2D m_texture;
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -88,12 +87,14 @@ namespace UnityEngine
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
+		// Each access allocates a new texture, as in Unity.
 		public Texture2D texture
 		{
 			get
 			{
-				if (m_texture == null) { m_texture = new Texture2D(8, 8); if (m_done) m_texture.LoadImage(m_bytes); }
-				return m_texture;
+				Texture2D tex = new Texture2D(8, 8);
+				if (m_done) tex.LoadImage(m_bytes);
+				return tex;
 			}
 		}
 		public void Dispose() { if (!m_done) cts.Cancel(); }
