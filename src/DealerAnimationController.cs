@@ -23,6 +23,10 @@ public abstract class DealerAnimationController : MonoBehaviour
     protected virtual void RecreateAnimation(string action, ref GameObject animObj, GameObject parent)
     {
         GameObject gameObject = GameObject.Find(action);
+        if (!gameObject && parent.transform.Find(action))
+        {
+            gameObject = parent.transform.Find(action).gameObject;
+        }
         if (gameObject)
         {
             // Destroy is deferred to the end of the frame, so deactivating first hides the old
@@ -52,6 +56,7 @@ public abstract class DealerAnimationController : MonoBehaviour
         {
             UnityEngine.Object.Destroy(current);
         }
+        animationSequence.Clear();
         for (int i = 0; i < count; i++)
         {
             string str = "prefabs/dealer/";
