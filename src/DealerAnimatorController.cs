@@ -296,7 +296,7 @@ public class DealerAnimatorController : MonoBehaviour
                     this.DoSideshowWin(data);
                     break;
                 case DEALER_DEAL_FLEXI:
-                    StartCoroutine(DoDealFlexi(data));
+                    StartCoroutine("DoDealFlexi", data);
                     break;
                 case DEALER_SAD:
                 case DEALER_NEGATIVE:
@@ -617,8 +617,8 @@ public class DealerAnimatorController : MonoBehaviour
 
         this.SetState("force_idle");
         this.DisableChatBubble();
-        // Stopping by string name only affects coroutines started by string. DoDealFlexi is
-        // started with an IEnumerator in DoDealerAnimation.
+        // Stopping by string name only affects coroutines started by string, which is how
+        // DoDealFlexi is started in DoDealerAnimation.
         this.StopCoroutine("DoDealFlexi");
     }
 
