@@ -123,11 +123,12 @@ public class ExitToLobby : MonoBehaviour
 	}
 
 	/// <summary>
-	/// noCallback is taken as a parameter but only yesCallback is stored here.
+	/// Both yesCallback and noCallback are stored here.
 	/// </summary>
 	public void LoadDialog (string msg, System.Action yesCallback, System.Action noCallback, bool swapButtonColors = false,bool IsExitToLobby = false)
 	{
 		this.YesCallback = yesCallback;
+		this.NoCallback = noCallback;
 		Message = msg;
 		overlay.gameObject.SetActive (true);
 
