@@ -80,12 +80,12 @@ public class GameFlexi : Game
     }
 
     /// <summary>
-    /// When a change is refused, the previous card set is shown again. That set is null until the
-    /// first animated change.
+    /// When a change is refused, the current card set is shown again, since the cards did not
+    /// change.
     /// </summary>
     private void processMessageGameActionChangeCardsError(JsonData message)
     {
-        playerMe.UpdateCards(previousCardSet);
+        playerMe.UpdateCards(currentCardSet);
     }
 
     private void processMessageGameActionChangeCards(JsonData message)
