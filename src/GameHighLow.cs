@@ -169,7 +169,7 @@ public class GameHighLow : Game
                 if (hasCollectedBootAmount)
                 {
                     var winner0 = GetPlayer((string)data[Constants.JSON_KEY_XTRADATA][0]["uid"]);
-                    var winner1 = GetPlayer((string)data[Constants.JSON_KEY_XTRADATA][1]["uid"]);
+                    var winner1 = data[Constants.JSON_KEY_XTRADATA].Count > 1 ? GetPlayer((string)data[Constants.JSON_KEY_XTRADATA][1]["uid"]) : null;
                     handEndTime = System.DateTime.UtcNow;
                     timeBtwHands = handEndTime.Subtract(handStartTime);
                     if (winner0 == playerMe)
