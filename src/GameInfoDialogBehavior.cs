@@ -35,8 +35,7 @@ public class GameInfoDialogBehavior : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Deactivating triggers OnDisable, so with a callback set it runs here and again in OnDisable,
-	/// and once more on destroy.
+	/// Deactivating triggers OnDisable, which runs the callback once and clears it.
 	/// </summary>
 	void DeActivate()
 	{
@@ -50,18 +49,22 @@ public class GameInfoDialogBehavior : MonoBehaviour {
 	void OnDisable()
 	{
 		Util.Log("On Disable of Game info Dialog");
-		if(finishCallback != null) //If there is close callback..
+		System.Action callback = finishCallback;
+		finishCallback = null;
+		if(callback != null) //If there is close callback..
 		{
-			finishCallback();	
+			callback();	
 		}
 	}
 
 	void OnDestroy()
 	{
 		Util.Log("On Destroy of Game info Dialog");
-		if(finishCallback != null) //If there is close callback..
+		System.Action callback = finishCallback;
+		finishCallback = null;
+		if(callback != null) //If there is close callback..
 		{
-			finishCallback();	
+			callback();	
 		}
 	}
 }
