@@ -262,9 +262,13 @@ public class GameSocketManager
 	//Error in Socket.
 	private void SendErrorMsg ()
 	{
+		if (ReceiveError != null) {
+			ReceiveError ();
+		} else {
 			GameSocketManager.Instance.TerminateReason = "Could not connect to server, Please check your network connection!";
 			GameSocketManager.Instance.TerminateConnection = true;
 			Util.Log ("GSM - No Handler for Error Message Found.");
+		}
 	}
 
 	// if we are not using websocket
@@ -462,9 +466,8 @@ public class GameSocketManager
 		if (GameManager.Instance.isGameReloadForReconnect && GameManager.Instance.PrevGameId != string.Empty)
 		{
 			Util.Log ("In sending game id in joinmsg for reconnect to same table " + GameManager.Instance.PrevGameId);
-			// If an invitation gid was already added, SortedDictionary.Add throws
-			// ArgumentException on the duplicate key.
-			qs.Add ("gid", GameManager.Instance.PrevGameId);
+			// If an invitation gid was already added, the reconnect gid replaces it.
+			qs ["gid"] = GameManager.Instance.PrevGameId;
 			qs.Add("putBack", "true");
 		}
 
