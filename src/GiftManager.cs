@@ -31,6 +31,7 @@ public class GiftManager : MonoBehaviour
     public Dictionary<string, GiftConsumables> FreeGiftMap;
 	public Dictionary<uint, LevelPriceData> giftPriceLevelMap = new Dictionary<uint, LevelPriceData>();
     private List<string> danceBuyers = new List<string>();
+    private Dictionary<GameObject, string> trailGiftNames = new Dictionary<GameObject, string>();
     
     public GiftMessage giftDetails;
     public GameObject giftTrail;//Assigned In Unity
@@ -327,6 +328,7 @@ public class GiftManager : MonoBehaviour
             if(endPos != null)
             {
                 TweenPosition tweenObj = TweenPosition.Begin(giftTrailGo, 0.6f, (Vector3)endPos);
+                trailGiftNames[giftTrailGo] = giftConfigMap[giftDetails.id].name;
                 tweenObj.onFinished.Add(new EventDelegate(this, "OnAnimFinishedHandler"));
             }
             else
@@ -415,19 +417,22 @@ public class GiftManager : MonoBehaviour
     
     public void OnAnimFinishedHandler()
     {
-        // This reads the shared giftDetails, so a gift that arrives before the tween ends changes
-        // which gift is displayed.
+        // The gift name is the one recorded for this trail when its tween began.
         UITweener tweener = UITweener.current;
+        string giftName;
+        if(!trailGiftNames.TryGetValue(tweener.gameObject, out giftName))
+            giftName = giftConfigMap[giftDetails.id].name;
+        trailGiftNames.Remove(tweener.gameObject);
               
         if(tweener.name != "dealer")
         {
             Player player = GameManager.Instance.GetGame().GetPlayer(tweener.name);
             if(player)
-                player.DisplayGift(giftConfigMap[giftDetails.id].name);
+                player.DisplayGift(giftName);
         }
         else
         {
-            GameManager.Instance.GetGame().dealer.DisplayGift(giftConfigMap[giftDetails.id].name);
+            GameManager.Instance.GetGame().dealer.DisplayGift(giftName);
         }
         StartCoroutine (DestroyTween(tweener.gameObject, 0));
     }
