@@ -42,6 +42,11 @@ public class InfoBox : MonoBehaviour {
 		if (bannerButton) {
 			bannerButton.gameObject.SetActive (false);
 		}
+		TweenAlpha tween = main.GetComponent<TweenAlpha>();
+		if (tween != null) {
+			tween.enabled = false;
+			tween.onFinished.Clear();
+		}
 		DeActivate ();
 	}
 
