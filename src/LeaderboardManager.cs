@@ -379,7 +379,7 @@ public class LeaderboardManager : MonoBehaviour
         string winnerInfo = "0";
         // Winner info is requested when a reset is under a minute away or none has been received
         // yet.
-        if (remainingTime != INIT_REMAINING_TIME && remainingTime < 60)
+        if (remainingTime != INIT_REMAINING_TIME && remainingTime - (Time.realtimeSinceStartup - fromTime) < 60)
         {
             winnerInfo = "1";
         }
