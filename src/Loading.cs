@@ -60,6 +60,11 @@ public class Loading : MonoBehaviour
 
 	private void LoadFtueTypeCallBack(string msg, JsonData jData)
 	{
+		// A failed request, or a reply with no value for the flag, routes as usual.
+		if (jData == null || jData["Data"] == null || jData["Data"]["ftue_flow"] == null) {
+			NormalFlow();
+			return;
+		}
 		JsonData data = jData["Data"];
 		int ftueFlow = (int)jData["Data"]["ftue_flow"];
 		RuntimeManager.Instance.flags["ftue_flow"] = ftueFlow;
