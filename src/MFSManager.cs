@@ -228,7 +228,7 @@ public class MFSManager : MonoBehaviour
 
 				}
 			} else {
-				if (dict2.ContainsKey ("cancelled")) {
+				if (dict2 != null && dict2.ContainsKey ("cancelled")) {
 					if (lcbMode) {
 						StatsManager.Instance.LogCountStats ("flow", GameManager.Instance.GetLoadedLevelName (), "lcb", "cancel", string.Empty, string.Empty, 0, 0, 0, 0);
 					}
