@@ -208,6 +208,7 @@ public class MarketPlaceController : MonoBehaviour, IDisposable, IReceiver {
 		threeTabContainer.gameObject.SetActive(false);
 		fourTabContainer.gameObject.SetActive(false);
 		tabContainer = null;
+		tabMap.Clear();
 	}
 
 	/// <summary>
@@ -394,6 +395,7 @@ public class MarketPlaceController : MonoBehaviour, IDisposable, IReceiver {
 	private void LoadStarterPackUI() {
 		StarterPackUIPrefab.GetComponent<StarterPackDialogBehavior>().closeButton.gameObject.SetActive(false);
 		GameObject starterPackUI = NGUITools.AddChild(container, StarterPackUIPrefab);
+		StarterPackUIPrefab.GetComponent<StarterPackDialogBehavior>().closeButton.gameObject.SetActive(true);
 		starterPackUI.transform.localPosition = StarterPackUIPrefab.transform.localPosition;
 		starterPackUI.transform.localScale = StarterPackUIPrefab.transform.localScale;
 
