@@ -127,7 +127,7 @@ public class NoLimitBootSelectionController : MonoBehaviour
 			string[] strArray =  str.Split(delimiters, System.StringSplitOptions.RemoveEmptyEntries);  
 			for (int i = 0; i < numOfOptionsinUI; i++) {
 				// Duplicate boot amounts in the config make Add throw.
-				bootToMinBalanceDict.Add(bootAmounts[i], double.Parse(strArray[numOfOptionsinUI-1-i]));
+				bootToMinBalanceDict.Add(bootAmounts[i], double.Parse(strArray[strArray.Length-1-i]));
 			}
 		}
 	}
