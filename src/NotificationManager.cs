@@ -86,7 +86,7 @@ public class NotificationManager : MonoBehaviour, IBroadCaster {
 			Util.Log(evnt + " Event is not registered in Notification System");
 						yield break;
 				}
-			foreach (IReceiver obs in obOut) {
+			foreach (IReceiver obs in obOut.ToList()) {
 					try {
 							obs.OnNotify (evnt, data);
 					} catch (Exception e) {
