@@ -22,6 +22,8 @@ public class PotHandler : MonoBehaviour
 
 	private float mPotIncrementPercent = 1.0f;
 
+	private Coroutine mDisablePotRoutine;
+
 
 	public float mCurrentPotValue_;
 	public float mCurrentPotValue 
@@ -198,7 +200,7 @@ public class PotHandler : MonoBehaviour
 
 		StartCoroutine (DoChipsFlowAnimation (seatPos));
 
-		StartCoroutine(DisablePotOnTable ());
+		mDisablePotRoutine = StartCoroutine(DisablePotOnTable ());
 
 		yield return new WaitForSeconds (0.5f); // Time offset
 
@@ -225,7 +227,11 @@ public class PotHandler : MonoBehaviour
 
     public void Reset()
     {
-        StartCoroutine (DisablePotOnTable ());
+        if (mDisablePotRoutine != null)
+        {
+            StopCoroutine (mDisablePotRoutine);
+        }
+        mDisablePotRoutine = StartCoroutine (DisablePotOnTable ());
         StopCoroutine ("DoChipsFlowAnimation");
         StopCoroutine ("DoWinAnimation");
     }
