@@ -41,6 +41,7 @@ public class Toaster : MonoBehaviour
         this.gameObject.transform.position = new Vector3(0, 2, 0);
         TweenPosition.Begin(this.gameObject, duration, new Vector3(this.endX, this.endY, 0));
         this.content.text = text;
+        this.toasterVisible = true;
         if (closeAfter > 0f)
         {
             StartCoroutine(this.CloseToasterAfter(duration, closeAfter));
