@@ -15,9 +15,8 @@ public class UIRoundTexture : MonoBehaviour
 		float radius = width/2;
 		float center_y = height/2;
 
-		// Texture2D takes width first, so the height and width here are swapped for non-square
-		// sources.
-		destinationTex = new Texture2D(height,width);
+		// The circle spans width pixels on both axes, so the destination is width by width.
+		destinationTex = new Texture2D(width,width);
 
 		int halfsize = width/2;
 		for (int i = (int)(radius - halfsize); i < (radius + halfsize); i++)
