@@ -450,7 +450,7 @@ public class User
 	{
 
 		
-		Util.Log ("Update userData " + data.ToJson ());
+		Util.Log ("Update userData " + (data != null ? data.ToJson () : "null"));
 		if (GiftManager.Instance != null) {
 			// Price details are refreshed with the old level before deserializing, and again after
 			// a level-up with the new one.
@@ -475,7 +475,7 @@ public class User
 		} else if (data != null && Util.GetDoubleFromJsonData (data ["cc"]) > chipsCur) { 
 			Deserialize (data);
 			GameManager.Instance.UpdateUserBroadcast ();
-		} else if( data!=null && (data["pi"].ToString()!=pic || data["na"].ToString()!=name))
+		} else if( data!=null && ((data["pi"] == null ? null : data["pi"].ToString())!=pic || (data["na"] == null ? null : data["na"].ToString())!=name))
 		{
 			Deserialize (data);
 			GameManager.Instance.UpdateUserBroadcast ();
