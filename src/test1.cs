@@ -54,7 +54,12 @@ public class test1 : MonoBehaviour {
 
 	void FlipBack()
 	{
-		System.Threading.Thread.Sleep(2000); //users internet fail for 2 secs unknowningly
+		StartCoroutine(FlipBackAfterDelay());
+	}
+
+	private IEnumerator FlipBackAfterDelay()
+	{
+		yield return new WaitForSeconds(2); //users internet fail for 2 secs unknowningly
 		//second mid flip.. at 90 swap the card without showing them
 		TweenRotation.Begin(this.gameObject, 1f, Quaternion.Euler(new Vector3(0,90,0)) ).onFinished.Add(new EventDelegate(this, "SwapAndFlipbackAgain"));
 	}
