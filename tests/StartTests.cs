@@ -42,4 +42,21 @@ public class StartTests
 		Assert.Equal(users, Server.Users.Count);
 		Assert.Same(user, Server.UsersByDevice[PlatformGlobals.DeviceId]);
 	}
+
+	[Fact]
+	public void AFirstStartReachesTheLobbyWhenTheServerHasNoValueForTheFlowFlag()
+	{
+		Harness.Begin();
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Flags.Remove("ftue_flow");
+		}
+		try {
+			StartToLobby();
+		} finally {
+			lock (Server.Lock) {
+				Server.Reset();
+			}
+		}
+	}
 }
