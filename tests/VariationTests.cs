@@ -311,6 +311,22 @@ public class VariationTests : IDisposable
 	}
 
 	[Fact]
+	public void FromFiveBootTiersTheFirstFourShowWithTheirOwnMinimumBalances()
+	{
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Flags["new_nl_boot_amt"] = "5000000,500000,50000,5000,500";
+			Server.Flags["new_nl_min_balances"] = "25000000,2500000,250000,25000,2500";
+		}
+		ToLobby(0);
+		PrivateTests.Click("variation_2");
+		Assert.Equal(new[] { "₹500", "₹5,000", "₹50,000", "₹500K" }, Enumerable.Range(1, 4).Select(i => Label("choice_" + i + "/amount")));
+		// 10,000 chips: the first tier needs 2,500, the second 25,000.
+		Assert.Null(Commands.Find("choice_1/lock"));
+		Assert.NotNull(Commands.Find("choice_2/lock"));
+	}
+
+	[Fact]
 	public void NoLimitTableAtTheChosenBoot()
 	{
 		ToLobby(2);
