@@ -437,6 +437,30 @@ public class TableTests : IDisposable
 	}
 
 	[Fact]
+	public void AChatSentWhileTheLastShowsKeepsItsFullTimeAndReachesTheDealerOnce()
+	{
+		Harness.StartServer();
+		lock (Server.Lock) {
+			Server.Flags["gift_enable"] = false;
+		}
+		Sit(false, 0);
+		foreach (string text in new[] { "one", "two" }) {
+			Run("click chat_btn");
+			Run("type chat_input " + text);
+			Run("click chat_send");
+			Run("wait 1.5");
+		}
+		// 3.5 s after "one": the fade that its own timer starts would have hidden the box by now.
+		Run("wait 0.5");
+		Assert.Equal("two", Label("player_me/chat_box/text"));
+		Assert.True(EngineHost.RunUntil(() => Commands.Find("player_me/chat_box") == null, 10));
+		lock (log) {
+			Assert.Equal(1, log.Count(l => l == "Dealer Chat Msg : two"));
+			Assert.DoesNotContain("Dealer Chat Msg : one", log);
+		}
+	}
+
+	[Fact]
 	public void RulesAndHandRanks()
 	{
 		Sit();
