@@ -9,7 +9,7 @@ using Microsoft.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
-// Background jobs (issue 13): server statistics, analytics, the remote log, the event bus, the local cache database,
+// Background jobs: server statistics, analytics, the remote log, the event bus, the local cache database,
 // remote pictures, music and sounds, the level-up celebration, and pause, resume, back key and quit.
 public class BackgroundTests : IDisposable
 {

@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Facebook and friends (issue 11) from the program's start: a guest connecting Facebook (account choice, restart),
+// Facebook and friends from the program's start: a guest connecting Facebook (account choice, restart),
 // the hard gate, the buddy list and invite cooldowns, invitable friends with paging and the all-friends tab, app events.
 public class FacebookTests : IDisposable
 {

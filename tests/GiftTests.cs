@@ -10,7 +10,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Gifts at the table (issue 9), from the program's start through host commands: the gift menu, the dealer's dance,
+// Gifts at the table, from the program's start through host commands: the gift menu, the dealer's dance,
 // gifts arriving from others with their effects, and the gift catalogue and prices downloaded and MD5-checked.
 public class GiftTests : IDisposable
 {

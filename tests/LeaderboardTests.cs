@@ -4,7 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// The leaderboard and the weekly lottery (issue 12), from the lobby, against the server's week.
+// The leaderboard and the weekly lottery, from the lobby, against the server's week.
 public class LeaderboardTests : System.IDisposable
 {
 	const string Dialog = "leaderboardDialog(Clone)";

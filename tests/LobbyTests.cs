@@ -7,7 +7,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// The lobby (issue 5): entering it (balance, level, online count, avatar, daily bonus, message of the day, low-chip
+// The lobby: entering it (balance, level, online count, avatar, daily bonus, message of the day, low-chip
 // nudge, shop label, variation of the day), runtime flags and config files, the settings panel and the support form,
 // the own profile.
 public class LobbyTests : IDisposable

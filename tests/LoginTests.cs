@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The login scene (issue 4): first-launch routing, guest and Facebook sign-in, sign-in errors, no network, and the
+// The login scene: first-launch routing, guest and Facebook sign-in, sign-in errors, no network, and the
 // name and avatar dialog.
 public class LoginTests : System.IDisposable
 {

@@ -11,7 +11,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Private tables and invitations (issue 8) from the program's start: creating a private table (guest refused), the
+// Private tables and invitations from the program's start: creating a private table (guest refused), the
 // admin changing the stakes, inviting game friends from an empty seat, receiving, accepting and declining invitations.
 // The other player is a plain socket and the server's REST, driven by the test.
 public class PrivateTests : IDisposable

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// The store and its offers (issue 10) from the program's start. Every purchase the program makes answers unpaid; only a
+// The store and its offers from the program's start. Every purchase the program makes answers unpaid; only a
 // test's own PayNextPurchaseForTest makes the next one pay.
 public class StoreTests : IDisposable
 {
