@@ -172,9 +172,9 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 				} else if (gpos.x > 0 && !movementTop) {
 					gpos.y += yPos;
 				}
-			GameObject content = (GameObject)NGUITools.AddChild(ContentContainer,inviteFriendsContent);
+			GameObject content = NGUITools.AddChild(ContentContainer,inviteFriendsContent);
 			content.transform.localPosition = gpos;
-			InviteFriendContentController  contentBehaviour = (InviteFriendContentController)content.gameObject.GetComponent<InviteFriendContentController>();
+			InviteFriendContentController  contentBehaviour = content.GetComponent<InviteFriendContentController>();
 			if (contentBehaviour != null) {
 				// The index must stay below MfsFriends.Length; top keeps it in step with how far
 				// the list has scrolled.
@@ -197,7 +197,7 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 		if (ContentContainer != null) {
 			Destroy(ContentContainer);
 		}
-		ContentContainer = (GameObject)NGUITools.AddChild(allFriendsTab.gameObject,scrollview.gameObject);
+		ContentContainer = NGUITools.AddChild(allFriendsTab.gameObject,scrollview.gameObject);
 		ContentContainer.transform.localPosition = new Vector3(0,0,0);
 		InviteFriendsManager.Instance.MovementIndexTop = 0;
 		InviteFriendsManager.Instance.MovementIndexBottom = 0;
@@ -215,7 +215,7 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 				break;
 			}
 			prefabCreatedCount ++;
-			GameObject content = (GameObject)NGUITools.AddChild(ContentContainer,inviteFriendsContent);
+			GameObject content = NGUITools.AddChild(ContentContainer,inviteFriendsContent);
 			// Two columns at x = -107 and +107. A new row starts every second item and is 40
 			// lower: items 1,2 sit at y 30, items 3,4 at y -10.
 			content.transform.localPosition = new Vector3(xPos,yPos, 0);
@@ -224,7 +224,7 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 			if (rows % 2 != 0) {
 				yPos = yPos - 40;
 			}
-			InviteFriendContentController  contentBehaviour = (InviteFriendContentController)content.gameObject.GetComponent<InviteFriendContentController>();
+			InviteFriendContentController  contentBehaviour = content.GetComponent<InviteFriendContentController>();
 			if (contentBehaviour != null) {
 				contentBehaviour.LoadData(item.name,item.picUrl,item.token,false,selectAllFriends);
 				contentListAll.Add(contentBehaviour);
@@ -248,7 +248,7 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 			Destroy(ContentContainer);
 		}
 		contentListFriends.Clear();
-		ContentContainer = (GameObject)NGUITools.AddChild(gameFriendsTab.gameObject,scrollview.gameObject);
+		ContentContainer = NGUITools.AddChild(gameFriendsTab.gameObject,scrollview.gameObject);
 		ContentContainer.transform.localPosition = new Vector3(0,0,0);
 		prefabCreatedCount = 0;
 		float xPos = -107;
@@ -260,14 +260,14 @@ public class InviteFriendDialogBehavior : MonoBehaviour
 			// Skips nameless entries, the local user, friends in cooldown and players already in
 			// this game; AddUidToList("all") uses the same filter.
 			if (item.name == string.Empty || item.uid == GameManager.Instance.GetUser().uid || FriendsManager.Instance.IsInCooldown(item.uid) || GameManager.Instance.GetGame().GetPlayer(item.uid) != null) continue;
-			GameObject content = (GameObject)NGUITools.AddChild(ContentContainer,inviteFriendsContent);
+			GameObject content = NGUITools.AddChild(ContentContainer,inviteFriendsContent);
 			content.transform.localPosition = new Vector3(xPos,yPos, 0);
 			rows++;          
 			xPos *= -1;
 			if (rows % 2 != 0) {
 				yPos = yPos - 40;
 			}
-			InviteFriendContentController  contentBehaviour = (InviteFriendContentController)content.gameObject.GetComponent<InviteFriendContentController>();
+			InviteFriendContentController  contentBehaviour = content.GetComponent<InviteFriendContentController>();
 			if (contentBehaviour != null) {
 				contentBehaviour.LoadData(item.name,item.pic,item.uid,true,selectGamefriends);
 				AddUidToList(item.uid);
