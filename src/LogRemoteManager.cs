@@ -97,13 +97,13 @@ public class LogRemoteManager
             string msgJson = JsonMapper.ToJson(logMsgs);
 
 		    string baseEP = Globals.GetRestEndPoint ();
-		    string subContinent = "logremote";
+		    string method = "logremote";
 
             SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string> ();
 		    sortedDic.Add ("uid", GameManager.Instance.GetUser().uid);
             sortedDic.Add("msg", msgJson);
 		    WWWForm postData = GameManager.Instance.BuildPostRequest (sortedDic);
-		    CommonBehavior.Instance.SimpleDoPost (baseEP + subContinent, postData);
+		    CommonBehavior.Instance.SimpleDoPost (baseEP + method, postData);
         }
     }
 }

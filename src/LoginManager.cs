@@ -256,7 +256,7 @@ public class LoginManager : MonoBehaviour
     private IEnumerator ConnectToServer(Action<string, JsonData> callback)
     {
         string baseEP = Globals.GetRestEndPoint();
-        string subContinent = "connect";
+        string method = "connect";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
 
@@ -293,7 +293,7 @@ public class LoginManager : MonoBehaviour
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     /// <summary>
@@ -308,7 +308,7 @@ public class LoginManager : MonoBehaviour
     public IEnumerator CreateUserAnon(string firstName, string lastName, string pic, string gender, Action<string, JsonData> callback)
     {
         string baseEP = Globals.GetRestEndPoint();
-        string subContinent = "createuser";
+        string method = "createuser";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
 
@@ -324,13 +324,13 @@ public class LoginManager : MonoBehaviour
 
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     public IEnumerator UpdateUserAnon(string uuid, string firstName, string lastName, string pic, string gender, Action<string, JsonData> callback)
     {
         string baseEP = Globals.GetRestEndPoint();
-        string subContinent = "updateuserprofile";
+        string method = "updateuserprofile";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
 
@@ -342,7 +342,7 @@ public class LoginManager : MonoBehaviour
 
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     /// <summary>
@@ -355,7 +355,7 @@ public class LoginManager : MonoBehaviour
     public IEnumerator CheckMigrate(Action<string, JsonData> callback, string fbUid, Dictionary<string, string> profile)
     {
         string baseEP = Globals.GetRestEndPoint();
-        string subContinent = "checkMigrate";
+        string method = "checkMigrate";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
         // Identifies the guest account by device id while passing the Facebook identity it would
@@ -376,7 +376,7 @@ public class LoginManager : MonoBehaviour
 
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     /// <summary>
@@ -389,7 +389,7 @@ public class LoginManager : MonoBehaviour
     public IEnumerator DoMigrate(Action<string, JsonData> callback, string fbUid, string migrateTo)
     {
         string baseEP = Globals.GetRestEndPoint();
-        string subContinent = "doMigrate";
+        string method = "doMigrate";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
         sortedDic.Add("snuid", PlatformGlobals.DeviceId);
@@ -402,7 +402,7 @@ public class LoginManager : MonoBehaviour
 
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ public class LoginManager : MonoBehaviour
     {
         string baseEP = Globals.GetRestEndPoint();
         // Creation reuses the connect endpoint with create=1 rather than a separate create call.
-        string subContinent = "connect";
+        string method = "connect";
 
         SortedDictionary<string, string> sortedDic = new SortedDictionary<string, string>();
 
@@ -436,7 +436,7 @@ public class LoginManager : MonoBehaviour
         WWWForm postData = GameManager.Instance.BuildPostRequest(sortedDic);
 
 
-        return Util.DoPost(baseEP + subContinent, postData, callback, true);
+        return Util.DoPost(baseEP + method, postData, callback, true);
     }
 
     /// <summary>
