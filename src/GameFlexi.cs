@@ -105,11 +105,11 @@ public class GameFlexi : Game
     private void Update()
     {
         UpdateGame();
-        // Outside state 3 the change button is always hidden. In state 3 it shows only after
-        // ShowChangeCardsButton is called, when no sideshow, show or all-cards step is active,
+        // Outside a running hand the change button is always hidden. In a running hand it shows only
+        // after ShowChangeCardsButton is called, when no sideshow, show or all-cards step is active,
         // when the previous active player is not the local player, and when the local player has
         // seen their cards.
-        if (state == 3)
+        if (state == (uint)GameState.GAME_STATE_RUNNING)
         {
             prevPlayer = getPreviousActivePlayer();
 

@@ -120,8 +120,8 @@ public class GameHighLow : Game
                 
                 base.processIndividualMessage(message);
                 // The count is checked after the base has removed the player. Invites are
-                // triggered only in state 1.
-                if(GetActivePlayerCount() <= this.minimumPlayersOnTable && state == 1)
+                // triggered only while the table waits.
+                if(GetActivePlayerCount() <= this.minimumPlayersOnTable && state == (uint)GameState.GAME_STATE_WAITING)
                 {
                     TriggerInviteAnimations(true);
                 }

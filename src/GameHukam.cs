@@ -175,9 +175,8 @@ public class GameHukam : Game
             case Message.MESSAGE_PLAYER_JOINED:
                 base.processIndividualMessage(message);
 
-                // A player joining mid-hand in state 3 places the table joker if it is not showing
-                // yet.
-                if (state == 3 && jokerRevealed == false)
+                // A player joining mid-hand places the table joker if it is not showing yet.
+                if (state == (uint)GameState.GAME_STATE_RUNNING && jokerRevealed == false)
                 {
                     HukamCardOnTable();
                     jokerRevealed = true;

@@ -368,8 +368,7 @@ public class PlayerMe : Player
 		Util.Log("Resseting player from state "+state);
 		StopTurn(false);
 
-		// State 0 is the unknown state.
-		if ((int)State == 0) {
+		if (State == PlayerState.PLAYER_STATE_UNKNOWN) {
 			if(!GetComponent<Animation>().isPlaying){
 				GetComponent<Animation>().PlayQueued("player_join").normalizedTime = 1f;
 			}

@@ -321,7 +321,7 @@ public class PlayerOther : Player
 
 				ResetCards();
 
-				if((int)state == 0){
+				if(state == PlayerState.PLAYER_STATE_UNKNOWN){
 					if(!GetComponent<Animation>().IsPlaying("player_join")){
 						GetComponent<Animation>().PlayQueued("player_join").normalizedTime = 1f;
 					}
@@ -356,7 +356,7 @@ public class PlayerOther : Player
 					StopTurn(false);
 
 					//If state was set to unknown, ignore.
-					if((int)prevState == 0){
+					if(prevState == PlayerState.PLAYER_STATE_UNKNOWN){
 						Util.Log("Avoiding pack sound again when transitioning from Player state unknown in the table.");
 					} else {
 						SoundManager.Instance.PlaySound("sfx/Pack");
@@ -405,7 +405,7 @@ public class PlayerOther : Player
 		Util.Log("Resetting Player with uid : " + uid);
 		StopTurn(false);
 
-		if ((int)state == 0) {
+		if (state == PlayerState.PLAYER_STATE_UNKNOWN) {
 			if(!GetComponent<Animation>().IsPlaying("player_join")){
 				GetComponent<Animation>().PlayQueued("player_join").normalizedTime = 1f;
 			}
@@ -502,7 +502,7 @@ public class PlayerOther : Player
 
 	public void UpdateStatusLabel(){
 		// The label is refreshed only for seats that have left or are unknown.
-		if(state == PlayerState.PLAYER_STATE_LEFT || (int)state == 0){
+		if(state == PlayerState.PLAYER_STATE_LEFT || state == PlayerState.PLAYER_STATE_UNKNOWN){
 			playerStatusText = GetStatus();
 		}
 	}
