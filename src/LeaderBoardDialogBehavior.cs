@@ -523,8 +523,6 @@ public class LeaderBoardDialogBehavior : MonoBehaviour
     private void ToggleThreeButtons(UIButton left,UIButton center,UIButton right,UIButton activeButton)
 	{			
 		string upActiveState = "tab_small_up";
-		string downActiveState = "tab_small_down";
-		string upActiveStateCenter = "tab_down_center";
 		string downActiveStateCenter = "tab_up_center";
 		Quaternion leftAngle = Quaternion.Euler(new Vector3(0,180f,0));
 		Quaternion rightAngle = Quaternion.Euler(new Vector3(0,0,0));

@@ -65,7 +65,6 @@ public class Loading : MonoBehaviour
 			NormalFlow();
 			return;
 		}
-		JsonData data = jData["Data"];
 		int ftueFlow = (int)jData["Data"]["ftue_flow"];
 		RuntimeManager.Instance.flags["ftue_flow"] = ftueFlow;
 		Util.SetPreferenceAsBool("ftueFlowDone", value: true);
