@@ -49,17 +49,20 @@ public class GameInfoDialogBehavior : MonoBehaviour {
 	void OnDisable()
 	{
 		Util.Log("On Disable of Game info Dialog");
-		System.Action callback = finishCallback;
-		finishCallback = null;
-		if(callback != null) //If there is close callback..
-		{
-			callback();	
-		}
+		RunFinishCallback();
 	}
 
 	void OnDestroy()
 	{
 		Util.Log("On Destroy of Game info Dialog");
+		RunFinishCallback();
+	}
+
+	/// <summary>
+	/// Runs the close callback at most once: it is cleared before it runs.
+	/// </summary>
+	void RunFinishCallback()
+	{
 		System.Action callback = finishCallback;
 		finishCallback = null;
 		if(callback != null) //If there is close callback..
