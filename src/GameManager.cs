@@ -1225,7 +1225,7 @@ public class GameManager : MonoBehaviour {
 		JsonData showFtueDialog = RuntimeManager.Instance.GetFlag("show_ftue");
 		if(Util.GetPreferenceAsBool("FTUE", false)){
 			if(showFtueDialog == null || (bool) showFtueDialog){
-				int ftueFlowValue = (int)RuntimeManager.Instance.GetFlag("ftue_flow");
+				int ftueFlowValue = (int)Util.GetLongFromJsonData(RuntimeManager.Instance.GetFlag("ftue_flow"));
 				StatsManager.Instance.LogCountStats("flow","FTUE_flow","","","","",Convert.ToDouble(ftueFlowValue),0,0,0);
 				if(ftueFlowValue == 1 || ftueFlowValue == 3){
                     //Don't call ShowFTUEDialog() method here. Call it in Lobby scene, that is in lobby Start() function

@@ -50,6 +50,7 @@ public class StartTests
 		Harness.StartServer();
 		lock (Server.Lock) {
 			Server.Flags.Remove("ftue_flow");
+			Server.Flags["show_ftue"] = true;
 		}
 		try {
 			StartToLobby();
