@@ -33,12 +33,7 @@ public class ClaimLotteryForm : MonoBehaviour {
 
             WWWForm wwwForm = GameManager.Instance.BuildPostRequest (param);
 			StartCoroutine (Util.DoPost (url, wwwForm, OnSubmit,true));
-			// Fields are cleared and the confirmation shown right away, before the server replies,
-			// so the message appears even if the post fails.
-			mEmailId.value = string.Empty;
-			mMobileNumber.value = string.Empty;
 			LotteryScreenUI.Instance.StartLoader();
-			StartCoroutine(LotteryScreenUI.Instance.mLobbySceneButtonBehavior.ShowVariationScreenMsg("Our Representative Will Get Back To You Shortly", 5));
         } else {
 			StartCoroutine(LotteryScreenUI.Instance.mLobbySceneButtonBehavior.ShowVariationScreenMsg("Please Enter A Valid Email Address", 2));
 
@@ -53,6 +48,9 @@ public class ClaimLotteryForm : MonoBehaviour {
 		LotteryScreenUI.Instance.StopLoader();
 		if (msg == "success") {
 			Debug.Log ("Details Posted");
+			mEmailId.value = string.Empty;
+			mMobileNumber.value = string.Empty;
+			StartCoroutine(LotteryScreenUI.Instance.mLobbySceneButtonBehavior.ShowVariationScreenMsg("Our Representative Will Get Back To You Shortly", 5));
 			LotteryWeekData data = GenericSingleton<LotteryManager>.Instance.GetLotteryWeekData();
 			// Flushes the cached week data and asks the server again so the claimed state is
 			// reloaded.

@@ -437,7 +437,7 @@ public class LeaderboardTests : System.IDisposable
 		EngineHost.RunFrames(2.5f);
 		Commands.Run("type lottery_email ravi@example.com");
 		Click("lottery_submit");
-		Assert.Equal("Our Representative Will Get Back To You Shortly", StartTests.Label("variationScreenMsg"));
+		Assert.True(Until(() => StartTests.Label("variationScreenMsg") == "Our Representative Will Get Back To You Shortly"));
 		Assert.True(Until(() => Stored() != null && Stored().GetLotteryWinner() != null && Stored().GetLotteryWinner().hc));
 		lock (Server.Lock) {
 			LotteryWin win = Server.LotteryWinners.Single();
@@ -445,6 +445,24 @@ public class LeaderboardTests : System.IDisposable
 			Assert.Equal("ravi@example.com", win.Email);
 			Assert.Equal("", win.Phone);
 			Assert.Single(Server.Received, p => p.Method == "lotteryClaim");
+		}
+	}
+
+	[Fact]
+	public void AClaimWhosePostFailsKeepsWhatWasTypedAndShowsNoConfirmation()
+	{
+		NextWeek();
+		Click("claim_prize");
+		Assert.True(Until(() => Shown("ContactForm")));
+		Commands.Run("type lottery_email ravi@example.com");
+		Server.Stop();
+		try {
+			Click("lottery_submit");
+			Assert.True(Until(() => Commands.Find("lottery_loader") == null));
+			Assert.NotEqual("Our Representative Will Get Back To You Shortly", StartTests.Label("variationScreenMsg"));
+			Assert.Equal("ravi@example.com", Commands.Find("lottery_email").GetComponent<UIInput>().value);
+		} finally {
+			Server.Start();
 		}
 	}
 
