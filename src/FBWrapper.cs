@@ -145,10 +145,8 @@ public class FBWrapper : MonoBehaviour
 		FB.API("/me/invitable_friends?" + queryString, HttpMethod.GET, InvitableFriendsCallback);
 	}
 
-	public string GetPictureURL(string url)
+	public void GetPictureURL(string url, System.Action<string> PictureURLCallback)
 	{
-		string imageUrl = string.Empty;
-
 		FB.API(url, HttpMethod.GET, delegate(IGraphResult result)
 		   {
 				if (result.Error != null) 
@@ -157,11 +155,9 @@ public class FBWrapper : MonoBehaviour
 					return;
 				}
 				
-				imageUrl = DeserializePictureURLString(result.ToString());
+				PictureURLCallback(DeserializePictureURLString(result.ToString()));
 		   
 		});
-
-		return imageUrl;
 	}
 
 	/// <summary>
